@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class VillageIconButton : MonoBehaviour
+{
+	public InputElement inputElement;
+	public VillageEditorUI.ButtonType buttonType;
+}

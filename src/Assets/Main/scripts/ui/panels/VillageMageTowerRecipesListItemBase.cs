@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class VillageMageTowerRecipesListItemBase : MonoBehaviour {
+
+    public virtual void Refresh() {
+
+    }
+}

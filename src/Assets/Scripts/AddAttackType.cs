@@ -1,0 +1,6 @@
+public enum AddAttackType
+{
+    DAMAGE,
+    PROXIMITY,
+    SIGHTED
+}

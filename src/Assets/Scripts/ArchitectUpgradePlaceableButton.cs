@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ArchitectUpgradePlaceableButton : MonoBehaviour {
+	public InputElement inputElement;
+	public GeekSprite9Slice sprite;
+
+	public void Refresh(bool isReqMet) {
+		if(isReqMet) {
+			sprite.ChangeToGold();
+		} else {
+			sprite.ChangeToLocked();
+		}
+	}
+}

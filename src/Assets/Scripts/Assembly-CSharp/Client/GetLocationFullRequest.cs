@@ -1,0 +1,35 @@
+using P31RestKit;
+
+namespace Client
+{
+	public class GetLocationFullRequest : FreezerRequest
+	{	
+		private int locationId;
+		private bool isDoAdditionals;
+		private int versionBundle;
+		
+		public GetLocationFullRequest(int locationId, bool isDoAdditionals, int versionBundle)
+		{
+			this.locationId = locationId;
+			this.isDoAdditionals = isDoAdditionals;
+			this.versionBundle = versionBundle;
+		}
+		
+		public override void OnResult(AuthWWW.Result result)
+		{}
+		
+		public override string GetCommand()
+		{
+			return "guest.getLocationFull";
+		}
+
+		public override void Populate (AuthWWWForm form)
+		{
+			base.Populate (form);
+
+			form.Add("id", locationId.ToString());
+			form.Add("isEd", isDoAdditionals);
+			form.Add("vB", versionBundle);
+		}
+	}
+}

@@ -1,0 +1,118 @@
+using UnityEngine;
+using Client;
+using System.Collections.Generic;
+using Client.Data;
+using Client.Data.Codex;
+using Client.ServerModels;
+
+public class CampRaidReportDefeatedMenuItem : MonoBehaviour {
+
+	public GameObject attackRankPrefab;
+	public Transform rankHolder;
+	public InputElement inputElement;
+	public tk2dTextMesh titleLabel;
+	public tk2dTextMesh timeLabel;
+	public AttackReport attackReport;
+	public bool isEnabled = true;
+
+	private void OnEnable() {
+		inputElement.inputAction += HandleinputAction;
+	}
+
+	private void OnDisable() {
+		inputElement.inputAction -= HandleinputAction;
+	}
+
+	public void SetEnabled(bool isEnabled) {
+		this.isEnabled = isEnabled;
+	}
+
+	private void HandleinputAction (InputElement element, InputElement.InputAction action, IInput input) {
+		if(!isEnabled) {
+			return;
+		}
+
+		if(action == InputElement.InputAction.TRIGGERED) {
+			if(input.IsConsideredClick() && element == inputElement) {
+				WindowManager2.GetInstance().OpenWindowOverlay<UserProfileMenu>(new UserProfileMenuParams
+					{
+						userProfile = new UserProfile
+						{
+							username = attackReport.attackerResult.userId,
+							userLevel = attackReport.attackerLevel,
+							heroInstanceDef = attackReport.heroInstanceDef
+						}
+					});
+			}
+		}
+	}
+
+	private void LoadDefence() {
+		List<FreezerRequest> requests = new List<FreezerRequest>();		
+		requests.Add(new FetchDefenceRequest(attackReport.attacker, "a"));
+		
+
+		WindowManager2.GetInstance().OpenWindowOverlay<TinyMessageMenu>(new TinyMessageMenuParams
+		{
+			message = "Loading",
+			requests = requests,
+			resolveFunc = HandleFetchComplete
+		});
+	}
+
+	private void HandleFetchComplete(JSONWrapper json, bool success, string message) {
+		if(success) {
+			UserDefenceDef userdef = new UserDefenceDef();
+			json.Get("defence", ref userdef);
+
+			WindowManager2.GetInstance().OpenWindowOverlay<MapUserDefenceInfoMenu>(new MapUserDefenceInfoMenuParams{defence = userdef, user = attackReport.attacker,  revengeAttackReport = attackReport, isRevenge = true});
+		}
+		else {
+			WindowManager2.GetInstance().OpenWindowOverlay<AlertMenu>(new AlertMenuParams{title = "OOPS", message = message, but1Text = "OK"});			
+		}
+	}
+
+	private void OpenCollectWindow() {
+		WindowManager2.GetInstance().OpenWindowOverlay<DefensiveAttackReportsCollectMenu>(new DefensiveAttackReportsCollectMenuParams
+		{
+		  attackReport = attackReport,
+		  closeFunc = Refresh
+		});
+	}
+
+	private void OpenReportWindow() {
+		WindowManager2.GetInstance().OpenWindowOverlay<DefensiveAttackReportsDestroyedMenu>(new DefensiveAttackReportsDestroyedMenuParams
+		{
+		  attackReport = attackReport
+		});
+	}
+
+	public void Init(AttackReport attackReport)
+	{
+		this.attackReport = attackReport;
+		Refresh();
+	}
+
+	public void Refresh()
+	{
+		titleLabel.text = (attackReport.attackerResult.userId + (attackReport.wasLooted ? " looted your mine!" : " was defeated!")).ToUpper();
+		titleLabel.Commit();
+
+		timeLabel.text = Mathf.RoundToInt(-ClientManager.client.SecondsUntil(attackReport.date)).FormatTimeLeft() + " AGO";
+		timeLabel.Commit();
+
+		GameObject go = Instantiate(attackRankPrefab, attackRankPrefab.transform.position, Quaternion.identity) as GameObject;
+		var iconScript = go.GetComponent<AttackRank2Icon>();
+		iconScript.gameObject.transform.parent = rankHolder;
+		iconScript.gameObject.transform.localPosition = Vector3.zero;
+		iconScript.gameObject.transform.localRotation = Quaternion.identity;
+		iconScript.gameObject.transform.localScale = Vector3.one;
+		iconScript.Init(AttackRank2Icon.Type.SHORT, attackReport.attackerLevel, 48f);
+ 
+	}
+
+	public void UpdateInfo(int ratingChange, int curDefeatCount) {
+		titleLabel.text = (attackReport.attackerResult.userId + (attackReport.wasLooted ? " looted your mine!" : " was defeated " + curDefeatCount + " times!")).ToUpper();
+		titleLabel.Commit();
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class CraftButton : MonoBehaviour {
+	public InputElement inputElement;
+	public GeekSprite9Slice sprite;
+
+	public void Refresh(bool isReqMet) {
+		if(isReqMet) {
+			sprite.ChangeToGold();
+		}
+		else {
+			sprite.ChangeToLocked();
+		}
+	}
+}

@@ -1,0 +1,6 @@
+public enum CharacterMobility
+{
+    MOBILE,
+    NESTED,
+    STATIC
+}

@@ -1,0 +1,12 @@
+public enum CharacterState
+{
+    INACTIVE,
+    ACTIVE,
+    DYING,
+    DEAD,
+    INTRO,
+    VICTORY,
+    STUNNED,
+    DRINKING,
+    THROWING
+}

@@ -1,0 +1,8 @@
+public enum ChatRoomType
+{
+    WORLD,
+    REGION,
+    ALLIANCE,
+    ADMIN,
+    BETA
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+using Client;
+using Client.Data;
+using Client.Data.Exceptions;
+
+public class EquipButton : MonoBehaviour 
+{
+	public InputElement inputElement;
+	public GeekSprite9Slice sprite;
+
+	public void Refresh(bool isReqMet)
+	{
+		if (isReqMet)
+		{
+			sprite.ChangeToWhite();
+		}
+		else
+		{
+			sprite.ChangeToLocked();
+		}
+	}
+}

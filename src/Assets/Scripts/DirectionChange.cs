@@ -1,0 +1,8 @@
+public enum DirectionChange
+{
+    NONE,
+    UP,
+    DOWN,
+    LEFT,
+    RIGHT
+}

@@ -1,0 +1,8 @@
+public enum EditInfoMode
+{
+    PLAYER,
+    GUILD_MEMBER,
+    LOCATION,
+    ATTACKABLE,
+    VIEW
+}

@@ -1,0 +1,5 @@
+public enum FactionType
+{
+    NORMAL,
+    CORRUPTED
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class UIGameText : MonoBehaviour {
+    public tk2dTextMesh mainLabel;
+
+	public void UpdateText(string label)
+    {
+        mainLabel.text = label;
+		mainLabel.Commit();
+    }
+}

@@ -1,0 +1,8 @@
+public enum GameInfoMode
+{
+    PVP,
+    PVE,
+    TEST,
+    INTRO,
+    CAMP_RAID
+}

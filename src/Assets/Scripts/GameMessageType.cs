@@ -1,0 +1,13 @@
+public enum GameMessageType
+{
+    OnHeroAttacked,
+    OnHeroAttack,
+    OnItemsGenerated,
+    OnItemCollected,
+    OnPlaceableStateUpgraded,
+    OnGameTimeUp,
+    HideRangeIndicator,
+    RefreshRangeIndicator,
+    OnGoldMineUpgraded,
+    OnPlaceableLevelChanged
+}

@@ -1,0 +1,8 @@
+public enum GameMode
+{
+    EDIT,
+    GAME,
+    REPLAY,
+    CORRUPTED,
+    CAMP_RAID
+}

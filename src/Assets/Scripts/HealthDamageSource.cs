@@ -1,0 +1,11 @@
+public enum HealthDamageSource
+{
+    SWORD,
+    ARROW,
+    OTHER,
+    ROOT_TRAP,
+    EXPLOSION,
+    TOTEM,
+    POISON,
+    CRYSTAL
+}

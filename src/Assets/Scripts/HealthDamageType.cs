@@ -1,0 +1,9 @@
+public enum HealthDamageType
+{
+    PHYSICAL,
+    MAGIC,
+    CORRUPTED_MAGIC,
+    FIRE,
+    NATURE,
+    DRAGONSTRIKE
+}

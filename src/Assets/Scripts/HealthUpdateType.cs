@@ -1,0 +1,8 @@
+public enum HealthUpdateType
+{
+    DEPLETE,
+    REPLENISH,
+    UPDATE,
+    RESET,
+    BLOCK
+}

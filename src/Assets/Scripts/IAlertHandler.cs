@@ -1,0 +1,4 @@
+public interface IAlertHandler
+{
+    void HandleAlert(AlertDefinition definition);
+}

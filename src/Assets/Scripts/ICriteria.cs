@@ -1,0 +1,6 @@
+public interface ICriteria : IJSONEntity
+{
+    void Call();
+
+    bool IsMet();
+}

@@ -1,0 +1,4 @@
+public interface IJSONEntity
+{
+    void PopulateFromJSON(JSONWrapper json);
+}

@@ -1,0 +1,7 @@
+public enum MenuSelectorPointType
+{
+    BOTH,
+    LEFT,
+    RIGHT,
+    NONE
+}

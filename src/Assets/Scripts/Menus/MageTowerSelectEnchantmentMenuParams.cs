@@ -1,0 +1,13 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+using Client.Data;
+using Client.Data.Codex;
+
+public class MageTowerSelectEnchantmentMenuParams : Window2Params
+{
+    public System.Action<EnchantmentDef> customCloseFunc;
+    public EnchantmentDef exisitingEnchantment;
+    public List<EnchantmentDef> potentialEnchantmentsList = new List<EnchantmentDef>();
+    public ItemDef itemDef;
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using Client.Data.Codex;
+using Client.Data.Units;
+using Client;
+
+public class PlaceableInfoMenuParams : Window2Params
+{
+	public PlaceableInfoMenu.Mode mode;
+	public Client.Data.Codex.PlaceableInfo placeableInfo;
+	public int level;
+	public bool showTutorial;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DragonFireball : MonoBehaviour
+{
+	public ParticleSystem particles;
+
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class AmbushAnim : MonoBehaviour 
+{
+	public Ambush ambush;
+
+	void TriggerFinishAnim()
+	{
+		ambush.TriggerFinishAnim();
+	}
+}

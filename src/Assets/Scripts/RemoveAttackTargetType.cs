@@ -1,0 +1,5 @@
+public enum RemoveAttackTargetType
+{
+    DEATH,
+    DISTANCE
+}

@@ -1,0 +1,8 @@
+public enum SectionEditorMode
+{
+    PAN,
+    ROTATING,
+    PLACEABLE_MOVING,
+    PLACEABLE_SELECTED,
+    ZOOMING
+}

@@ -1,0 +1,6 @@
+public enum StoreProductType
+{
+    NONCONSUMABLE,
+    CONSUMABLE,
+    SUBSCRIPTION
+}

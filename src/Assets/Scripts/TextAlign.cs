@@ -1,0 +1,6 @@
+public enum TextAlign
+{
+    LEFT,
+    CENTER,
+    RIGHT
+}

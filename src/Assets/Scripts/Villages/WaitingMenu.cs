@@ -1,0 +1,14 @@
+public class WaitingMenu : Window2
+{	
+	protected override void Enable()
+	{
+	}
+	protected override void Disable()
+	{
+		
+	}
+	
+	private void HandleinputAction( InputElement element, InputElement.InputAction action, IInput input )
+	{
+	}
+}

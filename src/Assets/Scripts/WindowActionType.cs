@@ -1,0 +1,5 @@
+public enum WindowActionType
+{
+    OPEN,
+    CLOSE
+}

@@ -1,0 +1,9 @@
+public enum WindowManagerState
+{
+    IDLE,
+    LOADING,
+    CLOSING,
+    OPENING,
+    EMPTY,
+    PREPPING
+}

@@ -1,0 +1,10 @@
+public enum WindowState
+{
+    INACTIVE,
+    LOADING,
+    LOADED,
+    OPENING,
+    OPEN,
+    CLOSING,
+    CLOSED
+}

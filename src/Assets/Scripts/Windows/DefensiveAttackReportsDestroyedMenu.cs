@@ -1,0 +1,81 @@
+using System.Collections;
+using System.Collections.Generic;
+using SmartLocalization;
+using Client;
+using Client.Data;
+using Client.Data.Codex;
+
+public class DefensiveAttackReportsDestroyedMenuParams : Window2Params
+{
+	public AttackReport attackReport;
+}
+
+public class DefensiveAttackReportsDestroyedMenu : Window2
+{
+	public tk2dTextMesh titleLabel;
+	public InputElement closeButton;
+	public PlaceableIconSlotsGrid itemGrid;
+	public tk2dTextMesh emptyLabel;
+	
+	private DefensiveAttackReportsDestroyedMenuParams param;
+
+	public DefensiveAttackReportsDestroyedMenu()
+	{
+	
+	}
+
+    protected override void Enable()
+	{		
+		closeButton.inputAction += HandleinputAction;
+        background.inputAction += HandleinputAction;
+	}
+	
+	protected override void Disable()
+	{
+		closeButton.inputAction -= HandleinputAction;
+        background.inputAction -= HandleinputAction;
+	}
+
+	private void HandleinputAction(InputElement element, InputElement.InputAction action, IInput input)
+	{
+		if (action == InputElement.InputAction.DOWN)
+		{	
+			if (element == closeButton)
+			{				
+				CloseSelf();
+			}
+		}
+	}
+
+	protected override IEnumerator ProcessOpen(Window2Params parameters)
+	{
+		param = parameters as DefensiveAttackReportsDestroyedMenuParams;
+
+		if(param.attackReport.defencesDestroyed.Count > 0)
+		{
+			RefreshItems();
+			emptyLabel.gameObject.SetActive(false);
+		} 
+		else 
+		{
+			itemGrid.gameObject.SetActive(false);
+		}
+        
+        OnOpenComplete();
+
+        yield break;
+	}
+	
+	private void RefreshItems()
+	{
+		List<PlaceableDef> placeableDefs = new List<PlaceableDef>();
+		foreach(DestroyedPlaceableDef destroyedPlaceableDef in param.attackReport.defencesDestroyed)
+		{
+			placeableDefs.Add(new PlaceableDef {
+				type = destroyedPlaceableDef.type,
+				amount = destroyedPlaceableDef.amount
+			});
+		}
+		itemGrid.Init(placeableDefs, PlaceableIcon.Mode.DESTROYED);
+	}
+}

@@ -1,0 +1,14 @@
+using System;
+using SmartLocalization;
+using Client;
+using Client.Data;
+using Client.Data.Codex;
+using Client.Requests;
+using Client.Responses;
+
+public class ExpeditionBonusItemMenuParams : Window2Params
+{
+	public ItemDef itemDef;
+	public UnitIndDef troop;
+	public Action onSell;
+}

@@ -1,0 +1,6 @@
+using System;
+
+public class Window2Params
+{
+    public Action closeFunc;
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class AdColonyRemoteActionHandler : StaticScript
+{
+	void OnEnable()
+	{
+		RemoteActionManager.onRemoteAction += HandleRemoteActionManageronRemoteAction;
+	}
+
+	void HandleRemoteActionManageronRemoteAction (RemoteAction action)
+	{
+		
+	}
+
+	void OnDisable()
+	{
+		RemoteActionManager.onRemoteAction -= HandleRemoteActionManageronRemoteAction;	
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class AlertHandlerAdColony : IAlertHandler
+{
+	#region IAlertHander implementation
+	public void HandleAlert (AlertDefinition definition)
+	{
+		Alerts.CloseAlert(definition, string.Empty);
+		RemoteActionManager.HandleRemoteAction(new RemoteAction{type = definition.type});
+	}
+	#endregion
+}

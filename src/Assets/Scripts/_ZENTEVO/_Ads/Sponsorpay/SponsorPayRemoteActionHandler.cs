@@ -1,0 +1,25 @@
+using UnityEngine;
+using System.Collections;
+
+public class SponsorPayRemoteActionHandler : StaticScript
+{
+	void OnEnable()
+	{
+		RemoteActionManager.onRemoteAction += HandleRemoteActionManageronRemoteAction;
+	}
+
+	void HandleRemoteActionManageronRemoteAction (RemoteAction action)
+	{
+		StartCoroutine(Delay(action));
+	}
+
+	void OnDisable()
+	{
+		RemoteActionManager.onRemoteAction -= HandleRemoteActionManageronRemoteAction;	
+	}
+
+	IEnumerator Delay(RemoteAction action)
+	{
+		yield return new WaitForSeconds(.1f);
+	}
+}

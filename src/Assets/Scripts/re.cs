@@ -1,0 +1,6 @@
+internal class EmptyType
+{
+    public EmptyType()
+    {
+    }
+}

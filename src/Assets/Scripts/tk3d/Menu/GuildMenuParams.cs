@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GuildMenuParams : Window2Params {
+	public GuildMenuParams() {
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GuildPlayerMenuParams : Window2Params {
+	public GuildPlayerMenuParams() {
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class VerticalTab : MonoBehaviour
+{
+	public InputElement inputElement;
+	public GeekSprite icon;
+}

@@ -1,0 +1,6 @@
+using Client.Data.Codex;
+
+public class MyProfileInventoryTabItem : TabItem
+{
+    public ItemInfo.Type type;
+}

@@ -1,0 +1,11 @@
+public class MyProfileTabItem : TabItem
+{
+    public enum Type
+    {
+        INFO,
+        EQUIP,
+        ITEMS,
+    }
+
+    public Type type;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using Client.Data;
+
+public class IconRenderer : MonoBehaviour
+{
+	
+}

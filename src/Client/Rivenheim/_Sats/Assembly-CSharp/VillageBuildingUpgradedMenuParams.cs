@@ -1,0 +1,5 @@
+using Client.Data;
+
+public class VillageBuildingUpgradedMenuParams : Window2Params {
+	public VillageBuildingDef building;
+}

@@ -1,0 +1,3 @@
+public class VillageHeadquartersMenuParams : VillageBuildingMenuParams {
+	public VillageHeadquartersTabItem.Type initPanelType;
+}

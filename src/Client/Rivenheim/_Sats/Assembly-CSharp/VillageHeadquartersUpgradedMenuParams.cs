@@ -1,0 +1,4 @@
+using Client.Data;
+
+public class VillageHeadquartersUpgradedMenuParams : Window2Params {
+}

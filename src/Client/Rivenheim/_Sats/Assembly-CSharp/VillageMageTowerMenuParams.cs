@@ -1,0 +1,3 @@
+public class VillageMageTowerMenuParams : VillageBuildingMenuParams {
+	public VillageMageTowerTabItem.Type initPanelType;
+}

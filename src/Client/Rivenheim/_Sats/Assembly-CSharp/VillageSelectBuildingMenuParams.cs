@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class VillageSelectBuildingMenuParams : Window2Params {
+	public int id;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CollectableTrigger : MonoBehaviour
+{
+	public Collectable parent;
+	
+}

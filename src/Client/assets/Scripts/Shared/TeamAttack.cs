@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TeamAttack : Team
+{
+    void Awake()
+    {
+        type = TeamType.ATTACK;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TeamDefence : Team
+{
+    void Awake()
+    {
+        type = TeamType.DEFENCE;
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class HelpPositionTrigger : MonoBehaviour
+{
+    public Transform location;
+
+    void OnTriggerEnter(Collider col)
+    {
+        if (col.gameObject.name == "main male model 03")
+        {
+            GameSceneManager.instance.SetCurrentHelpLocation(location);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Architect : VillageBuilding 
+{
+    protected override void RefreshModel()
+    {
+        base.RefreshModel();
+    }
+}

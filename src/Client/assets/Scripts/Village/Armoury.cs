@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Armoury : VillageBuilding
+{
+    protected override void RefreshModel()
+    {
+        base.RefreshModel();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Barracks : VillageBuilding
+{
+    protected override void RefreshModel()
+    {
+        base.RefreshModel();
+    }
+}

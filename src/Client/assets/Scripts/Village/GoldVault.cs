@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GoldVault : VillageBuilding
+{
+    protected override void RefreshModel()
+    {
+        base.RefreshModel();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Laboratory : VillageBuilding
+{
+    protected override void RefreshModel()
+    {
+        base.RefreshModel();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Storehouse : VillageBuilding
+{
+    protected override void RefreshModel()
+    {
+        base.RefreshModel();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TrainingCamp : VillageBuilding
+{
+    protected override void RefreshModel()
+    {
+        base.RefreshModel();
+    }
+}

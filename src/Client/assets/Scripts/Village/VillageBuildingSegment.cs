@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class VillageBuildingSegment : MonoBehaviour
+{
+    public int minLevel;
+    public int maxLevel;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Client.Data.Codex
+{
+	public class AmbushInfo : PlaceableInfo
+	{
+	}
+}

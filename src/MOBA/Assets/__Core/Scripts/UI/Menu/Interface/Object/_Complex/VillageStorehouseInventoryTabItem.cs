@@ -1,0 +1,9 @@
+using UnityEngine;
+using Client;
+using Client.Requests;
+using System;
+
+public class VillageStorehouseInventoryTabItem : TabItem {
+	
+	public Client.Data.Codex.ItemInfo.Type type;
+}

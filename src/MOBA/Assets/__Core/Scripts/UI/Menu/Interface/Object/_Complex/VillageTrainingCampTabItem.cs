@@ -1,0 +1,15 @@
+using UnityEngine;
+using Client;
+using Client.Requests;
+using System;
+
+public class VillageTrainingCampTabItem : TabItem {
+	
+	public enum Type {
+		INFO,
+		TROOPS,
+		SHIELD
+	}
+	
+	public Type type;
+}

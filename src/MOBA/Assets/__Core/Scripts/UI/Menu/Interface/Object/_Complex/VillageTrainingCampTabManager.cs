@@ -1,0 +1,26 @@
+using System;
+using UnityEngine;
+using Client;
+
+
+using Unit = Client.Unit;
+using UnitType = Client.Data.Codex.UnitType;
+
+public class VillageTrainingCampTabManager : TabManager {
+	
+	public Action<VillageTrainingCampTabItem.Type> onSelectTab;
+	
+	public void SelectTabByType(VillageTrainingCampTabItem.Type type) {
+		SelectTab(tabs.Find(obj => (obj as VillageTrainingCampTabItem).type == type));
+	}
+	
+	
+	protected override void SelectTab(TabItem tabItem) {
+		
+		base.SelectTab(tabItem);
+		
+		if(onSelectTab != null) {
+			onSelectTab((tabItem as VillageTrainingCampTabItem).type);
+		}
+	}
+}

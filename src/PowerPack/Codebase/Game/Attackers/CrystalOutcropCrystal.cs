@@ -1,0 +1,6 @@
+using Client.Data.Codex;
+using UnityEngine;
+
+public class CrystalOutcropCrystal : MonoBehaviour 
+{
+}

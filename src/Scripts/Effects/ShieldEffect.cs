@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ShieldEffect : MonoBehaviour
+{
+	public static string GetEffectName()
+	{
+		return "ShieldEffect";
+	}
+}

@@ -1,0 +1,5 @@
+public class UserProfileMenuParams : Window2Params
+{
+    public UserProfile userProfile = null;
+    public UserProfileMenu.Source source;
+}

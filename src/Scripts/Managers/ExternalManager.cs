@@ -1,0 +1,18 @@
+using UnityEngine;
+
+using LitJson;
+
+public class ExternalManager : StaticScript
+{
+	private static ExternalManager instance;
+	
+	public static ExternalManager GetInstance()
+	{
+		if(instance == null)
+		{
+			instance = ResourceScriptManager.GetInstance<ExternalManager>(Application.isPlaying);
+		}
+		
+		return instance;
+	}
+}

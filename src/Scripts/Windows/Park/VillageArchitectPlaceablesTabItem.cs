@@ -1,0 +1,7 @@
+using UnityEngine;
+using Client.Data.Codex;
+
+public class VillageArchitectPlaceablesTabItem : TabItem
+{
+	public PlaceableInfo.Category category;
+}

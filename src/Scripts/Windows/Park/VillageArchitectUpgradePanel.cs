@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class VillageArchitectUpgradePanel : VillageBuildingUpgradePanel
+{
+    public override void RefreshDisplay()
+    {
+        base.RefreshDisplay();
+    }
+}

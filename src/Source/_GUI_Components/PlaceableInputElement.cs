@@ -1,0 +1,7 @@
+using Client.Data.Codex;
+
+public class PlaceableInputElement : InputElement {
+
+	public PlaceableInfo.Type id;
+
+}

@@ -1,0 +1,56 @@
+using UnityEngine;
+using System.Collections;
+
+public class RateGamePre2Params : Window2Params
+{
+}
+
+public class RateGamePre2Menu : Window2{
+
+	public GameObject mainPanel;
+	
+	public tk2dTextMesh bodyLabel;
+	
+	public InputElement yesButton;
+	public InputElement noButton;
+	
+	private RateGamePre2Params param;
+	
+	protected override void Enable (){
+		yesButton.inputAction += HandleinputAction;
+		noButton.inputAction += HandleinputAction;
+		background.inputAction += HandleinputAction;
+	}
+	
+	protected override void Disable (){
+		yesButton.inputAction -= HandleinputAction;
+		noButton.inputAction -= HandleinputAction;
+		background.inputAction -= HandleinputAction;
+	}
+	
+	void HandleinputAction (InputElement element, InputElement.InputAction action, IInput input)
+	{
+		if(action == InputElement.InputAction.RELEASE){
+			
+			if(element == yesButton){
+				
+				PlayerPrefs.SetInt("hasRated2", 1);
+				Application.OpenURL("market://details?id=com.renrorel.velrira");
+				
+			}
+			else if(element == noButton){
+				CloseSelf();
+			}
+			
+		}
+	}
+	
+	override protected System.Collections.IEnumerator ProcessOpen (Window2Params parameters)
+	{
+		
+		param = parameters as RateGamePre2Params;
+		
+		OnOpenComplete();
+		yield break;
+	}
+}

@@ -1,0 +1,13 @@
+namespace Client.Data.Codex
+{
+  public class MenagerieLevel : VillageBuildingLevel
+  {
+    public int capacity;
+
+    public override void PopulateFromJSON(JSONWrapper json)
+    {
+      base.PopulateFromJSON(json);
+      json.Get("_c", ref capacity);
+    }
+  }
+}

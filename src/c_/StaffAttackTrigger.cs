@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+public class StaffAttackTrigger : AttackTrigger
+{
+	public Staff.AttackType staffAttackType;
+	
+	//----------------------------------------------------------------------
+	
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class GoodTrackingIO : StaticScript {
+	private void OnEnable()
+	{
+		SessionHandler.Init();
+		SessionHandler.onNewSession += OnFocus;
+	}
+	
+	private void OnDisable()
+	{
+		SessionHandler.onNewSession -= OnFocus;
+	}
+	
+	public void OnFocus()
+	{
+	}
+}
