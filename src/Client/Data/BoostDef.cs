@@ -1,6 +1,5 @@
 using Client.Data.Codex;
 using Client.Data.Serializer;
-using PlayerIOClient;
 
 namespace Client.Data
 {

@@ -1,6 +1,5 @@
 using Client.Data.Codex;
 using Client.Data.Serializer;
-using PlayerIOClient;
 using UnityEngine;
 
 namespace Client.Data

@@ -1,4 +1,3 @@
-using SimpleJSON;
 using Client.Data;
 using Client.Data.Codex;
 using System.Collections.Generic;

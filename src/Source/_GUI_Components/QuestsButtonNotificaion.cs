@@ -1,4 +1,3 @@
-using SimpleJSON;
 using Client.Handlers;
 using Client.Data;
 using Client.GUI;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using SmartLocalization;
 using Client;
 using Client.Data;
 using Client.Data.Codex;

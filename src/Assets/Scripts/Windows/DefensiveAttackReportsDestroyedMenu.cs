@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using SmartLocalization;
 using Client;
 using Client.Data;
 using Client.Data.Codex;

@@ -1,5 +1,4 @@
 using System;
-using SmartLocalization;
 using Client;
 using Client.Data;
 using Client.Data.Codex;

@@ -1,4 +1,3 @@
-using PlayerIOClient;
 
 namespace Client.Data.Codex
 {

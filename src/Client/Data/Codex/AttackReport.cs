@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Client.Data.Serializer;
-using PlayerIOClient;
 
 namespace Client.Data.Codex
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using Client;
 using Client.Data;
 using Client.Data.Codex;
-using P31RestKit;
 using System;
 using System.Collections.Generic;
 

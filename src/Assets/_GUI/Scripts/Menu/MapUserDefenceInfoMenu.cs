@@ -2,7 +2,6 @@ using UnityEngine;
 using Client;
 using Client.Data;
 using Client.Data.Codex;
-using SimpleJSON;
 
 public class MapUserDefenceInfoMenuParams : Window2Params {
 	public string user = string.Empty;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using VunglePublisherSdk;
 
 public class VungleVideoProvider : VideoProvider
 {

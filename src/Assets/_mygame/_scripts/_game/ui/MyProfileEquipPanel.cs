@@ -1,4 +1,3 @@
-using com.ootii.Messages;
 using Client;
 using Client.Data;
 using Client.Data.Codex;

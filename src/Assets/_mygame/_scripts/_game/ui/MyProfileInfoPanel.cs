@@ -2,7 +2,6 @@ using Client;
 using Client.Data;
 using Client.Data.Codex;
 using Client.GameCommand;
-using com.ootii.Messages;
 using System;
 using UnityEngine;
 

@@ -1,0 +1,113 @@
+// The start: Unity's part and no more. Builds the first scene (root InitLoad), runs frames, and takes
+// typed commands in place of the screen and touch:
+//   show              the open windows, with the text of their text meshes and the names to tap
+//   tap NAME          a touch (down then up) on the InputElement of the object NAME (a path of names
+//                     where leaf names repeat, e.g. barracks/inputElement)
+//   type NAME TEXT    text into the text input on NAME
+//   wait SECONDS      run frames
+//   quit
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+static class Host {
+	const float Settle = 1f;
+
+	static int Main(string[] args) {
+		string scene = args.Length > 0 ? args[0] : "InitLoad";
+		Engine.LoadSceneNow(scene, false);
+		Engine.RunFor(3f);
+		string line;
+		while ((line = Console.ReadLine()) != null) {
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#")) continue;
+			Console.WriteLine("> " + line);
+			string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+			try {
+				switch (parts[0]) {
+					case "quit": return 0;
+					case "show": Show(); break;
+					case "wait": Engine.RunFor(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)); break;
+					case "tap": Tap(Find(parts[1])); Engine.RunFor(Settle); break;
+					case "type": Type(Find(parts[1]), parts.Length > 2 ? parts[2] : ""); Engine.RunFor(Settle); break;
+					default: Console.WriteLine("commands: show | tap NAME | type NAME TEXT | wait SECONDS | quit"); break;
+				}
+			}
+			catch (Exception e) {
+				Console.WriteLine("! " + e.Message);
+			}
+		}
+		return 0;
+	}
+
+	static bool Is(object o, string typeName) {
+		for (var t = o.GetType(); t != null; t = t.BaseType) if (t.Name == typeName) return true;
+		return false;
+	}
+
+	static string PathOf(Transform t, Transform top) {
+		var names = new List<string>();
+		for (; t != null && t != top; t = t.parent) names.Insert(0, t.name);
+		return string.Join("/", names);
+	}
+
+	// The windows on screen: every active Window2, the front one last.
+	static List<Component> Windows() {
+		return UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(m => Is(m, "Window2")).Cast<Component>()
+			.OrderBy(w => w.transform.position.z * -1).ToList();
+	}
+
+	static void Show() {
+		Console.WriteLine("scene: " + Application.loadedLevelName);
+		foreach (var w in Windows()) {
+			Console.WriteLine("window " + w.GetType().Name);
+			foreach (var text in w.GetComponentsInChildren<tk2dTextMesh>()) {
+				if (!string.IsNullOrEmpty(text.text)) Console.WriteLine("  " + PathOf(text.transform, w.transform) + ": " + text.text);
+			}
+			var taps = w.GetComponentsInChildren<MonoBehaviour>().Where(m => Is(m, "InputElement") && m.enabled)
+				.Select(m => PathOf(m.transform, w.transform)).Where(p => p.Length > 0).Distinct();
+			Console.WriteLine("  tap: " + string.Join(", ", taps));
+		}
+	}
+
+	// The active object NAME names: its path ends with NAME's names; the one in the front window wins.
+	static GameObject Find(string name) {
+		string[] want = name.Split('/');
+		var matches = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => {
+			var tt = t;
+			for (int i = want.Length - 1; i >= 0; i--, tt = tt.parent) {
+				if (tt == null || tt.name != want[i]) return false;
+			}
+			return true;
+		}).ToList();
+		if (matches.Count == 0) throw new Exception("nothing named " + name);
+		var windows = Windows();
+		for (int i = windows.Count - 1; i >= 0; i--) {
+			var inWindow = matches.Where(m => m.IsChildOf(windows[i].transform)).ToList();
+			if (inWindow.Count > 0) return inWindow.Last().gameObject;
+		}
+		return matches.OrderBy(m => m.GetInstanceID()).Last().gameObject;
+	}
+
+	// A touch as CameraInputHandler delivers it after its ray cast: down, then up on the same element.
+	static void Tap(GameObject go) {
+		var element = go.GetComponents<MonoBehaviour>().FirstOrDefault(m => Is(m, "InputElement"));
+		if (element == null) throw new Exception(go.name + " has no InputElement");
+		var inputType = Prefabs.FindType("MouseInput");
+		object input = Activator.CreateInstance(inputType, 0, null);
+		element.GetType().GetMethod("OnNewInput").Invoke(element, new[] { input });
+		Engine.Frame();
+		element.GetType().GetMethod("OnInputUp").Invoke(element, new[] { input });
+	}
+
+	static void Type(GameObject go, string text) {
+		Tap(go);
+		Engine.Frame();
+		var keyboard = TouchScreenKeyboard.current;
+		if (keyboard == null) throw new Exception(go.name + " opened no keyboard");
+		keyboard.text = text;
+		Engine.Frame();
+		keyboard.done = true;
+	}
+}

@@ -1,0 +1,48 @@
+// Stand-in for Unity's UnityEngine.Bounds (math only; no engine).
+using System;
+
+namespace UnityEngine {
+	public struct Bounds : IEquatable<Bounds> {
+		Vector3 m_Center;
+		Vector3 m_Extents;
+
+		public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
+
+		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+		public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
+		public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
+		public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
+		public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
+
+		public void SetMinMax(Vector3 min, Vector3 max) {
+			m_Extents = (max - min) * 0.5f;
+			m_Center = min + m_Extents;
+		}
+
+		public void Encapsulate(Vector3 point) { SetMinMax(Min(min, point), Max(max, point)); }
+
+		public void Encapsulate(Bounds bounds) {
+			Encapsulate(bounds.m_Center - bounds.m_Extents);
+			Encapsulate(bounds.m_Center + bounds.m_Extents);
+		}
+
+		// Faces count as inside (as Unity).
+		public bool Contains(Vector3 point) {
+			Vector3 lo = min;
+			Vector3 hi = max;
+			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
+		}
+
+		static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
+		static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
+
+		public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.m_Center == rhs.m_Center && lhs.m_Extents == rhs.m_Extents; }
+		public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
+
+		public bool Equals(Bounds other) { return m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents); }
+		public override bool Equals(object other) { return other is Bounds && Equals((Bounds)other); }
+		public override int GetHashCode() { return m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2); }
+
+		public override string ToString() { return "Center: " + m_Center + ", Extents: " + m_Extents; }
+	}
+}
