@@ -16,6 +16,7 @@ static class Host {
 
 	static int Main(string[] args) {
 		string scene = args.Length > 0 ? args[0] : "InitLoad";
+		System.Reflection.Assembly.Load("Game");
 		Engine.LoadSceneNow(scene, false);
 		Engine.RunFor(3f);
 		string line;
@@ -26,7 +27,7 @@ static class Host {
 			string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
 			try {
 				switch (parts[0]) {
-					case "quit": return 0;
+					case "quit": Engine.Quit(); return 0;
 					case "show": Show(); break;
 					case "wait": Engine.RunFor(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)); break;
 					case "tap": Tap(Find(parts[1])); Engine.RunFor(Settle); break;
@@ -38,6 +39,7 @@ static class Host {
 				Console.WriteLine("! " + e.Message);
 			}
 		}
+		Engine.Quit();
 		return 0;
 	}
 

@@ -5,7 +5,6 @@ using UnityEngine;
 using Client;
 using Client.Data;
 using Client.Data.Codex;
-using Client.Data.Village;
 
 public class ExpeditionInstanceMenuParams : Window2Params
 {

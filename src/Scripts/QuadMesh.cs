@@ -90,6 +90,38 @@ public partial class QuadData
 	{
 		Bounds (target, out size, out center, 0f);
 	}
+
+	// The box, in target's own space, around the meshes under target, widened by padding on each side in x and y.
+	public static void Bounds (Transform target, out Vector3 size, out Vector3 center, float padding)
+	{
+		Vector3 min = new Vector3 (float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
+		Vector3 max = new Vector3 (float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity);
+		bool isFound = false;
+
+		foreach (MeshFilter filter in target.GetComponentsInChildren<MeshFilter> ())
+		{
+			if (filter.sharedMesh == null)
+				continue;
+
+			foreach (Vector3 v in filter.sharedMesh.vertices)
+			{
+				Vector3 p = target.InverseTransformPoint (filter.transform.TransformPoint (v));
+				min = new Vector3 (Mathf.Min (min.x, p.x), Mathf.Min (min.y, p.y), Mathf.Min (min.z, p.z));
+				max = new Vector3 (Mathf.Max (max.x, p.x), Mathf.Max (max.y, p.y), Mathf.Max (max.z, p.z));
+				isFound = true;
+			}
+		}
+
+		if (!isFound)
+		{
+			size = Vector3.zero;
+			center = Vector3.zero;
+			return;
+		}
+
+		size = (max - min) + new Vector3 (padding * 2f, padding * 2f, 0f);
+		center = (max + min) / 2f;
+	}
 	
 	static public Rect Bounds (Mesh fromMesh)
 	{

@@ -108,7 +108,7 @@ public class SessionHandler : StaticScript {
 	private static string GenerateNewKey (int length)
 	{
 		string builder = StringExtensions.MD5 (((SystemInfo.deviceName + Time.time) + UnityEngine.Random.value) + "") 
-				+ StringExtensions.MD5 (((DateTime.Now + Application.systemLanguage) + UnityEngine.Random.value) + "");
+				+ StringExtensions.MD5 (((DateTime.Now.ToString() + Application.systemLanguage) + UnityEngine.Random.value) + "");
 		return builder.Substring (0, builder.Length < length ? builder.Length : length);
 	}
 	

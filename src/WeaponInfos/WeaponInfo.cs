@@ -27,7 +27,8 @@ namespace Client.Data.Codex
 
       Sceptre,
 
-      Hammer
+      Hammer,
+      Melee = Sword
     }
   }
 }

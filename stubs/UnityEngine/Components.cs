@@ -148,8 +148,9 @@ namespace UnityEngine {
 			mainTextureScale = source.mainTextureScale;
 		}
 		public Material(string contents) { }
+		public Material(Shader shader) { this.shader = shader; }
 
-		public Object shader { get; set; }
+		public Shader shader { get; set; }
 		public int renderQueue { get; set; }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }

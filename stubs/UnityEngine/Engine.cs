@@ -329,6 +329,13 @@ namespace UnityEngine {
 			}
 		}
 
+		// The end of a run: every live script hears OnApplicationQuit, as Unity tells it before exiting.
+		public static void Quit() {
+			foreach (var b in behaviours.ToArray()) {
+				if (!Object.IsNull(b)) CallMessage(b, "OnApplicationQuit");
+			}
+		}
+
 		public static void RunFor(float seconds) {
 			int frames = Math.Max(1, (int)Math.Round(seconds / FrameStep));
 			for (int i = 0; i < frames; i++) Frame();

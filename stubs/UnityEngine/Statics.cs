@@ -325,8 +325,8 @@ namespace UnityEngine {
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 	}
 
-	public static class Shader {
-		public static Object Find(string name) { return null; }
+	public class Shader : Object {
+		public static Shader Find(string name) { return new Shader { name = name }; }
 		public static void WarmupAllShaders() { }
 	}
 

@@ -4,7 +4,6 @@ using System.Text;
 using System;
 
 using DravaRel;
-using DravaRel.Security;
 using Ionic.Zlib;
 using Client;
 using DravaRel.Requests;

@@ -8,7 +8,8 @@ public class AttackRank2Icon : MonoBehaviour {
 	public enum Type {
 		FULL,
 		SHORT,
-		HALF
+		HALF,
+		BIG = FULL
 	}
 
 	public GeekSprite mainIcon;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Client;
 using Client.Data;
 using Client.Data.Codex;
+using VillageData = Client.Data.FreezerUserData3VillageDef;
 
 public class BoostIcon : MonoBehaviour {
 	public enum Mode {

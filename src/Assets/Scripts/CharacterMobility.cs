@@ -2,5 +2,6 @@ public enum CharacterMobility
 {
     MOBILE,
     NESTED,
-    STATIC
+    STATIC,
+    IMMOBILE = STATIC
 }

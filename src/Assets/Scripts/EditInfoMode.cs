@@ -4,5 +4,6 @@ public enum EditInfoMode
     GUILD_MEMBER,
     LOCATION,
     ATTACKABLE,
-    VIEW
+    VIEW,
+    DEFENCE = PLAYER, CHALLENGE = ATTACKABLE, NONE = GUILD_MEMBER
 }

@@ -1,5 +1,6 @@
 public enum FactionType
 {
     NORMAL,
-    CORRUPTED
+    CORRUPTED,
+    FRIENDLY = NORMAL
 }

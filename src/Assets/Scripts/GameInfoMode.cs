@@ -4,5 +4,6 @@ public enum GameInfoMode
     PVE,
     TEST,
     INTRO,
-    CAMP_RAID
+    CAMP_RAID,
+    STANDARD = PVP
 }

@@ -7,5 +7,6 @@ public enum HealthDamageSource
     EXPLOSION,
     TOTEM,
     POISON,
-    CRYSTAL
+    CRYSTAL,
+    CHARACTER = SWORD
 }

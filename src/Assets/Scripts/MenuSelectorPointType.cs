@@ -3,5 +3,6 @@ public enum MenuSelectorPointType
     BOTH,
     LEFT,
     RIGHT,
-    NONE
+    NONE,
+    ASAP = BOTH
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Client.Data.Codex;
-using Client.Data.Units;
 using Client;
 
 public class PlaceableInfoMenuParams : Window2Params

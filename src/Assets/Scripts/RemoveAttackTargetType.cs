@@ -1,5 +1,7 @@
 public enum RemoveAttackTargetType
 {
     DEATH,
-    DISTANCE
+    DISTANCE,
+    DIED = DEATH,
+    GONE = DISTANCE
 }

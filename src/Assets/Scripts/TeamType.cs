@@ -1,5 +1,6 @@
 public enum TeamType
 {
     ATTACK,
-    DEFENCE
+    DEFENCE,
+    OFFENCE = ATTACK
 }

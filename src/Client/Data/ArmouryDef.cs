@@ -270,7 +270,7 @@ namespace Client.Data {
 			foreach (ItemInfo possibleItem in esibleItems) {
 				Requirement reqToForge = possibleItem.craftRequirements.Find(
 					delegate(Requirement obj) {
-							return obj.type == Requirement.Type.Building && obj.targetId == (int)Client.Data.Codex.PlaceableInfo.Type.SmithsForge;
+							return obj.type == Requirement.Type.BuildingLevel && obj.targetId == Client.Data.Codex.VillageBuildingIDs.ARMOURY;
 					}
 				);
 				// ItemInfo can be forged only in SmithsForge X alevel using X level as a requirement

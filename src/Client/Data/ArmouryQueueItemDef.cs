@@ -9,7 +9,8 @@ namespace Client.Data {
 
 		public enum Type {
 			Craft,
-			Repair
+			Repair,
+			Item = Craft
 		};
 
 		public ArmouryQueueItemDef() {

@@ -1,5 +1,4 @@
 using Client.Data.Codex;
-using Client.Data.Serializer;
 using UnityEngine;
 
 namespace Client.Data

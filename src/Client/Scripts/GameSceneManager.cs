@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Client.Data;
 using Client.Data.Codex;
 using Client;
-using Client.TypeKeys;
-using Helpers;
 
 public class GameSceneSettings {
 	public static GameMode mode = GameMode.EDIT;

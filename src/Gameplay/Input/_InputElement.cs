@@ -10,7 +10,11 @@ public class InputElement : MonoBehaviour {
         DOWN,
         MOVE,
         OUT,
-        CANCELLED
+        CANCELLED,
+        // The names other screens wait for: a press is the touch going down, a click or release its coming up.
+        PRESS = DOWN, PRESSED = DOWN, TOUCHES_BEGAN = DOWN, DO_DOWN = DOWN,
+        CLICK = UP, click = UP, CLICKED = UP, RELEASE = UP, Release = UP, LEFT_UP = UP, MOUSE_UP = UP,
+        TAP = UP, DOWN_AND_UP = UP, Select = UP, SELECT = UP, TRIGGERED = UP, TOUCHES_ENDED = UP
     }
 
     public delegate void OnInputAction(InputElement element, InputAction action, IInput input);

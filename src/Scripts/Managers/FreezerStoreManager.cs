@@ -204,7 +204,7 @@ public class FreezerStoreManager : StaticScript
             {
                 TrackingManager.TrackAdjust("PurchaseEnormous");
             }
-            TrackingManager.TrackGATransaction(info.type, string.Empty, info.price);
+            TrackingManager.TrackGATransaction(info.type, string.Empty, (double)info.price);
         }
     }
 

@@ -1,8 +1,5 @@
-using Client.Handlers;
 using Client.Data;
-using Client.GUI;
 using Client.Data.Codex;
-using Client.Events;
 
 public class QuestsButtonNotificaion : UnityEngine.MonoBehaviour {
 	

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Client;
 using Client.Data;
-using Client.Requests;
 using Client.Data.Codex;
 
 public class MineLeaderboardMenuItem : MonoBehaviour {

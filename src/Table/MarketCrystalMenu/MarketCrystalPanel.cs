@@ -5,7 +5,6 @@ using UnityEngine;
 using Client;
 using Client.Data.Codex;
 using Client.Data;
-using Client.Services;
 
 public class MarketCrystalPanel : MonoBehaviour
 {

@@ -3,7 +3,6 @@ using System;
 
 using Client;
 using Client.Data;
-using Client.Requests;
 using Client.Data.Codex;
 
 public class NewsListItem : MonoBehaviour {

@@ -1,4 +1,5 @@
 using Client;
+using Client.Data;
 using Client.Data.Codex;
 using UnityEngine;
 

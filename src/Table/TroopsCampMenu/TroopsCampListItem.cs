@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Client.Services;
 using Client.Data;
 using Client.Data.Codex;
 

@@ -50,7 +50,8 @@ namespace Client.Data
 
         public enum Type
         {
-            Create = 0
+            Create = 0,
+            CreateItem = Create
         }
     }
 }

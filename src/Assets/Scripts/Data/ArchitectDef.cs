@@ -409,7 +409,7 @@ namespace Client.Data
             bool open = false;
             for (int index = placeables.Count - 1; index >= 0; index--)
             {
-                if (placeables[index].placeableType == PlaceableInfo.Type.Unknown)
+                if (placeables[index].placeableType == PlaceableInfo.Type.None)
                 {
                     open = true;
                     placeables.RemoveAt(index);
@@ -437,7 +437,7 @@ namespace Client.Data
                         PlaceableLevel placeableLevel = placeableInfo.levels[i];
                         Requirement req = placeableLevel.requirements.Find(delegate (Requirement obj)
                         {
-                            return obj.type == Requirement.Type.Village && obj.targetId == 4;
+                            return obj.type == Requirement.Type.BuildingLevel && obj.targetId == 4;
                         });
                         if (req != null && req.amount == level)
                         {

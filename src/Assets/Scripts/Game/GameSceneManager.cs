@@ -2621,7 +2621,7 @@ public class GameSceneManager : MonoBehaviour
             {
                 foreach (KeyValuePair<Character, int> entry in helpCharacterTroopIds)
                 {
-                    UnitIndDef removableTroop = helpCharacterTroopIds.Count > ClientConstants.MAX_TROOPS_ON_DEFEAT ? attackActionLog.unitsUsed.Find(obj => obj.id == entry.Value) : (Math.RandomRange(0f, 1f) > 0.25f ? attackActionLog.unitsUsed.Find(obj => obj.id == entry.Value) : null);
+                    UnitIndDef removableTroop = helpCharacterTroopIds.Count > ClientConstants.MAX_TROOPS_ON_DEFEAT ? attackActionLog.unitsUsed.Find(obj => obj.id == entry.Value) : (Random.Range(0f, 1f) > 0.25f ? attackActionLog.unitsUsed.Find(obj => obj.id == entry.Value) : null);
 
                     if (removableTroop != null)
                     {

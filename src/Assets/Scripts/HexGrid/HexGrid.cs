@@ -13,7 +13,9 @@ public class HexGrid : MonoBehaviour {
 	public enum ViewMode { 
 		UNITY,
 		EDITOR,
-		INGAME
+		INGAME,
+		HEIGHT = EDITOR,
+		ACCESS = INGAME
 	}
 
 	private ViewMode viewMode;

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Client.Data;
+using Client;
 
 public class MyDefenceMapIcon : MonoBehaviour {
   public InputElement inputElement;

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using Client.Data;
 using Client.Data.Codex;
+using Client;
 
 public class AllianceMemberMenuItem : MonoBehaviour
 {

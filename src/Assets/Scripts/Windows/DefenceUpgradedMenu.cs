@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Client;
 using Client.Data;
 using Client.Data.Codex;
-using Client.Data.Missions;
 
 public class DefenceUpgradedMenu : Window2
 {

@@ -5,8 +5,6 @@ using UnityEngine;
 using Client;
 using Client.Data;
 using Client.Data.Codex;
-using Client.Requests;
-using Client.Responses;
 
 public class EventMenuParams : Window2Params
 {

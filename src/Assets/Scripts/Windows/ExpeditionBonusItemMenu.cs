@@ -2,8 +2,6 @@ using System;
 using Client;
 using Client.Data;
 using Client.Data.Codex;
-using Client.Requests;
-using Client.Responses;
 
 public class ExpeditionBonusItemMenuParams : Window2Params
 {

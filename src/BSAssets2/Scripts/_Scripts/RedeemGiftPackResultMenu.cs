@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Client;
 using Client.Data;
-using Metrics;
 
 public class RedeemGiftPackResultMenu : Window2
 {
@@ -19,7 +18,8 @@ public class RedeemGiftPackResultMenu : Window2
 	public enum CollectionMode
 	{
 	    IMMEDIATE,
-		DEFERRED
+		DEFERRED,
+		NONE
 	}
 	
 	private RedeemGiftPackResultMenuParams param;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Client;
 using Client.Data;
-using Metrics;
 
 public class RegisterFullMenu : Window2
 {

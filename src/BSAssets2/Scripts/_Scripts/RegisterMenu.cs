@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using Client;
 using Client.Data;
 using Client.Data.Codex;
-using Metrics;
 
 public class RegisterMenu : Window2
 {

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Client.Data;
 using Client.Data.Codex;
+using Client;
 
 public class LoadoutMenuParams : Window2Params
 {

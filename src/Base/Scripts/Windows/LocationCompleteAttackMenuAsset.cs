@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Client.Data;
 using Client.Data.Codex;
+using Client;
 
 public class LocationCompleteAttackMenuParams : Window2Params
 {

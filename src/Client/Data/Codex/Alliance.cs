@@ -9,7 +9,8 @@ namespace Client.Data.Codex
 		{
 			OPEN,
 			INVITE,
-			CLOSED
+			CLOSED,
+			PUBLIC = OPEN
 		}
 		
 		public string id = string.Empty;

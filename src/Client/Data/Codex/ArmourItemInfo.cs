@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Client.Data.Def;
 
 namespace Client.Data.Codex
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Client.Data.Serializer;
 
 namespace Client.Data.Codex
 {

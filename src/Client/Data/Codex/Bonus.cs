@@ -34,7 +34,8 @@ namespace Client.Data.Codex
 			Shield,
 			Slow,
 			BoltExtend,
-			DragonStrike
+			DragonStrike,
+			ArmourFixed = Armour
 		}
 		
 		public Type type;

@@ -1,13 +1,18 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Client.Assets.LifeCycle;
 
 namespace Client.Data.Codex
 {
 	public class CodexLexicon : IJSONEntity
 	{
 		public static readonly CodexLexicon instance = new CodexLexicon();
+
+		// The ids of the general entries, by the names the game's screens use
+		public static class General
+		{
+			public const int Quest = LexiconGeneralIDs.MISSION;
+		}
 
 		private List<LexiconGenericStat> genericStats = new List<LexiconGenericStat>();
 		private List<LexiconBonus> bonuses = new List<LexiconBonus>();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Client.Assets.LifeCycle;
 
 namespace Client.Data.Codex
 {

@@ -88,7 +88,8 @@ namespace Client.Data.Codex
             Armour,
             Weapon,
             Usable,
-            Scroll
+            Scroll,
+            Junk = Item, None = Item
         }
 
         public int id;

@@ -22,12 +22,15 @@ public enum HealthUpdateType
 	SLOW,
 	UNSLOW,
 	SHOCK,
+	DEPLETE,
+	BLOCK,
+	ATTACK,
 }
 
 public class HealthUpdateInfo
 {
 	public HealthDamageSource			sourceType;
-	public object				source;
+	public Attacker				source;
 	public float				amount;
 	public int					duration;
 	public HealthUpdateType		type;
@@ -35,6 +38,7 @@ public class HealthUpdateInfo
 	public Vector3  			position;
 	public bool                 special1;
 	public bool 				isKillShot;
+	public bool 				isCrit;
 };
 
 public class Health : MonoBehaviour

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using Client;
 using Client.Data;
-using Client.Methods;
 
 public class GameManager : StaticScript
 {

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Client;
 using Client.Data;
+using Client.Data.Codex;
 
 public class FillGoldStorageMenu : Window2 {
 	public tk2dTextMesh titleLabel;

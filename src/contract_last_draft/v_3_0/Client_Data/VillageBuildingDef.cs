@@ -7,6 +7,11 @@ namespace Client.Data
 {
     public class VillageBuildingDef : HexEntityDef
     {
+        public enum Type
+        {
+            HEADQUARTERS = VillageBuildingIDs.HEADQUARTERS
+        }
+
         public int id;
         public VillageBuildingStatusDef status = new VillageBuildingStatusDef();
 
@@ -364,7 +369,7 @@ namespace Client.Data
             {
                 if (info.levels.Count > 0)
                 {
-                    Requirement r = info.levels[0].requirements.Find(obj => obj.type == Requirement.Type.PROPERTY && obj.targetId == 0);
+                    Requirement r = info.levels[0].requirements.Find(obj => obj.type == Requirement.Type.BuildingLevel && obj.targetId == 0);
                     if (r != null && r.amount == level)
                     {
                         all.Add(info);

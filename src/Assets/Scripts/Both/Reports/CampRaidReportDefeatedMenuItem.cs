@@ -3,7 +3,6 @@ using Client;
 using System.Collections.Generic;
 using Client.Data;
 using Client.Data.Codex;
-using Client.ServerModels;
 
 public class CampRaidReportDefeatedMenuItem : MonoBehaviour {
 

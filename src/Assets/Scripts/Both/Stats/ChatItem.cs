@@ -2,7 +2,6 @@ using UnityEngine;
 using Client.Data;
 using Client;
 using Client.Data.Codex;
-using Client.ServerModels;
 
 public class ChatItem : MonoBehaviour {
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using Client.Data;
 using Client.Data.Codex;
 using Client;
-using Client.ServerModels;
 
 public class ChatTabItem : TabItem {
 

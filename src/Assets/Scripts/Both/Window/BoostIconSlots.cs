@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using Client.Data;
-using Client.ServerModels;
 using Client.Data.Codex;
 
 public class BoostIconSlots : MonoBehaviour {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Client.Data.Codex;
-using Client.ServerModels;
 using Client.Data;
 
 public class DefenceBuildingCategoryButton : MonoBehaviour {

@@ -321,7 +321,7 @@ namespace Client.Data
             int capacityLeft = ClientManager.client.userData.resources.gold.GetCapacityLeft();
             int currentGold = this.GetCurrentGold();
             int num = Mathf.Max(0, currentGold - capacityLeft);
-            if (!ClientManager.client.userData.resources.gold.CanAddAmount((long)currentGold))
+            if (!ClientManager.client.userData.resources.gold.CanAddAmount(currentGold))
             {
                 currentGold = capacityLeft;
 				if (currentGold < 0)
@@ -329,8 +329,8 @@ namespace Client.Data
 					currentGold = 0;
 				}
             }
-            TrackingManager.Track("CollectGold", (long)currentGold);
-            TrackingManager.TrackGAEvent("Player", "Collect Gold", currentGold.ToString(), (long)currentGold);
+            TrackingManager.Track("CollectGold", currentGold);
+            TrackingManager.TrackGAEvent("Player", "Collect Gold", currentGold.ToString(), currentGold);
             if (currentGold > 0)
             {
                 ClientManager.client.userData.SubmitCommand(new CollectGoldCommand

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Client;
 using Client.Data;
-using Client.Data.Exceptions;
 
 public class EquipButton : MonoBehaviour 
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Client;
 using Client.Data;
-using Client.Data.Exceptions;
 using Client.Data.Codex;
 
 public class EventLeaderboardMenuItem : MonoBehaviour 

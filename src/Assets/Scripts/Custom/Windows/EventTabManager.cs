@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using Client;
 using Client.Data;
-using Client.Data.Exceptions;
 
 public class EventTabManager : TabManager 
 {

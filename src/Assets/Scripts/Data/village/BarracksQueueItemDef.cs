@@ -30,6 +30,7 @@ namespace Client.Data {
 		public enum Type {
 			RecruitUnits,
 			UpgradeUnit,
+			RECRUIT_UNITS = RecruitUnits,
 		}
 	}
 }

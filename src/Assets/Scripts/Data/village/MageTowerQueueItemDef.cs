@@ -30,6 +30,7 @@ namespace Client.Data {
 		public enum Type {
 			EnchantItem,
 			UpgradeEnchantment,
+			EnchantSystem = EnchantItem,
 		}
 	}
 }

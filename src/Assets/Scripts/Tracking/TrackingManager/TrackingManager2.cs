@@ -14,7 +14,7 @@ public class TrackingManager : StaticScript {
 
 	public static void Init() {
 		
-		if (instance == null) instance = GetInstance<TrackingManager>(Application.isPlaying);
+		if (instance == null) instance = ResourceScriptManager.GetInstance<TrackingManager>(Application.isPlaying);
 		instance.google.bundleVersion = GameSettings.instance.buildSettings.version;
 		Debug.Log("TM.Init__instance:"+instance+", instance.google.activeSelf:"+instance.google.gameObject.activeSelf);
 		UnityAnalytics.StartSDK("YOUR_UNITY_ANALYTICS_APP_ID");

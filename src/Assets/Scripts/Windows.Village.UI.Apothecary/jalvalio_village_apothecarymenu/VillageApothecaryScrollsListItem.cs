@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Client.Data;
 using Client.Data.Codex;
+using Client;
 
 public class VillageApothecaryScrollsListItem : MonoBehaviour
 {

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Client.Data.Codex;
 using Client.Data;
+using Client;
 
 public class VillageApothecaryScrollsPanel : VillageBuildingPanel
 {

@@ -64,6 +64,11 @@ public void PopulateFromJSON(JSONWrapper json)
         return AddSeconds(Mathf.RoundToInt(b));
     }
 
+    public MongoDate AddSeconds(double b)
+    {
+        return AddSeconds((float)b);
+    }
+
     public MongoDate AddSeconds(int b)
     {
         return new MongoDate { sec = sec + b, usec = usec};

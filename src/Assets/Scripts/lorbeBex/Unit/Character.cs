@@ -4,8 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Client.Data;
 using Client.Data.Codex;
-using Client.Data.Library;
-using Client.Data.Sink;
 
 public class Character : Attacker {
 	

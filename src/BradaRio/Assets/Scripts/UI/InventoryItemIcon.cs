@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Client.Data;
+using Codex = Client.Data.Codex;
 
 public class InventoryItemIcon : MonoBehaviour
 {

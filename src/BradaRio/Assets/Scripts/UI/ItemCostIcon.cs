@@ -1,5 +1,6 @@
 using UnityEngine;
 using Client.Data;
+using Codex = Client.Data.Codex;
 using Client.Data.Codex;
 
 public class ItemCostIcon : MonoBehaviour {

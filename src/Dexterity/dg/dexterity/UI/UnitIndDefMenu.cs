@@ -95,9 +95,9 @@ public class UnitIndDefMenu : Window2
 	{
 		TeamInfo teamInfo = new TeamInfo()
 		{
-			hairColour = Client.Data.Codex.GameColours.FOREST_UNIT_COLOUR_HAIR,
-			colour1 = Client.Data.Codex.GameColours.FOREST_UNIT_COLOUR1,
-			colour2 = Client.Data.Codex.GameColours.FOREST_UNIT_COLOUR2,
+			hairColour = GameColours.FOREST_UNIT_COLOUR_HAIR,
+			colour1 = GameColours.FOREST_UNIT_COLOUR1,
+			colour2 = GameColours.FOREST_UNIT_COLOUR2,
 		};
 			
 		UnitDef unitDef = new UnitDef()

@@ -6,7 +6,6 @@ using UnityEngine;
 using Client;
 using Client.Data;
 using Client.Data.Codex;
-using Client.Factory;
 
 public class UserProfileMenu : Window2 
 {

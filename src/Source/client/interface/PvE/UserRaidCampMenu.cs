@@ -4,7 +4,6 @@ using UnityEngine;
 using Client;
 using Client.Data;
 using Client.Data.Codex;
-using Client.Factory;
 
 public class UserRaidCampMenuParams : Window2Params
 {

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Client;
+using UserStats = Client.Data.FreezerUserData3StatsDef;
 
 public class UserRaidCampUnderAttackMenuParams : Window2Params
 {

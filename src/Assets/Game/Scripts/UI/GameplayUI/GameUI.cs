@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Client;
 using Client.Data;
 using Client.Data.Codex;
-using Client.SocketIO;
 using UnityEngine;
 
 public class GameUI : MonoBehaviour 

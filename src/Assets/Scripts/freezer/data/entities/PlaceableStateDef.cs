@@ -3,7 +3,6 @@ using Client.Data.Codex;
 namespace Client.Data
 {
 
-    using Enums;
 
     public class PlaceableStateDef : BasicDef
     {

@@ -1,6 +1,5 @@
 namespace Client.Data
 {
-using Enums;
 
 public class ResourceCollectionDef : IJSONEncodable
 {

@@ -1,6 +1,5 @@
 using Client.Data;
 using Client.Data.Codex;
-using Enums;
 
 public class UnitIndDef : BasicDef
 {

@@ -1,7 +1,6 @@
 namespace Client.Data
 {
 using Client.Data.Codex;
-using Enums;
 
 public class UnitStateDef : BasicDef
 {

@@ -6,7 +6,9 @@ using Client.Data.Codex;
 public class GoldMine : Attackable {
 	public enum State {
 		ACTIVE,
-		DESTROYED
+		DESTROYED,
+		NORMAL = ACTIVE,
+		CORRUPTED = DESTROYED
 	}
 
 	public Transform goldPile;

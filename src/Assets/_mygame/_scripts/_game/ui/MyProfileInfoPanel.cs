@@ -1,7 +1,6 @@
 using Client;
 using Client.Data;
 using Client.Data.Codex;
-using Client.GameCommand;
 using System;
 using UnityEngine;
 

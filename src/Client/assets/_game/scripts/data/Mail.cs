@@ -69,7 +69,7 @@ namespace Client.Data
         public virtual string ConvertToJSON()
         {
             JSONWrapper json = new JSONWrapper();
-			type = json.GetEnum<Type>("t", type);
+			json.Put("t", type.ToString());
             json.Put("_id", _id);
             json.Put("fr", fromId);
             json.Put("to", toId);
@@ -80,6 +80,7 @@ namespace Client.Data
 			json.Put("iD", itemDecisions);
 			json.Put<UnitIndDef>("tr", troops);
 			json.Put("tD", troopDecisions);
+			json.Put<UnitCollectionDef>("u", units);
 			json.Put("sequenceId", sequenceId);
 
             return json.ConvertToJSON();

@@ -146,7 +146,7 @@ public class UnitInfoMenu : Window2{
         prevModelHolder = modelGO.transform.parent.parent;
 
         unit = modelGO.GetComponentInChildren<Character>();
-        unit.Init(Client.Data.Command.CharacterMobility.NESTED);
+        unit.Init(CharacterMobility.NESTED);
 
         attackable = modelGO.GetComponentInChildren<Attackable>();
         placeablePreview = modelGO.GetComponentInChildren<PlaceablePreviewLarge>();

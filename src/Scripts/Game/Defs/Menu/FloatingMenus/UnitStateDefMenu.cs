@@ -155,7 +155,7 @@ public class UnitStateDefMenu : Window2{
 
         unit = modelGO.GetComponentInChildren<Character>();
 
-        unit.Init(Client.Data.Command.CharacterMobility.NESTED);
+        unit.Init(CharacterMobility.NESTED);
 
         attackable = modelGO.GetComponentInChildren<Attackable>();
 

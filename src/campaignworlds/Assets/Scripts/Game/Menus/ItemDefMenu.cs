@@ -28,7 +28,8 @@ public class ItemDefMenu : Window2 {
         CARRY,
         NEW_USE,
         ICON,
-        DONATE
+        DONATE,
+        BUTTONS = ATTACH, ITEMMENUATTACH = DETACH, ATTACH_QUANTITY = DETACH // an empty attach slot adds, a filled one detaches
     }
     
     public GeekSprite geekSprite;

@@ -10,7 +10,8 @@ namespace Client.Data {
 			ACTIVE,
 			READY_TO_COMPLETE,
 			READY_TO_FINALISE,
-			FINALISED
+			FINALISED,
+			Pending = ACTIVE
 		}
 		public int missionId;
 		public MissionDef.State state;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 namespace Client.Data.User {
 	using global::Client.Data.Codex;
-	using Enums;
 
 	public class FreezerUser : DravaRel.GameClientUser {
 

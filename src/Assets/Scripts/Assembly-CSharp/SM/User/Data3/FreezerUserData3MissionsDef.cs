@@ -114,7 +114,7 @@ namespace Client.Data
 			}
 		}
         
-        public void ProgressOnRequirementEvent(Requirement.Type type, string targetType, int targetId, int amount)
+        public void ProgressOnRequirementEvent(Requirement.Type type, string targetType = "", int targetId = -1, int amount = 1)
         {
             foreach (MissionDef mission in activeMissions)
             {

@@ -31,7 +31,7 @@ namespace Client.Data {
 		public MongoDate lastScouted = new MongoDate();
 		public MongoDate lastScoutedB = new MongoDate();
 
-        public int controlMode;
+        public ClientProfile.ControlMode controlMode;
 
         public int lastReadMail;
         public int lastReadNews;
@@ -286,7 +286,7 @@ namespace Client.Data {
 
         public void SetControlMode(int id)
         {
-            controlMode = id;
+            controlMode = (ClientProfile.ControlMode)id;
         }
 
 		public void RunIntervalUpdate() {			

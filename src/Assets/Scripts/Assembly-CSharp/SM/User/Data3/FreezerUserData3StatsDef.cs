@@ -12,7 +12,8 @@ namespace Client.Data
         {
             open,
             attackIntent,
-            underAttack
+            underAttack,
+            OPEN = open
         }
 
         public RaidStatus raidStatus;

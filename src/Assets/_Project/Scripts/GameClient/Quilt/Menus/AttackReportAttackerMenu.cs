@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Client;
 using Client.Data;
 using Client.Data.Codex;
-using Callback = System.Action<Client.SocialRequest>;
+using Callback = System.Action<Client.FreezerRequest>;
 
 public class AttackReportAttackerMenuParams : Window2Params 
 {

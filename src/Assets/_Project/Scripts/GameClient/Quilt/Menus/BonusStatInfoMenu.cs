@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using Client;
 using Client.Data;
+using Codex = Client.Data.Codex;
 
 public class BonusStatInfoMenuParams : Window2Params 
 {

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Client;
 using Client.Data;
+using Codex = Client.Data.Codex;
 using Client.Data.Codex;
 
 public class BoostDefMenuParams : Window2Params 

@@ -3,8 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using Client;
 using Client.Data;
+using Codex = Client.Data.Codex;
 using Client.Data.Codex;
-using Callback = System.Action<Client.SocialRequest>;
+using Callback = System.Action<Client.FreezerRequest>;
 
 public class CampRaidReportTroopSummaryMenuParams : Window2Params 
 {

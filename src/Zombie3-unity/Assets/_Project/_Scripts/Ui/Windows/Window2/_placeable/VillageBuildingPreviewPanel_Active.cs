@@ -96,11 +96,11 @@ public class VillageBuildingPreviewPanel_Active : VillageBuildingPreviewPanel
 
 		if (villageBuildingInfo.id == 0)
 		{
-			GlobalAssetManager.GetInstance().ShowHintArrow(placeButton, HintArrow.DELAY + 0.5f, placeButton.transform, HintArrow.Rotation.LEFT, new Vector3(24, -3, 0), new Vector3(-2, 0, 0));
+			GlobalAssetManager.GetInstance().ShowHintArrow(placeButton, HintArrow.DELAY + 0.5f, placeButton.transform, HintArrow.Rotation.LEFT, new Vector3(24, -3, 0), new Vector3(-2, 0, 0), Vector3.one);
 		}
 		else if (villageBuildingInfo.id == 6)
 		{
-			GlobalAssetManager.GetInstance().ShowHintArrow(placeButton, HintArrow.DELAY + 0.5f, placeButton.transform, HintArrow.Rotation.LEFT, new Vector3(24, -3, 0), new Vector3(-2, 0, 0));
+			GlobalAssetManager.GetInstance().ShowHintArrow(placeButton, HintArrow.DELAY + 0.5f, placeButton.transform, HintArrow.Rotation.LEFT, new Vector3(24, -3, 0), new Vector3(-2, 0, 0), Vector3.one);
 		}
 
 		GameSceneSettings.currentHintType = HintArrow.Type.NONE;

@@ -5,8 +5,8 @@ using UnityEngine;
 using Client;
 using Client.Data;
 
-using Unit = Client.Unit;
-using UnitType = Client.Data.Codex.UnitType;
+using Unit = UnitIndDef;
+using UnitType = Client.Data.Codex.UnitInfo.Type;
 
 public class AttachItemInventoryPanel : MonoBehaviour {
 	

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Client;
-using Client.Requests;
 using System;
 
 public class VillageStorehouseInventoryTabItem : TabItem {

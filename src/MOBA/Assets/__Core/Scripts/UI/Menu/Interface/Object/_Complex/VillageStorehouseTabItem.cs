@@ -1,8 +1,8 @@
 using UnityEngine;
 using System;
 
-using Unit = Client.Unit;
-using UnitType = Client.Data.Codex.UnitType;
+using Unit = UnitIndDef;
+using UnitType = Client.Data.Codex.UnitInfo.Type;
 
 public class VillageStorehouseTabItem : TabItem {
 	

@@ -4,8 +4,8 @@ using Client;
 using Client.Data;
 using Client.Data.Codex;
 
-using Unit = Client.Unit;
-using UnitType = Client.Data.Codex.UnitType;
+using Unit = UnitIndDef;
+using UnitType = Client.Data.Codex.UnitInfo.Type;
 
 public class VillageTrainingCampInfoPanel : MonoBehaviour {
 	

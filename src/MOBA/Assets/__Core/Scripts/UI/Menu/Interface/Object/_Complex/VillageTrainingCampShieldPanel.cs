@@ -6,8 +6,8 @@ using Client.Data;
 
 using Client.Data.Codex;
 
-using Unit = Client.Unit;
-using UnitType = Client.Data.Codex.UnitType;
+using Unit = UnitIndDef;
+using UnitType = Client.Data.Codex.UnitInfo.Type;
 
 public class VillageTrainingCampShieldPanel : VillageBuildingPanel {
 	

@@ -3,8 +3,8 @@ using UnityEngine;
 using Client;
 
 
-using Unit = Client.Unit;
-using UnitType = Client.Data.Codex.UnitType;
+using Unit = UnitIndDef;
+using UnitType = Client.Data.Codex.UnitInfo.Type;
 
 public class VillageTrainingCampTabManager : TabManager {
 	
