@@ -6,6 +6,8 @@
 //   type NAME TEXT    text into the text input on NAME
 //   wait SECONDS      run frames
 //   quit
+// Unless GAME_SERVER names a server, or --no-server is given, the server stand-in runs beside the game
+// on a free port, on the game's clock.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,8 +17,17 @@ static class Host {
 	const float Settle = 1f;
 
 	static int Main(string[] args) {
-		string scene = args.Length > 0 ? args[0] : "InitLoad";
+		string scene = args.FirstOrDefault(a => !a.StartsWith("--")) ?? "InitLoad";
 		System.Reflection.Assembly.Load("Game");
+		if (Environment.GetEnvironmentVariable("GAME_SERVER") == null && !args.Contains("--no-server")) {
+			var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			var start = DateTime.UtcNow;
+			new ServerStandIn.GameServer(port, () => start.AddSeconds(Time.realtimeSinceStartup)).Start();
+			Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
+		}
 		Engine.LoadSceneNow(scene, false);
 		Engine.RunFor(3f);
 		string line;

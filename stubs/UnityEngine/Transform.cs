@@ -24,6 +24,10 @@ namespace UnityEngine {
 
 		public void SetParent(Transform p, bool worldPositionStays) {
 			if (ReferenceEquals(p, parentValue)) return;
+			if (p != null && p.IsChildOf(this)) {
+				Debug.LogError("Cannot make " + name + " a child of itself or of its own child " + p.name);
+				return;
+			}
 			Vector3 pos = position;
 			Quaternion rot = rotation;
 			Vector3 scale = lossyScale;
