@@ -152,7 +152,7 @@ namespace ServerStandIn {
 			req.answer["serverTime"] = new JObject { ["sec"] = Sec(req.now), ["usec"] = 0 };
 			try {
 				string username = req.Get("username");
-				if (username.Length > 0) {
+				if (req.form.ContainsKey("userKey")) {
 					User user;
 					if (!users.TryGetValue(username, out user) || req.Get("userKey") != Md5(user.userKey + user.username + req.cmd)) {
 						throw new Refusal(NoSuchUser, "Please log in again");

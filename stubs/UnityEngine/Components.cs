@@ -258,7 +258,12 @@ namespace UnityEngine {
 
 	public class MeshFilter : Component {
 		Mesh meshValue;
-		public Mesh sharedMesh { get; set; }
+		Mesh sharedMeshValue;
+		// An editor-made object's filter holds its mesh asset: a blank one here.
+		public Mesh sharedMesh {
+			get { if (sharedMeshValue == null && gameObject != null && gameObject.standIn) sharedMeshValue = new Mesh(); return sharedMeshValue; }
+			set { sharedMeshValue = value; }
+		}
 		public Mesh mesh {
 			get { if (meshValue == null) meshValue = sharedMesh ?? new Mesh(); sharedMesh = meshValue; return meshValue; }
 			set { meshValue = value; sharedMesh = value; }

@@ -1,0 +1,65 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+
+// The program as a user starts it: the host (with the server stand-in beside it, unless the test
+// names another server), fed typed commands; what it prints comes back.
+public sealed class GameRun : IDisposable {
+	readonly Process process;
+	readonly StringBuilder output = new StringBuilder();
+	public readonly string prefs;
+
+	public GameRun(string prefsFolder = null, string server = null) {
+		prefs = prefsFolder ?? Directory.CreateTempSubdirectory("prefs").FullName;
+		var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll")) {
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true,
+			RedirectStandardError = true,
+			UseShellExecute = false
+		};
+		info.Environment["UNITY_PREFS_DIR"] = prefs;
+		info.Environment["UNITY_QUIET"] = "1";
+		if (server != null) info.Environment["GAME_SERVER"] = server;
+		process = Process.Start(info);
+		process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
+		process.ErrorDataReceived += (s, e) => { if (e.Data != null && e.Data.StartsWith("Exception")) lock (output) output.AppendLine("! " + e.Data); };
+		process.BeginOutputReadLine();
+		process.BeginErrorReadLine();
+	}
+
+	public string Output { get { lock (output) return output.ToString(); } }
+
+	public GameRun Do(params string[] commands) {
+		foreach (var c in commands) process.StandardInput.WriteLine(c);
+		process.StandardInput.Flush();
+		return this;
+	}
+
+	// Waits until the output holds the text (after the given start), and gives the output from there.
+	public string WaitFor(string text, int seconds = 120, int from = 0) {
+		var until = DateTime.Now.AddSeconds(seconds);
+		while (DateTime.Now < until) {
+			var o = Output;
+			int i = o.IndexOf(text, Math.Min(from, o.Length), StringComparison.Ordinal);
+			if (i >= 0) return o.Substring(i);
+			if (process.HasExited) break;
+			Thread.Sleep(50);
+		}
+		throw new TimeoutException("no '" + text + "' in:\n" + Output);
+	}
+
+	// Runs the commands to the end of the run and gives everything it printed.
+	public string Finish(params string[] commands) {
+		Do(commands);
+		Do("quit");
+		process.WaitForExit(300000);
+		Thread.Sleep(100);
+		return Output;
+	}
+
+	public void Dispose() {
+		if (!process.HasExited) process.Kill(true);
+	}
+}

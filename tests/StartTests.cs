@@ -1,0 +1,33 @@
+using System.Net;
+using System.Net.Sockets;
+using Xunit;
+
+// J1 (start) and the no-internet screen.
+public class StartTests {
+	[Fact]
+	public void TheGameStartsAndReachesTheMap() {
+		using (var run = new GameRun()) {
+			string output = run.Finish("wait 3", "show");
+			Assert.Contains("scene: Map", output);
+			Assert.Contains("window DialogueMenu", output);
+			Assert.DoesNotContain("! Exception", output);
+		}
+	}
+
+	[Fact]
+	public void WithoutTheServerTheGameSaysSoAndRetriesWhenItIsBack() {
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		using (var run = new GameRun(server: "http://127.0.0.1:" + port)) {
+			run.Do("wait 3", "show");
+			run.WaitFor("tap: tryAgainButton");
+			Assert.Contains("window NoInternetMenu", run.Output);
+			using (new ServerStandIn.GameServer(port).Start()) {
+				string output = run.Finish("tap tryAgainButton", "wait 5", "show");
+				Assert.Contains("scene: Map", output.Substring(output.LastIndexOf("> show")));
+			}
+		}
+	}
+}
