@@ -73,12 +73,17 @@ static class Host {
 
 	static void Show() {
 		Console.WriteLine("scene: " + Application.loadedLevelName);
-		foreach (var w in Windows()) {
+		var windows = Windows();
+		var sceneTaps = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()
+			.Where(m => Is(m, "InputElement") && !Is(m, "CameraInputHandler") && !windows.Any(w => m.transform.IsChildOf(w.transform)))
+			.Select(m => PathOf(m.transform, m.transform.root.parent)).Distinct().OrderBy(p => p);
+		Console.WriteLine("  tap: " + string.Join(", ", sceneTaps));
+		foreach (var w in windows) {
 			Console.WriteLine("window " + w.GetType().Name);
 			foreach (var text in w.GetComponentsInChildren<tk2dTextMesh>()) {
 				if (!string.IsNullOrEmpty(text.text)) Console.WriteLine("  " + PathOf(text.transform, w.transform) + ": " + text.text);
 			}
-			var taps = w.GetComponentsInChildren<MonoBehaviour>().Where(m => Is(m, "InputElement") && m.enabled)
+			var taps = w.GetComponentsInChildren<MonoBehaviour>().Where(m => Is(m, "InputElement") && !Is(m, "CameraInputHandler") && m.enabled)
 				.Select(m => PathOf(m.transform, w.transform)).Where(p => p.Length > 0).Distinct();
 			Console.WriteLine("  tap: " + string.Join(", ", taps));
 		}
