@@ -78,6 +78,10 @@ static class Host {
 			.Where(m => Is(m, "InputElement") && !Is(m, "CameraInputHandler") && !windows.Any(w => m.transform.IsChildOf(w.transform)))
 			.Select(m => PathOf(m.transform, m.transform.root.parent)).Distinct().OrderBy(p => p);
 		Console.WriteLine("  tap: " + string.Join(", ", sceneTaps));
+		// The game's passing notices (GameNotificationUI), shown for a few seconds.
+		foreach (var notice in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(m => Is(m, "GameNotificationUIItem"))) {
+			foreach (var text in notice.GetComponentsInChildren<tk2dTextMesh>()) if (!string.IsNullOrEmpty(text.text)) Console.WriteLine("  notice: " + text.text);
+		}
 		foreach (var w in windows) {
 			Console.WriteLine("window " + w.GetType().Name);
 			foreach (var text in w.GetComponentsInChildren<tk2dTextMesh>()) {

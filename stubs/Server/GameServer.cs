@@ -165,6 +165,7 @@ namespace ServerStandIn {
 				var extra = command(req);
 				if (extra != null) foreach (var p in extra.Properties()) req.answer[p.Name] = p.Value;
 				GiveUserData(req);
+				GiveAlliance(req);
 				GiveCodex(req);
 			}
 			catch (TargetInvocationException e) when (e.InnerException is Refusal) {

@@ -254,6 +254,9 @@ public class ChatMenu : Window2
 		go.layer = tempScrollLayer;
 
 		List<ChatRoomType> chatRoomList = new List<ChatRoomType>();
+		chatRoomList.Add(ChatRoomType.WORLD);
+		if(ClientManager.client.userData.IsInAlliance())
+			chatRoomList.Add(ChatRoomType.ALLIANCE);
 
 		for(int i = 0; i < chatTabs.Count; i++)
 		{

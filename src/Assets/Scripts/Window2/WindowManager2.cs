@@ -499,6 +499,17 @@ public class WindowManager2 : MonoBehaviour
 				}
 			);
 		}
+		else
+		{
+			OpenWindowOverlay<AlertMenu>(
+				new AlertMenuParams
+				{
+					title = "OOPS",
+					message = message,
+					but1Text = "OK"
+				}
+			);
+		}
 	}
 
 	private void SetState(WindowManagerState state)

@@ -124,7 +124,7 @@ namespace Client.Data.Codex
 				jMembers.Put(member.user, member);
 			}
 			
-			json.Put("members", jMembers);
+			json.Put("m", jMembers);
 
 			return json.ConvertToJSON();
 		}

@@ -584,7 +584,7 @@ public class Map : MonoBehaviour
 		guildButton.gameObject.SetActive(ClientManager.client.userData.resources.xpStatus.currentLevel.id >= CodexGeneral.instance.minGuildLevel);
 		merchantsButton.gameObject.SetActive(ClientManager.client.isLoggedIn && !ClientManager.client.userData.village.IsEmpty());
 		leaderboardButton.gameObject.SetActive(ClientManager.client.isLoggedIn && !ClientManager.client.userData.village.IsEmpty());
-		eventButton.gameObject.SetActive(false);
+		eventButton.gameObject.SetActive(CodexGeneral.instance.GetActiveEvent() != null && CodexGeneral.instance.GetActiveEvent().IsRunning());
 		currentPromoInfo.gameObject.SetActive(ClientManager.client.userData.resources.xpStatus.currentLevel.id >= CodexGeneral.instance.promoButtonLevel);
 		
 		switch(mapLayer) {
@@ -761,7 +761,7 @@ public class Map : MonoBehaviour
 	}
 	
 	void OpenChat() {
-		WindowManager2.GetInstance().OpenChat();
+		WindowManager2.GetInstance().OpenWindow<PreChatMenu>();
 	}
 	
 	void OpenGuild() {

@@ -89,6 +89,8 @@ public class MailItemMenu : Window2 {
 	}
 
 	private void Refresh() {
+		this.subjectLabel.text = param.mailItem.subject;
+		this.subjectLabel.Commit();
 		this.messageLabel.text = param.mailItem.message;
 		this.messageLabel.Commit();
 		this.dateLabel.text = Mathf.RoundToInt(-ClientManager.client.SecondsUntil(param.mailItem.dateAdded)).FormatTimeLeft() + " AGO";
@@ -127,7 +129,7 @@ public class MailItemMenu : Window2 {
 
 	private void OnItemDealtWith(ItemDefMenu.Action action, ItemDef itemDef) {
 		Debug.Log("MailItemMenu.OnItemDealtWith - action:" + action + ", itemDef.info:" + itemDef.GetInfo().name);
-		this.param.mailItem.itemDecisions.Add(0);
+		this.param.mailItem.itemDecisions.Add(this.param.mailItem.items.IndexOf(itemDef));
 		CacheManager.SaveMail(this.param.mailItem);
 		ClientManager.client.Send( new UpdateMailRequest(this.param.mailItem) );
 		this.Refresh();

@@ -25,7 +25,7 @@ namespace Client.Data.Codex
 
     public bool IsRunning()
     {
-      bool ret = ClientManager.client.serverAdjustedUTC.sec > this.expiryDate.sec;
+      bool ret = ClientManager.client.serverAdjustedUTC.sec >= this.startDate.sec && ClientManager.client.serverAdjustedUTC.sec < this.expiryDate.sec;
       return ret;
     }
 	}

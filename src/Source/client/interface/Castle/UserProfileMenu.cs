@@ -26,6 +26,7 @@ public class UserProfileMenu : Window2
 	public InputElement viewMineButton;
     public InputElement viewMine2Button;
     public InputElement raidVillageButton;
+    public InputElement reportButton;
 
     public HeroStatSlotsHorizontal heroStats;
 	
@@ -47,6 +48,7 @@ public class UserProfileMenu : Window2
 		viewMineButton.inputAction += HandleinputAction;
         viewMine2Button.inputAction += HandleinputAction;
         raidVillageButton.inputAction += HandleinputAction;
+        reportButton.inputAction += HandleinputAction;
         background.inputAction += HandleinputAction;
     }
 
@@ -56,6 +58,7 @@ public class UserProfileMenu : Window2
 		viewMineButton.inputAction -= HandleinputAction;
         viewMine2Button.inputAction -= HandleinputAction;
         raidVillageButton.inputAction -= HandleinputAction;
+        reportButton.inputAction -= HandleinputAction;
         background.inputAction -= HandleinputAction;
     }
 
@@ -72,6 +75,8 @@ public class UserProfileMenu : Window2
                 CloseSelf();
             } else if (element == raidVillageButton) {
                 LoadVillage(false);
+            } else if (element == reportButton) {
+                ReportUser();
             }
         }
 	}
@@ -110,6 +115,7 @@ public class UserProfileMenu : Window2
 			viewMineButton.gameObject.SetActive(false);
             viewMine2Button.gameObject.SetActive(false);
             raidVillageButton.gameObject.SetActive(false);
+            reportButton.gameObject.SetActive(false);
 		} else {
             tk2dTextMesh txtLabel = viewMineButton.GetComponentInChildren<tk2dTextMesh>();
             txtLabel.text = CodexWorld.instance.GetRegion("a").name.ToUpper() + " MINE";
@@ -123,6 +129,39 @@ public class UserProfileMenu : Window2
 		
         OnOpenComplete();
         yield break;
+    }
+
+    private void ReportUser()
+    {
+        List<FreezerRequest> requests = new List<FreezerRequest>();
+        requests.Add(new ReportUserRequest(param.userProfile.username));
+        HideHero();
+        WindowManager2.GetInstance().OpenWindowOverlay<TinyMessageMenu>(
+            new TinyMessageMenuParams
+            {
+                message = "Reporting",
+                requests = requests,
+                successMessage = "Reported!",
+                resolveFunc = HandleReportComplete
+            });
+    }
+
+    private void HandleReportComplete(JSONWrapper json, bool success, string message)
+    {
+        if (success) {
+            ShowHero();
+        } else {
+            WindowManager2.GetInstance().OpenWindowOverlay<AlertMenu>(
+                new AlertMenuParams {
+                    title = "OOPS",
+                    message = message,
+                    but1Text = "OK",
+                    closeFunc = () =>
+                    {
+                        ShowHero();
+                    }
+                });
+        }
     }
 
     private void LoadVillage(bool isIgnoreShield)

@@ -350,6 +350,7 @@ public class GuildMemberInfoAdminMenu : Window2
 
 	private void Refresh()
 	{
+		member = ClientManager.client.userData.alliance.GetMemberByName(param.memberName) ?? member;
 		nameLabel.text = member.user;
 		nameLabel.Commit();
 

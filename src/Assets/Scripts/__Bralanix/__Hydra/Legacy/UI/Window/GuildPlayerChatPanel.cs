@@ -59,6 +59,7 @@ public class GuildPlayerChatPanel : TabPanel
 	{
 		base.Open ();
 		MakeRequest();
+		StartCoroutine("GetChat");
 	}
 
 

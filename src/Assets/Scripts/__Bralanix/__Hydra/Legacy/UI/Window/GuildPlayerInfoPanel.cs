@@ -20,10 +20,12 @@ public class GuildPlayerInfoPanel : TabPanel
 	void OnEnable()
 	{
 		shardsButton.inputAction += HandleinputAction;
+		descriptionButton.inputAction += HandleinputAction;
 	}
 	void OnDisable()
 	{
 		shardsButton.inputAction -= HandleinputAction;
+		descriptionButton.inputAction -= HandleinputAction;
 	}
 	private void HandleinputAction (InputElement element, InputElement.InputAction action, IInput input)
 	{
@@ -37,6 +39,13 @@ public class GuildPlayerInfoPanel : TabPanel
 					mode = ItemDefMenu.Mode.ICON
 				});
 			}
+			else if(element == descriptionButton)
+			{
+				WindowManager2.GetInstance().OpenWindowOverlay<GuildEditDescriptionMenu>(new GuildEditDescriptionMenuParams
+				{
+					existingMessage = ClientManager.client.userData.alliance.description
+				});
+			}
 		}
 	}
 	public override void RefreshDisplay ()
@@ -47,6 +56,7 @@ public class GuildPlayerInfoPanel : TabPanel
 		
 		descriptionLabel.text = alliance.description;
 		descriptionLabel.Commit();
+		descriptionButton.gameObject.SetActive(alliance.owner == ClientManager.client.Username);
 
 		membersLabel.text = alliance.members.Count + "/" + CodexGeneral.instance.maxGuildSize + " members";
 		membersLabel.Commit();
