@@ -44,6 +44,10 @@ public class OptionsMenu : Window2
 			{
 				WindowManager2.GetInstance().OpenWindow<SettingsMenu>();
 			}
+			else if(element == loginButton && ClientManager.client.isLoggedIn)
+			{
+				WindowManager2.GetInstance().OpenWindow<ProfileMenu>();
+			}
 			else if(element == loginButton)
 			{
 				WindowManager2.GetInstance().OpenWindow<LoginMenu>();
@@ -61,7 +65,6 @@ public class OptionsMenu : Window2
 
 	protected override IEnumerator ProcessOpen(Window2Params parameters)
 	{
-		loginButton.gameObject.SetActive(!ClientManager.client.isLoggedIn);
 		OnOpenComplete();
 		yield break;
 	}
