@@ -2,7 +2,7 @@
 // typed commands in place of the screen and touch:
 //   show              the open windows, with the text of their text meshes and the names to tap
 //   tap NAME          a touch (down then up) on the InputElement of the object NAME (a path of names
-//                     where leaf names repeat, e.g. barracks/inputElement)
+//                     where leaf names repeat, e.g. barracks/inputElement; rows of one name: NAME#k)
 //   type NAME TEXT    text into the text input on NAME
 //   wait SECONDS      run frames
 //   quit
@@ -83,14 +83,23 @@ static class Host {
 			foreach (var text in w.GetComponentsInChildren<tk2dTextMesh>()) {
 				if (!string.IsNullOrEmpty(text.text)) Console.WriteLine("  " + PathOf(text.transform, w.transform) + ": " + text.text);
 			}
-			var taps = w.GetComponentsInChildren<MonoBehaviour>().Where(m => Is(m, "InputElement") && !Is(m, "CameraInputHandler") && m.enabled)
-				.Select(m => PathOf(m.transform, w.transform)).Where(p => p.Length > 0).Distinct();
+			var paths = Tappable(w).Select(t => PathOf(t, w.transform)).Where(p => p.Length > 0).ToList();
+			// Rows repeat their names: the k-th of a repeated path is tapped as path#k.
+			var taps = paths.Select((p, i) => paths.Count(q => q == p) > 1 ? p + "#" + (paths.Take(i).Count(q => q == p) + 1) : p);
 			Console.WriteLine("  tap: " + string.Join(", ", taps));
 		}
 	}
 
-	// The active object NAME names: its path ends with NAME's names; the one in the front window wins.
+	static List<Transform> Tappable(Component w) {
+		return w.GetComponentsInChildren<MonoBehaviour>().Where(m => Is(m, "InputElement") && !Is(m, "CameraInputHandler") && m.enabled)
+			.Select(m => m.transform).Distinct().ToList();
+	}
+
+	// The active object NAME names: its path ends with NAME's names; the one in the front window wins
+	// (NAME#k: the k-th of them there, in the order show lists them).
 	static GameObject Find(string name) {
+		int index = 0, hash = name.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(name.Substring(hash + 1), out index)) name = name.Substring(0, hash);
 		string[] want = name.Split('/');
 		var matches = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => {
 			var tt = t;
@@ -103,6 +112,11 @@ static class Host {
 		var windows = Windows();
 		for (int i = windows.Count - 1; i >= 0; i--) {
 			var inWindow = matches.Where(m => m.IsChildOf(windows[i].transform)).ToList();
+			if (index > 0 && inWindow.Count > 0) {
+				var rows = Tappable(windows[i]).Where(inWindow.Contains).ToList();
+				if (index > rows.Count) throw new Exception("no " + name + "#" + index);
+				return rows[index - 1].gameObject;
+			}
 			if (inWindow.Count > 0) return inWindow.Last().gameObject;
 		}
 		return matches.OrderBy(m => m.GetInstanceID()).Last().gameObject;

@@ -36,6 +36,7 @@ public class VillageHeadquartersEquipListItem : MonoBehaviour {
 	}
 
 	void EquipItem () {
+		MyProfileEquipListItem.EquipItem(itemDef, (WindowManager2.GetInstance().currentWindow as VillageHeadquartersMenu).closeButton);
 	}
 
     public void Init (ItemDef itemDef) {

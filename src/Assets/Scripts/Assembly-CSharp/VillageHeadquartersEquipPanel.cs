@@ -145,6 +145,6 @@ public class VillageHeadquartersEquipPanel : VillageBuildingPanel {
 	}
 
 	void UpdateStats () { 
-		heroSlots.Init(VillageSceneManager.instance.hero, HeroStatIcon.Mode.VIEW);
+		heroSlots.Init(GlobalAssetManager.GetInstance().hero, HeroStatIcon.Mode.VIEW);
 	}
 }

@@ -46,6 +46,9 @@ public class MyProfileEquipListItem : MonoBehaviour {
     }
   }
   private void EquipItem() {
+    EquipItem(itemDef, (WindowManager2.GetInstance().currentWindow as MyProfileMenu).closeButton);
+  }
+  public static void EquipItem(ItemDef itemDef, InputElement closeButton) {
     ItemInfo info=itemDef.GetInfo();
     var meetsReq=Requirement.HasRequirements(ClientManager.client.userData, info.useRequirements);
     if(meetsReq) {
@@ -59,7 +62,7 @@ public class MyProfileEquipListItem : MonoBehaviour {
           if(itemDef.itemId==400 && ClientManager.client.userData.profile.tutorialESDone==0) {
             ClientManager.client.userData.profile.tutorialESDone=1;
             ClientManager.client.userData.profile.OnChanged();
-            GlobalAssetManager.GetInstance().ShowHintArrow((WindowManager2.GetInstance().currentWindow as MyProfileMenu).closeButton, (WindowManager2.GetInstance().currentWindow as MyProfileMenu).closeButton.transform, HintArrow.Rotation.RIGHT);  
+            GlobalAssetManager.GetInstance().ShowHintArrow(closeButton, closeButton.transform, HintArrow.Rotation.RIGHT);  
           }
           ClientManager.client.userData.profile.hero.EquipWeapon(itemDef);
           GlobalAssetManager.GetInstance().hero.ReactToEquipWeapon();
