@@ -16,12 +16,14 @@ public class FeedbackMenu : Window2 {
 		closeButton.inputAction += HandleinputAction;
 		background.inputAction += HandleinputAction;
 		sendButton.inputAction += HandleinputAction;
+		emailButton.inputAction += HandleinputAction;
 	}
 
 	protected override void Disable () {
 		closeButton.inputAction -= HandleinputAction;
 		background.inputAction -= HandleinputAction;
 		sendButton.inputAction -= HandleinputAction;
+		emailButton.inputAction -= HandleinputAction;
 	}
 
 	private void HandleinputAction(InputElement element, InputElement.InputAction action, IInput input) {
