@@ -118,7 +118,7 @@ namespace Client.Data
 		
 		public override bool Process(FreezerUserData3 userData3) 
 		{
-			return true;
+			return userData3.missions.ProcessCompleteMission(this);
 		}
     }
 

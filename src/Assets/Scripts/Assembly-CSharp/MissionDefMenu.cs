@@ -177,6 +177,13 @@ public class MissionDefMenu : Window2
 		
 		if(hasCosts)
 		{
+			if(param.mission.GetInfo().IsTimed() && param.mission.state == MissionDef.State.READY_TO_COMPLETE)
+			{
+				param.mission.state = MissionDef.State.READY_TO_FINALISE;
+				Refresh();
+				return;
+			}
+
 			attackButton.gameObject.SetActive(false);
 			completeButton.gameObject.SetActive(false);
 			Refresh();

@@ -4,7 +4,7 @@ using UnityEngine;
 using Client.Data.Codex;
 
 namespace Client.Data {
-	public class MissionDef : IJSONEncodable {
+	public class MissionDef : IJSONEncodable, IJSONEntity {
 		public enum State
 		{
 			ACTIVE,
