@@ -90,7 +90,11 @@ static class Host {
 	}
 
 	// The active object NAME names: its path ends with NAME's names; the one in the front window wins.
+	// NAME#N picks the Nth of them (1 = the first made), as in a list of rows.
 	static GameObject Find(string name) {
+		int nth = 0;
+		int hash = name.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash);
 		string[] want = name.Split('/');
 		var matches = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => {
 			var tt = t;
@@ -103,7 +107,7 @@ static class Host {
 		var windows = Windows();
 		for (int i = windows.Count - 1; i >= 0; i--) {
 			var inWindow = matches.Where(m => m.IsChildOf(windows[i].transform)).ToList();
-			if (inWindow.Count > 0) return inWindow.Last().gameObject;
+			if (inWindow.Count > 0) return (nth > 0 ? inWindow.OrderBy(m => m.GetInstanceID()).ElementAt(nth - 1) : inWindow.Last()).gameObject;
 		}
 		return matches.OrderBy(m => m.GetInstanceID()).Last().gameObject;
 	}
