@@ -2,7 +2,8 @@
 // typed commands in place of the screen and touch:
 //   show              the open windows, with the text of their text meshes and the names to tap
 //   tap NAME          a touch (down then up) on the InputElement of the object NAME (a path of names
-//                     where leaf names repeat, e.g. barracks/inputElement)
+//                     where leaf names repeat, e.g. barracks/inputElement; NAME#2 is the second of
+//                     siblings of one name, e.g. itemPrefab(Clone)#2/purchaseButton/inputElement)
 //   type NAME TEXT    text into the text input on NAME
 //   wait SECONDS      run frames
 //   quit
@@ -95,7 +96,7 @@ static class Host {
 		var matches = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => {
 			var tt = t;
 			for (int i = want.Length - 1; i >= 0; i--, tt = tt.parent) {
-				if (tt == null || tt.name != want[i]) return false;
+				if (tt == null || !Named(tt, want[i])) return false;
 			}
 			return true;
 		}).ToList();
@@ -106,6 +107,19 @@ static class Host {
 			if (inWindow.Count > 0) return inWindow.Last().gameObject;
 		}
 		return matches.OrderBy(m => m.GetInstanceID()).Last().gameObject;
+	}
+
+	// NAME, or NAME#k: the k-th of the children of one parent that share that name (rows of a list).
+	static bool Named(Transform t, string want) {
+		int hash = want.LastIndexOf('#');
+		int k;
+		if (hash < 0 || !int.TryParse(want.Substring(hash + 1), out k)) return t.name == want;
+		if (t.name != want.Substring(0, hash) || t.parent == null) return false;
+		int n = 0;
+		foreach (Transform sibling in t.parent) {
+			if (sibling.name == t.name && ++n == k) return sibling == t;
+		}
+		return false;
 	}
 
 	// A touch as CameraInputHandler delivers it after its ray cast: down, then up on the same element.

@@ -75,24 +75,24 @@ public class MarketGiftCodePanel : MonoBehaviour
 			Debug.Log("---msg:" + m);
 			
 			if(m == "_stuff_"){
-				this.param.closeFunc = ()=>{
+				parentWindow.SetCloseFunc(()=>{
 					WindowManager2.GetInstance().OpenWindow<CheatInventoryMenu>();
-				};
+				});
 				WindowManager2.GetInstance().CloseWindow((Window2)parentWindow);
 			}else if(m == "_money_"){
-				this.param.closeFunc = ()=>{
+				parentWindow.SetCloseFunc(()=>{
 					WindowManager2.GetInstance().OpenWindow<CheatMenu>();
-				};
+				});
 				WindowManager2.GetInstance().CloseWindow((Window2)parentWindow);
 			}else if(m == "_quickfinda_"){
-				this.param.closeFunc = ()=>{
+				parentWindow.SetCloseFunc(()=>{
 					WindowManager2.GetInstance().OpenWindow<QuickFindMenu>(new QuickFindMenuParams{regionId = "a"});
-				};
+				});
 				WindowManager2.GetInstance().CloseWindow((Window2)parentWindow);
 			}else if(m == "_quickfindb_"){
-				this.param.closeFunc = ()=>{
+				parentWindow.SetCloseFunc(()=>{
 					WindowManager2.GetInstance().OpenWindow<QuickFindMenu>(new QuickFindMenuParams{regionId = "b"});
-				};
+				});
 				WindowManager2.GetInstance().CloseWindow((Window2)parentWindow);
 			}
 			else{

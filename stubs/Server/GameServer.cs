@@ -166,6 +166,7 @@ namespace ServerStandIn {
 				if (extra != null) foreach (var p in extra.Properties()) req.answer[p.Name] = p.Value;
 				GiveUserData(req);
 				GiveCodex(req);
+				GiveMarket(req);
 			}
 			catch (TargetInvocationException e) when (e.InnerException is Refusal) {
 				foreach (var p in Error((Refusal)e.InnerException).Properties()) req.answer[p.Name] = p.Value;

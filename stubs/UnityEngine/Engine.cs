@@ -26,6 +26,7 @@ namespace UnityEngine {
 		static readonly List<PendingDestroy> pendingDestroys = new List<PendingDestroy>();
 		static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
 		static readonly List<Action> pendingLoads = new List<Action>();
+		static readonly List<Action> pendingMessages = new List<Action>();
 
 		// Seconds of game time per frame.
 		public static float FrameStep = 1f / 30f;
@@ -286,8 +287,17 @@ namespace UnityEngine {
 
 		// --- the frame ---
 
+		// A message from outside the player loop (a plug-in's answer), delivered at the start of the next frame.
+		internal static void Later(Action message) {
+			pendingMessages.Add(message);
+		}
+
 		public static void Frame() {
 			Time.Advance(FrameStep);
+			foreach (var m in pendingMessages.ToArray()) {
+				pendingMessages.Remove(m);
+				try { m(); } catch (Exception e) { Report(e); }
+			}
 			var list = behaviours.ToArray();
 			foreach (var b in list) {
 				if (Object.IsNull(b) || b.started || !b.isActiveAndEnabled) continue;

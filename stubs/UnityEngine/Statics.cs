@@ -145,7 +145,8 @@ namespace UnityEngine {
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isMobilePlatform { get { return false; } }
-		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
+		// The game is built for Android (its live store is Google's): its plug-in calls go to the stand-ins.
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static int targetFrameRate { get; set; } = -1;
@@ -393,15 +394,42 @@ namespace UnityEngine {
 		public static void RemoveAll() { }
 	}
 
-	// No Java runtime here: calls answer the type's default.
+	// No Java runtime here: a call goes to the plug-in stand-in marked [AndroidPlugin("java.class.Name")] for
+	// its class (a static method of the call's name), and otherwise answers the type's default.
+	[AttributeUsage(AttributeTargets.Class)]
+	public class AndroidPluginAttribute : Attribute {
+		public readonly string className;
+		public AndroidPluginAttribute(string className) { this.className = className; }
+	}
+
 	public class AndroidJavaObject : IDisposable {
-		public AndroidJavaObject(string className, params object[] args) { }
-		public void Call(string methodName, params object[] args) { }
-		public T Call<T>(string methodName, params object[] args) { return default(T); }
-		public void CallStatic(string methodName, params object[] args) { }
-		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
+		readonly Type plugin;
+
+		public AndroidJavaObject(string className, params object[] args) {
+			plugin = typeof(AndroidJavaObject).Assembly.GetTypes().FirstOrDefault(t => t.GetCustomAttributes(typeof(AndroidPluginAttribute), false).Cast<AndroidPluginAttribute>().Any(a => a.className == className));
+		}
+
+		object Run(string methodName, object[] args) {
+			var m = plugin?.GetMethod(methodName, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static);
+			return m == null ? null : m.Invoke(null, args);
+		}
+
+		public void Call(string methodName, params object[] args) { Run(methodName, args); }
+		public T Call<T>(string methodName, params object[] args) { var r = Run(methodName, args); return r is T ? (T)r : default(T); }
+		public void CallStatic(string methodName, params object[] args) { Run(methodName, args); }
+		public T CallStatic<T>(string methodName, params object[] args) { var r = Run(methodName, args); return r is T ? (T)r : default(T); }
 		public T GetStatic<T>(string fieldName) { return default(T); }
 		public void Dispose() { }
+	}
+
+	// Unity's Java side: UnityPlayer.UnitySendMessage(object, method, text) reaches the object at the next frame.
+	public static class UnityPlayer {
+		public static void UnitySendMessage(string objectName, string methodName, string message) {
+			Engine.Later(() => {
+				var go = GameObject.Find(objectName);
+				if (go != null) go.SendMessage(methodName, message);
+			});
+		}
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject {

@@ -83,6 +83,7 @@ public class NotEnoughCrystal2Menu : Window2
 
 	void HandleOnPurchaseSuccess(StorePurchase purchase)
 	{
+		isCallConfirm = true;
 		CloseSelf ();
 	}
 

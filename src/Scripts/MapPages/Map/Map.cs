@@ -796,6 +796,8 @@ public class Map : MonoBehaviour
 	{
 		if(ClientManager.client.userData.profile.GetDailyCrystalReward() > 0) {
 			WindowManager2.GetInstance().OpenWindowOverlay<DailyCrystalRewardMenu>();
+		} else {
+			OpenDailyReward();
 		}
 	}
 

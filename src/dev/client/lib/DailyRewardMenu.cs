@@ -46,6 +46,7 @@ public class DailyRewardMenu : Window2
 
 	private void OpenCrate()
     {
+        if (lootCrateItem == null) return;
         ClientManager.client.userData.profile.ClaimDailyReward();
         
         RedeemGiftPackResultMenuParams p = new RedeemGiftPackResultMenuParams(){giftPack = lootCrateItem};

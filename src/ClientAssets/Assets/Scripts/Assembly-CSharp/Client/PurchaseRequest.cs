@@ -67,7 +67,7 @@ namespace Client
 			
 			public void PopulateFromJSON(JSONWrapper json)
 			{
-				json.Get("uid", ref userid);
+				json.Get("userid", ref userid);
 				json.Get("type", ref type);
 				json.Get("receipt", ref receipt);
 				json.Get("redeemed", ref redeemed);
