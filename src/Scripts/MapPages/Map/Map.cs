@@ -1160,6 +1160,16 @@ public class Map : MonoBehaviour
 	}
 	
 	private void DrawLocations() {
+		foreach(LocationInfo locInfo in CodexLocations.instance.GetLocationsByRegion(currentRegion.id)) {
+			if(CodexWorld.instance.IsLocationIntroMine(locInfo.id) || !Requirement.HasRequirements(ClientManager.client.userData, locInfo.visReq)) continue;
+			GameObject go = (GameObject)Instantiate(locationIconPrefab);
+			go.transform.parent = currentRegionMapIcons;
+			go.transform.localPosition = new Vector3(locInfo.position.x,locInfo.position.y,0f);
+			go.transform.localScale = Vector3.one;
+			LocationMapIcon mapIcon = go.GetComponent<LocationMapIcon>();
+			locationIcons.Add(mapIcon);
+			mapIcon.Init(locInfo);
+		}
 	}
 	
 	
