@@ -137,7 +137,7 @@ namespace ServerStandIn {
 			if (host.StartsWith("settings.")) return settings;
 			if (host.StartsWith("receipts.")) return Error(new Refusal(403, "Receipt not valid"));
 			if (host.Contains("api.")) return Api(form);
-			return new JObject { ["ok"] = true };
+			return Service(host, rest, form);
 		}
 
 		static JObject Error(Refusal r) {

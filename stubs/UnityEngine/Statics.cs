@@ -37,19 +37,19 @@ namespace UnityEngine {
 		public static TextWriter Output = Console.Error;
 		public static bool Quiet = Environment.GetEnvironmentVariable("UNITY_QUIET") == "1";
 
-		static void Write(string level, object message) {
-			if (Quiet && level == "") return;
-			Output.WriteLine(level + (message == null ? "Null" : message.ToString()));
+		static void Write(string level, object message, LogType type = LogType.Log) {
+			if (!Quiet || level != "") Output.WriteLine(level + (message == null ? "Null" : message.ToString()));
+			Application.RaiseLog(message, type);
 		}
 
 		public static void Log(object message) { Write("", message); }
 		public static void Log(object message, Object context) { Write("", message); }
-		public static void LogWarning(object message) { Write("Warning: ", message); }
-		public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
-		public static void LogError(object message) { Write("Error: ", message); }
-		public static void LogError(object message, Object context) { Write("Error: ", message); }
-		public static void LogException(Exception exception) { Write("Exception: ", exception); }
-		public static void LogException(Exception exception, Object context) { Write("Exception: ", exception); }
+		public static void LogWarning(object message) { Write("Warning: ", message, LogType.Warning); }
+		public static void LogWarning(object message, Object context) { Write("Warning: ", message, LogType.Warning); }
+		public static void LogError(object message) { Write("Error: ", message, LogType.Error); }
+		public static void LogError(object message, Object context) { Write("Error: ", message, LogType.Error); }
+		public static void LogException(Exception exception) { Write("Exception: ", exception, LogType.Exception); }
+		public static void LogException(Exception exception, Object context) { Write("Exception: ", exception, LogType.Exception); }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
@@ -139,8 +139,27 @@ namespace UnityEngine {
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 	public enum SystemLanguage { English = 10, Unknown = 42 }
 
+	public enum LogType { Error, Assert, Warning, Log, Exception }
+
 	public static class Application {
 		static readonly List<string> urls = new List<string>();
+		static LogCallback logCallback;
+		static bool inLogCallback;
+
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+		// What is logged goes to the one callback the game registers (a log inside the callback does not).
+		public static void RegisterLogCallback(LogCallback handler) { logCallback = handler; }
+
+		internal static void RaiseLog(object message, LogType type) {
+			if (logCallback == null || inLogCallback) return;
+			var e = message as Exception;
+			inLogCallback = true;
+			try {
+				logCallback(e != null ? e.GetType().Name + ": " + e.Message : message == null ? "Null" : message.ToString(), e != null ? e.StackTrace ?? "" : Environment.StackTrace, type);
+			}
+			finally { inLogCallback = false; }
+		}
 
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }
@@ -385,12 +404,20 @@ namespace UnityEngine {
 		public static bool Button(string text, params object[] options) { return false; }
 	}
 
+	// The crashes of earlier runs, as the device keeps them: one file each in the folder crashes/ beside PlayerPrefs.
 	public class CrashReport {
-		public static CrashReport[] reports { get { return new CrashReport[0]; } }
+		static string Folder { get { return Path.Combine(PlayerPrefs.Folder, "crashes"); } }
+		string file;
+		public static CrashReport[] reports {
+			get {
+				if (!Directory.Exists(Folder)) return new CrashReport[0];
+				return Directory.GetFiles(Folder).OrderBy(f => f).Select(f => new CrashReport { file = f, time = File.GetLastWriteTime(f), text = File.ReadAllText(f) }).ToArray();
+			}
+		}
 		public DateTime time { get; private set; }
 		public string text { get; private set; }
-		public void Remove() { }
-		public static void RemoveAll() { }
+		public void Remove() { File.Delete(file); }
+		public static void RemoveAll() { foreach (var r in reports) r.Remove(); }
 	}
 
 	// No Java runtime here: calls answer the type's default.

@@ -53,10 +53,28 @@ public class InitLoad : MonoBehaviour, ILoadingScene
 		ReflectiveStrings.Add("[Crystal]", delegate { return Client.ClientManager.client.userData.resources.crystal.GetAmount().ToString(); });
 
 		Alerts.AddHandler("Internal", new CustomAlertHandler());
+		Alerts.AddHandler("Tapjoy", new AlertHandlerTapjoy());
+		Alerts.AddHandler("Vungle", new AlertHandlerVungle());
+		Alerts.AddHandler("AdColony", new AlertHandlerAdColony());
+		Alerts.AddHandler("Chartboost", new AlertHandlerChartboost());
+		Alerts.AddHandler("Flurry", new AlertHandlerFlurry());
+		Alerts.AddHandler("SponsorPay", new AlertHandlerSponsorPay());
 		Criteria.AddCriteria("HeroLevelCriteria", delegate { return new HeroLevelCriteria(); });
+		Criteria.AddCriteria("HeadquartersLevelCriteria", delegate { return new HeadquartersLevelCriteria(); });
+		Criteria.AddCriteria("QuestCompletedCriteria", delegate { return new QuestCompletedCriteria(); });
+		Criteria.AddCriteria("PurchasedCriteria", delegate { return new PurchasedCriteria(); });
+		Criteria.AddCriteria("VideoCriteria", delegate { return new VideoCriteria(); });
 		Alerts.Init();
+		new GameObject("TapjoyRemoteActionHandler").AddComponent<TapjoyRemoteActionHandler>();
+		new GameObject("VungleRemoteActionHandler").AddComponent<VungleRemoteActionHandler>();
+		new GameObject("AdColonyRemoteActionHandler").AddComponent<AdColonyRemoteActionHandler>();
+		new GameObject("ChartboostRemoteActionHandler").AddComponent<ChartboostRemoteActionHandler>();
+		new GameObject("FlurryRemoteActionHandler").AddComponent<FlurryRemoteActionHandler>();
+		new GameObject("SponsorPayRemoteActionHandler").AddComponent<SponsorPayRemoteActionHandler>();
 		Ixvero.Init();
 		Notifications.instance.Init();
+		LocalNotifications.Init();
+		Application.RegisterLogCallback(HandleLog);
 		TapjoyHandler.Init();
 
 		ExternalManager.GetInstance();
@@ -70,9 +88,19 @@ public class InitLoad : MonoBehaviour, ILoadingScene
         Debug.Log("OnGameSettingsLoaded");
 
         GameSettings.gameSettingsUpdated -= OnGameSettingsLoaded;
+		GoodTracking.Init();
+		CrashLogger.ReportCrashes();
+		VideoInventory.CheckForInventory(new List<VideoProvider> { new AdColonyVideoProvider(), new VungleVideoProvider(), new TapjoyVideoProvider(), new FlurryVideoProvider() });
 		StartCoroutine(LoadData(0));
 	}
 	
+	static void HandleLog(string condition, string stackTrace, LogType type)
+	{
+		if (type == LogType.Exception || type == LogType.Error) {
+			ClientManager.client.Send<FreezerRequest>(new Client.LogErrorRequest(GameSettings.instance.buildSettings.version, condition, stackTrace), null);
+		}
+	}
+
 	IEnumerator LoadData(float delay)
 	{
 		yield return new WaitForSeconds(delay);

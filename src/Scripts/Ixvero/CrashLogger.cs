@@ -29,7 +29,7 @@ public static class CrashLogger {
 				www.form.Add("cmd", "common.crashReport");  //Crash Log router
 
 				www.Send((AuthWWW.Result result) =>{
-					if(result.error != null)
+					if(result.error == null)
 					{
 						CrashReport.RemoveAll();
 					}

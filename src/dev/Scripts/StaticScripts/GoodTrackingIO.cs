@@ -14,5 +14,10 @@ public class GoodTrackingIO : StaticScript {
 	
 	public void OnFocus()
 	{
+		GoodTrackingItem item = new GoodTrackingItem();
+		if(GameSettings.instance.definition.data.Get("goodTracking", ref item))
+		{
+			GoodTracking.Track(item);
+		}
 	}
 }

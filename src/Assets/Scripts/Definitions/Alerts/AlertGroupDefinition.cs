@@ -12,7 +12,8 @@ public class AlertGroupDefinition : IJSONEntity {
 	{
 		foreach(AlertDefinition alertDefinition in alertDefinitions)
 		{
-			alertDefinition.criteria.Call();
+			if(alertDefinition.IsValid())
+				alertDefinition.criteria.Call();
 		}
 	}
 
@@ -21,7 +22,7 @@ public class AlertGroupDefinition : IJSONEntity {
 		List <AlertDefinition> list = new List<AlertDefinition>();
 		foreach(AlertDefinition alertDefinition in alertDefinitions)
 		{
-			if(alertDefinition.criteria.IsMet())
+			if(alertDefinition.IsValid() && alertDefinition.criteria.IsMet())
 			{
 				list.Add(alertDefinition);
 			}
