@@ -47,6 +47,10 @@ public class LeaderboardsMenu : Window2
 
 	public GameObject allianceArmyRatingItemPrefab;
 
+	public GameObject pvpItemPrefab;
+
+	public GameObject mineItemPrefab;
+
 	public ScrollArea scrollArea;
 
 	public GameObject itemContainer;
@@ -66,6 +70,8 @@ public class LeaderboardsMenu : Window2
 	private int curPage;
 
 	private List<GameObject> leaderboardItemList = new List<GameObject>();
+
+	private List<LeaderboardEntry> pvpOrMineEntries = new List<LeaderboardEntry>();
 
 	protected override void Enable()
 	{
@@ -147,6 +153,14 @@ public class LeaderboardsMenu : Window2
 			break;
 		case LeaderboardsTabItem.Type.GUILD:
 			titleLabel.text = "TOP GUILDS";
+			rankLabel.text = string.Empty;
+			break;
+		case LeaderboardsTabItem.Type.PVP:
+			titleLabel.text = "TOP HEROES";
+			rankLabel.text = string.Empty;
+			break;
+		case LeaderboardsTabItem.Type.MINE:
+			titleLabel.text = "TOP MINES";
 			rankLabel.text = string.Empty;
 			break;
 		}
@@ -236,6 +250,28 @@ public class LeaderboardsMenu : Window2
 			{
 				ClientManager.client.Send(new AllianceArmyRatingLeaderboardRequest(curPage), OnAllianceArmyRatingLeaderboardRequestComplete);
 			}
+		}
+		else if (currentType == LeaderboardsTabItem.Type.PVP)
+		{
+			ClientManager.client.Send<FreezerRequest>(new PvPLeaderboardRequest(curPage), OnPvPOrMineLeaderboardRequestComplete);
+		}
+		else if (currentType == LeaderboardsTabItem.Type.MINE)
+		{
+			ClientManager.client.Send<FreezerRequest>(new MineLeaderboardRequest(param.region, curPage), OnPvPOrMineLeaderboardRequestComplete);
+		}
+	}
+
+	private void OnPvPOrMineLeaderboardRequestComplete(FreezerRequest req, AuthWWW.Result res)
+	{
+		if (this == null)
+		{
+			return;
+		}
+		if (res.error == null)
+		{
+			pvpOrMineEntries.Clear();
+			res.json.Get("leaderboard", ref pvpOrMineEntries);
+			DrawEntries();
 		}
 	}
 
@@ -343,6 +379,10 @@ public class LeaderboardsMenu : Window2
 				num = list4.Count;
 			}
 		}
+		else
+		{
+			num = pvpOrMineEntries.Count;
+		}
 		float num2 = 9f;
 		float num3 = 0f;
 		float num4 = -2f;
@@ -388,6 +428,21 @@ public class LeaderboardsMenu : Window2
 					data4.rank = curPage * 50 + i;
 					AllianceArmyRatingLeaderboardMenuItem component4 = gameObject.GetComponent<AllianceArmyRatingLeaderboardMenuItem>();
 					component4.Init(data4);
+				}
+			}
+			else
+			{
+				LeaderboardEntry data5 = pvpOrMineEntries[i];
+				data5.rank = curPage * 50 + i;
+				if (currentType == LeaderboardsTabItem.Type.PVP)
+				{
+					gameObject = UnityEngine.Object.Instantiate(pvpItemPrefab) as GameObject;
+					gameObject.GetComponent<PlayerLeaderboardMenuItem>().Init(data5);
+				}
+				else
+				{
+					gameObject = UnityEngine.Object.Instantiate(mineItemPrefab) as GameObject;
+					gameObject.GetComponent<MineLeaderboardMenuItem>().Init(data5);
 				}
 			}
 			gameObject.transform.parent = itemContainer.transform;

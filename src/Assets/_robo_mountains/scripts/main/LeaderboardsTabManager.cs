@@ -6,7 +6,9 @@ public class LeaderboardsTabItem : TabItem
 	public enum Type
 	{
 		PLAYERS,
-		GUILD
+		GUILD,
+		PVP,
+		MINE
 	}
 	public Type type;
 }
