@@ -54,8 +54,7 @@ public sealed class GameRun : IDisposable {
 	public string Finish(params string[] commands) {
 		Do(commands);
 		Do("quit");
-		process.WaitForExit(300000);
-		Thread.Sleep(100);
+		if (process.WaitForExit(300000)) process.WaitForExit();
 		return Output;
 	}
 
