@@ -2,7 +2,7 @@
 // typed commands in place of the screen and touch:
 //   show              the open windows, with the text of their text meshes and the names to tap
 //   tap NAME          a touch (down then up) on the InputElement of the object NAME (a path of names
-//                     where leaf names repeat, e.g. barracks/inputElement)
+//                     where leaf names repeat, e.g. barracks/inputElement; NAME#N the Nth of them)
 //   type NAME TEXT    text into the text input on NAME
 //   wait SECONDS      run frames
 //   quit
@@ -89,8 +89,8 @@ static class Host {
 		}
 	}
 
-	// The active object NAME names: its path ends with NAME's names; the one in the front window wins.
-	// NAME#N picks the Nth of them (1 = the first made), as in a list of rows.
+	// The active object NAME names: its path ends with NAME's names; the one in the front window wins,
+	// or with NAME#N the Nth of those there (1 = the first made), as in a list of rows.
 	static GameObject Find(string name) {
 		int nth = 0;
 		int hash = name.LastIndexOf('#');
