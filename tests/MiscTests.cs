@@ -16,11 +16,11 @@ public class MiscTests {
 		return new GameServer(port).Start();
 	}
 
-	// A returning player whose village has its Headquarters, and who can log in.
+	// A returning player who owns mine "a" and whose village has its Headquarters.
 	static User Player(GameServer server, string name) {
 		var user = new User { username = name, password = "secret", dateAdded = DateTime.UtcNow, lastUpdate = DateTime.UtcNow };
 		GameServer.TakeFullData(user, JObject.Parse(@"{""village"":{""sId"":1,""b"":[{""__type"":""Freezer\\data\\village\\VillageBuildingDef"",""id"":0,""l"":0}]},
-			""resources"":{""g"":100,""c"":5,""xp"":0}}"));
+			""resources"":{""g"":100,""c"":5,""xp"":0}, ""defences"":{""d"":{""a"":{""sId"":1,""r"":""a"",""l"":0,""d"":{""p"":[],""s"":[{""id"":""Start"",""seed"":1}]}}}}}"));
 		server.users[name] = user;
 		return user;
 	}
@@ -78,10 +78,19 @@ public class MiscTests {
 			Assert.Equal(135, user.gold);
 			Assert.Equal(6, user.crystal);
 			Assert.Equal(15, user.xp);
-			string inventory = user.Part("in").ToString();
-			Assert.Contains("650", inventory);
-			Assert.Contains("600", inventory);
+			var items = user.Part("in")["i"].ToDictionary(i => (int)i["it"], i => (int)i["a"]);
+			Assert.Equal(1, items[650]);
+			Assert.Equal(2, items[600]);
 			Assert.Equal(new[] { 2, 10 }, user.Part("mi")["mC"].Select(t => (int)t).OrderBy(i => i));
+			// The next session reads the missions back: the sap brought makes "Bring Holmwood Sap" complete.
+			using (var run = LogIn(server, "quester")) {
+				string output = run.Finish("tap questsButton", "wait 1", "show");
+				string list = Last(output, "show");
+				Assert.DoesNotContain("! Exception", output);
+				Assert.Contains("Bring Holmwood Sap\n  itemContainer/itemPrefab(Clone)/statusLabel: COMPLETE!", list);
+				Assert.DoesNotContain("Scout the Woods", list);
+				Assert.DoesNotContain("Build a Headquarters", list);
+			}
 		}
 	}
 
