@@ -291,7 +291,7 @@ namespace ServerStandIn {
 		JObject PurchaseForAlliance(Request req) {
 			var g = AdminGuild(req);
 			int itemId = req.GetInt("itemId", -1);
-			var cost = ((JArray)codex["cMa"]["items"]).FirstOrDefault(i => (int)i["id"] == itemId)?["c"]?.FirstOrDefault(c => (string)c["t"] == "Arclite");
+			var cost = ((JArray)codex["cMa"]["items"]).Where(i => (int)i["id"] == itemId).SelectMany(i => i["c"]).FirstOrDefault(c => (string)c["t"] == "Arclite");
 			if (cost == null) throw new Refusal(400, "That can't be bought with Arclite Shards");
 			int amount = (int)cost["a"];
 			if (g.shards < amount) throw new Refusal(NotEnoughShards, "Your guild doesn't have enough Arclite Shards for this yet!");

@@ -1,0 +1,146 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Newtonsoft.Json.Linq;
+using ServerStandIn;
+using Xunit;
+
+// J20 (alliance), J28 (chat), J21 (mail), J22 (leaderboards) and J26 (profiles): several players, one server.
+public class SocialTests {
+	static GameServer NewServer() {
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		return new GameServer(port).Start();
+	}
+
+	// A returning player: a village with its Headquarters and a Training Camp with one troop, mine "a",
+	// a helmet and sword equipped, a spare Iron Sword and two Health Potions; who can log in.
+	static User Player(GameServer server, string name, int trophies = 0, int xp = 0, string email = "") {
+		var user = new User { username = name, password = "secret", email = email, dateAdded = DateTime.UtcNow, lastUpdate = DateTime.UtcNow };
+		GameServer.TakeFullData(user, JObject.Parse(@"{
+			""village"": {""sId"": 1, ""aR"": " + (trophies + 5) + @", ""b"": [{""__type"": ""Freezer\\data\\village\\VillageBuildingDef"", ""id"": 0, ""l"": 0, ""lNL"": 0},
+				{""__type"": ""Freezer\\data\\village\\TrainingCampDef"", ""id"": 3, ""l"": 0, ""lNL"": 0, ""heldIndTroops"": [{""__type"": ""Freezer\\data\\units\\UnitIndDef"", ""uT"": ""Soldier"", ""id"": 7, ""n"": ""Rolf"", ""l"": 1}]}]},
+			""inventory"": {""sId"": 1, ""i"": [{""in"": 0, ""it"": 300, ""a"": 1}, {""in"": 1, ""it"": 401, ""a"": 1}, {""in"": 2, ""it"": 402, ""a"": 1}, {""in"": 3, ""it"": 650, ""a"": 2}]},
+			""missions"": {""sId"": 1, ""mC"": [1, 2]},
+			""profile"": {""sId"": 1, ""lRN"": 99, ""h"": {""__type"": ""Freezer\\data\\hero\\HeroDef"", ""helmetId"": 0, ""weaponId"": 1}},
+			""stats"": {""sId"": 1, ""aR"": {""tr"": " + trophies + @", ""a"": " + trophies / 10 + @"}},
+			""resources"": {""g"": 100, ""c"": 5, ""xp"": " + xp + @"},
+			""defences"": {""d"": {""a"": {""sId"": 1, ""r"": ""a"", ""l"": 0, ""d"": {""p"": [], ""s"": [{""id"": ""Start"", ""seed"": 1}]}}}}}"));
+		user.xp = xp;
+		server.users[name] = user;
+		return user;
+	}
+
+	static GameRun LogIn(GameServer server, string name) {
+		var run = new GameRun(server: "http://127.0.0.1:" + server.port);
+		return run.Do("wait 3", "tap button1", "tap settingsButton", "tap loginButton", "type usernameText " + name, "type passwordText secret", "tap confirmButton", "wait 5");
+	}
+
+	// Logs the player in, runs the commands, and gives the output from the login on.
+	static string Play(GameServer server, string name, params string[] commands) {
+		using (var run = LogIn(server, name)) {
+			string output = run.Finish(commands);
+			Assert.DoesNotContain("\n! ", output.Substring(output.IndexOf("> tap confirmButton")));
+			return output;
+		}
+	}
+
+	// Looks at the screen every quarter second for three seconds (a passing message is seen): "show LABEL".
+	static string[] Watch(string label) {
+		return Enumerable.Range(0, 12).SelectMany(i => new[] { "wait 0.25", "show " + label }).ToArray();
+	}
+
+	// What the screen showed at "show LABEL" (all of them).
+	static string Seen(string output, string label) {
+		var seen = new System.Text.StringBuilder();
+		for (int at = output.IndexOf("> show " + label + "\n"); at >= 0; at = output.IndexOf("> show " + label + "\n", at + 1)) {
+			int next = output.IndexOf("\n> ", at + 1);
+			seen.Append(next < 0 ? output.Substring(at) : output.Substring(at, next - at));
+		}
+		return seen.ToString();
+	}
+
+	// Commands and lists of commands, in order.
+	static string[] Steps(params object[] steps) {
+		return steps.SelectMany(x => x as string[] ?? new[] { (string)x }).ToArray();
+	}
+
+	[Fact]
+	public void AlliancesAreCreatedJoinedRunAndLeft() {
+		using (var server = NewServer()) {
+			var a = Player(server, "Ash", 30);
+			Player(server, "Birch", 20);
+			Player(server, "Cedar", 10);
+			// A creates an open alliance; B's first name is taken, then B creates one that takes requests.
+			string output = Play(server, "Ash", "tap guildButton", "wait 2", "tap createTab/inputElement",
+				"type nameInputText Oak Guard", "type descriptionInputText We guard the oaks", "tap createButton", "wait 4", "show created");
+			Assert.Contains("infoPanel/leaderContentLabel: Ash", Seen(output, "created"));
+			output = Play(server, "Birch", "tap guildButton", "wait 2", "tap createTab/inputElement",
+				"type nameInputText Oak Guard", "type descriptionInputText Stones", "tap createButton", "wait 4", "show taken", "tap button1",
+				"type nameInputText Stone Wall", "tap typeRightButton", "tap createButton", "wait 4", "show created");
+			Assert.Contains("bodyLabel: THAT GUILD NAME IS TAKEN", Seen(output, "taken"));
+			Assert.Contains("infoPanel/titleLabel: Stone Wall", Seen(output, "created"));
+			// C finds both by name, asks to join the one that takes requests and joins the open one at once;
+			// then, already in one, C can join no other; and C donates an item and a troop to A.
+			output = Play(server, "Cedar", Steps("tap guildButton", "wait 2", "tap findTab/inputElement",
+				"type inputText Stone", "tap searchButton", "wait 3", "tap allianceItemPrefab(Clone)/inputElement", "wait 3", "show found",
+				"tap joinButton", Watch("applied"), "tap closeButton", "wait 1", "tap cancelButton",
+				"type inputText Oak", "tap searchButton", "wait 3", "tap allianceItemPrefab(Clone)/inputElement", "wait 3", "tap joinButton", "wait 4", "show joined",
+				"tap closeButton", "wait 1", "tap leaderboardButton", "wait 2", "tap guildsTab/inputElement", "wait 2", "tap allianceItemPrefab(Clone)/inputElement#2", "wait 3",
+				"tap joinButton", "wait 1", "show again", "tap button1", "tap closeButton", "tap closeButton", "wait 1",
+				"tap guildButton", "wait 2", "tap membersTab/inputElement", "wait 1", "tap memberItemPrefab(Clone)/inputElement#1", "wait 1",
+				"tap donateButton", "wait 1", "tap itemsTab/inputElement", "wait 1", "tap itemPrefab(Clone)/inputElement#4", "wait 1", "tap attachButton", Watch("donated"),
+				"tap donateButton", "wait 1", "tap troopsTab/inputElement", "wait 1", "tap assignButton", "wait 5"));
+			Assert.Contains("infoPanel/membersLabel: 1/20 members - Join by request", Seen(output, "found"));
+			Assert.Contains("bodyLabel: REQUEST SENT!", Seen(output, "applied"));
+			Assert.Contains("infoPanel/membersLabel: 2/20 members", Seen(output, "joined"));
+			Assert.Contains("bodyLabel: You're already in a guild!", Seen(output, "again"));
+			Assert.Contains("bodyLabel: DONATED!", Seen(output, "donated"));
+			var gifts = server.mailboxes["Ash"];
+			Assert.Equal(650, (int)gifts[0]["i"][0]["it"]);
+			Assert.Equal("Rolf", (string)gifts[1]["tr"][0]["n"]);
+			Assert.Equal(new[] { "Ash", "Cedar" }, server.guilds["Oak Guard"].ranks.Keys);
+			// The leader ranks C up to the top and down again, saves the settings, edits the description,
+			// buys from the alliance shop (first without shards, then with those the members won) and removes C.
+			output = Play(server, "Ash", Steps("tap guildButton", "wait 2", "tap membersTab/inputElement", "wait 1", "tap memberItemPrefab(Clone)/inputElement#2", "wait 1",
+				"tap rankUpButton", "wait 3", "tap rankUpButton", "wait 3", "show top", "tap rankUpButton", "wait 1", "show beyond", "tap button1",
+				"tap rankDownButton", "wait 3", "show down", "tap closeButton", "wait 1",
+				"tap optionsTab/inputElement", "wait 1", "tap typeRightButton", "tap saveButton", Watch("saved"),
+				"tap infoTab/inputElement", "wait 1", "tap descriptionButton", "wait 1", "type messageText Oaks and acorns", "tap searchButton", "wait 4", "show described",
+				"tap closeButton", "wait 1", "tap merchantsButton", "wait 2", "tap gearTab/inputElement", "wait 1", "tap purchaseButton/inputElement#3", "wait 1", "show poor"));
+			Assert.Contains("memberLabel: General", Seen(output, "top"));
+			Assert.Contains("bodyLabel: You can't promote beyond General!", Seen(output, "beyond"));
+			Assert.Contains("memberLabel: Officer", Seen(output, "down"));
+			Assert.Contains("bodyLabel: SAVED!", Seen(output, "saved"));
+			Assert.Contains("infoPanel/descriptionLabel: Oaks and acorns", Seen(output, "described"));
+			Assert.Contains("bodyLabel: Your guild doesn't have enough Arclite Shards for this yet!", Seen(output, "poor"));
+			Assert.Equal("INVITE", server.guilds["Oak Guard"].regType);
+			Assert.Equal(1, server.guilds["Oak Guard"].ranks["Cedar"]);
+			server.AddAllianceShards(a, 25);
+			output = Play(server, "Ash", Steps("tap merchantsButton", "wait 2", "tap gearTab/inputElement", "wait 1", "tap purchaseButton/inputElement#3", Watch("bought"),
+				"tap closeButton", "wait 1", "tap guildButton", "wait 2", "tap membersTab/inputElement", "wait 1", "tap memberItemPrefab(Clone)/inputElement#2", "wait 1",
+				"tap kickButton", "wait 1", "tap button1", "wait 4", "show kicked"));
+			Assert.Contains("bodyLabel: PURCHASED\n FOR GUILD!", Seen(output, "bought"));
+			Assert.DoesNotContain("window GuildMemberInfoAdminMenu", Seen(output, "kicked"));
+			Assert.Equal(5, server.guilds["Oak Guard"].shards);
+			Assert.Contains(a.Part("in")["i"], i => (int)i["it"] == 301);
+			Assert.Equal("", server.AllianceOf(server.users["Cedar"]));
+			// B approves C's request; C leaves, asks again and is turned down.
+			output = Play(server, "Birch", Steps("tap guildButton", "wait 2", "tap membersTab/inputElement", "wait 1", "tap pendingTab/inputElement", "wait 2",
+				"tap approveButton", Watch("approved")));
+			Assert.Contains("bodyLabel: CEDAR APPROVED!", Seen(output, "approved"));
+			Play(server, "Cedar", "tap guildButton", "wait 2", "tap optionsTab/inputElement", "wait 1", "tap leaveButton", "wait 1", "tap button1", "wait 4",
+				"tap guildButton", "wait 2", "tap findTab/inputElement", "type inputText Stone", "tap searchButton", "wait 3",
+				"tap allianceItemPrefab(Clone)/inputElement", "wait 3", "tap joinButton", "wait 4");
+			Assert.Equal(new[] { "Cedar" }, server.guilds["Stone Wall"].applications);
+			output = Play(server, "Birch", "tap guildButton", "wait 2", "tap membersTab/inputElement", "wait 1", "tap pendingTab/inputElement", "wait 2",
+				"tap rejectButton", "wait 3", "show rejected");
+			Assert.Contains("membersPanel/titleLabel: 0 member requests", Seen(output, "rejected"));
+			Assert.Empty(server.guilds["Stone Wall"].applications);
+			Assert.Equal(new[] { "Birch" }, server.guilds["Stone Wall"].ranks.Keys);
+		}
+	}
+}
