@@ -17,13 +17,13 @@ public class SocialTests {
 	}
 
 	// A returning player: a village with its Headquarters and a Training Camp with one troop, mine "a",
-	// a helmet and sword equipped, a spare Iron Sword and two Health Potions; who can log in.
+	// a helmet and sword equipped, a spare Iron Sword, two Health Potions and a Holmwood Sap; who can log in.
 	static User Player(GameServer server, string name, int trophies = 0, int xp = 0, string email = "") {
 		var user = new User { username = name, password = "secret", email = email, dateAdded = DateTime.UtcNow, lastUpdate = DateTime.UtcNow };
 		GameServer.TakeFullData(user, JObject.Parse(@"{
 			""village"": {""sId"": 1, ""aR"": " + (trophies + 5) + @", ""b"": [{""__type"": ""Freezer\\data\\village\\VillageBuildingDef"", ""id"": 0, ""l"": 0, ""lNL"": 0},
 				{""__type"": ""Freezer\\data\\village\\TrainingCampDef"", ""id"": 3, ""l"": 0, ""lNL"": 0, ""heldIndTroops"": [{""__type"": ""Freezer\\data\\units\\UnitIndDef"", ""uT"": ""Soldier"", ""id"": 7, ""n"": ""Rolf"", ""l"": 1}]}]},
-			""inventory"": {""sId"": 1, ""i"": [{""in"": 0, ""it"": 300, ""a"": 1}, {""in"": 1, ""it"": 401, ""a"": 1}, {""in"": 2, ""it"": 402, ""a"": 1}, {""in"": 3, ""it"": 650, ""a"": 2}]},
+			""inventory"": {""sId"": 1, ""i"": [{""in"": 0, ""it"": 300, ""a"": 1}, {""in"": 1, ""it"": 401, ""a"": 1}, {""in"": 2, ""it"": 402, ""a"": 1}, {""in"": 3, ""it"": 650, ""a"": 2}, {""in"": 4, ""it"": 600, ""a"": 1}]},
 			""missions"": {""sId"": 1, ""mC"": [1, 2]},
 			""profile"": {""sId"": 1, ""lRN"": 99, ""h"": {""__type"": ""Freezer\\data\\hero\\HeroDef"", ""helmetId"": 0, ""weaponId"": 1}},
 			""stats"": {""sId"": 1, ""aR"": {""tr"": " + trophies + @", ""a"": " + trophies / 10 + @"}},
@@ -141,6 +141,76 @@ public class SocialTests {
 			Assert.Contains("membersPanel/titleLabel: 0 member requests", Seen(output, "rejected"));
 			Assert.Empty(server.guilds["Stone Wall"].applications);
 			Assert.Equal(new[] { "Birch" }, server.guilds["Stone Wall"].ranks.Keys);
+		}
+	}
+
+	[Fact]
+	public void WorldAndAllianceChatReachOtherPlayers() {
+		using (var server = NewServer()) {
+			Player(server, "Ash", 30, email: "ash@example.org");
+			Player(server, "Birch", 20, email: "birch@example.org");
+			Player(server, "Cedar", 10);
+			string[] openChat = { "tap chatButton", "wait 1", "tap chatButton", "wait 3" };
+			// A writes in the world room (the unchanged "YOUR MESSAGE" is not sent) and in the alliance's room.
+			string output = Play(server, "Ash", Steps("tap guildButton", "wait 2", "tap createTab/inputElement", "type nameInputText Oak Guard",
+				"tap createButton", "wait 4", "tap closeButton", "wait 1", openChat, "tap sendButton", "wait 2", "show unsent",
+				"type messageText Hello world", "tap sendButton", "wait 2", "show sent", "tap closeButton", "wait 1",
+				"tap guildButton", "wait 2", "tap chatTab/inputElement", "wait 2", "type messageText Hi guild", "tap sendButton", "wait 2", "show guild"));
+			Assert.Contains("tabManager/tab1/infoLabel: GUILD", Seen(output, "unsent"));
+			Assert.DoesNotContain("bodyLabel", Seen(output, "unsent"));
+			Assert.Contains("itemContainer/chatItemPrefab(Clone)/bodyLabel: Hello world", Seen(output, "sent"));
+			Assert.Contains("chatPanel/itemContainer/chatItemPrefab(Clone)/bodyLabel: Hi guild", Seen(output, "guild"));
+			// B sees the world message; after joining A's alliance, B sees its room too.
+			output = Play(server, "Birch", Steps(openChat, "show world", "tap closeButton", "wait 1", "tap guildButton", "wait 2",
+				"tap findTab/inputElement", "type inputText Oak", "tap searchButton", "wait 3", "tap allianceItemPrefab(Clone)/inputElement", "wait 3",
+				"tap joinButton", "wait 4", "tap chatTab/inputElement", "wait 3", "show guild"));
+			Assert.Contains("itemContainer/chatItemPrefab(Clone)/nameLabel: Ash", Seen(output, "world"));
+			Assert.Contains("itemContainer/chatItemPrefab(Clone)/bodyLabel: Hello world", Seen(output, "world"));
+			Assert.DoesNotContain("Hi guild", Seen(output, "world"));
+			Assert.DoesNotContain("tab1", Seen(output, "world"));
+			Assert.Contains("chatPanel/itemContainer/chatItemPrefab(Clone)/bodyLabel: Hi guild", Seen(output, "guild"));
+			// C has no full account: chat asks C to complete it first.
+			output = Play(server, "Cedar", Steps(openChat, "show cedar"));
+			Assert.Contains("window RegisterFullMenu", Seen(output, "cedar"));
+			Assert.DoesNotContain("window ChatMenu", Seen(output, "cedar"));
+		}
+	}
+
+	[Fact]
+	public void MailWithAnItemIsReadTakenRepliedToAndArchived() {
+		using (var server = NewServer()) {
+			Player(server, "Ash");
+			var b = Player(server, "Birch");
+			// B is playing when A sends B a mail with a Holmwood Sap attached.
+			using (var runB = LogIn(server, "Birch")) {
+				string output = Play(server, "Ash", Steps("tap mailButton", "wait 1", "show empty", "tap sendButton", "wait 1",
+					"type toText Birch", "type messageText Sap for you", "tap attachButton", "wait 1", "tap itemPrefab(Clone)/inputElement", "wait 1",
+					"tap attachButton", "wait 1", "tap sendButton", Watch("sent")));
+				Assert.Contains("bodyLabel: SENT!", Seen(output, "sent"));
+				Assert.Equal(1, b.mailSequence);
+				// B is told on the next word from the server, reads it, is held up archiving it with the sap unclaimed,
+				// takes the sap, replies and archives it.
+				output = runB.Finish(Steps(Enumerable.Range(0, 40).SelectMany(i => new[] { "wait 1", "show told" }).ToArray(),
+					"tap mailButton", "wait 1", "show inbox", "tap itemPrefab(Clone)/inputElement", "wait 1", "show read",
+					"tap archiveButton", "wait 1", "show held", "tap button2", "wait 1", "tap itemIcons/Container/itemPrefab(Clone)/inputElement", "wait 1",
+					"tap useButton", "wait 2", "show taken", "tap replyButton", "wait 1", "type messageText Thank you", "tap sendButton", Watch("replied"),
+					"tap itemPrefab(Clone)/inputElement", "wait 1", "tap archiveButton", "wait 2", "show archived"));
+				Assert.DoesNotContain("\n! ", output);
+				Assert.Contains("notice: YOU HAVE 1 NEW MAIL", Seen(output, "told"));
+				Assert.Contains("itemContainer/itemPrefab(Clone)/subjectLabel: Message from Ash", Seen(output, "inbox"));
+				Assert.Contains("messageLabel: Sap for you", Seen(output, "read"));
+				Assert.Contains("fromLabel: ASH", Seen(output, "read"));
+				Assert.Contains("bodyLabel: You have unclaimed items in this mail. Delete anyway?", Seen(output, "held"));
+				Assert.DoesNotContain("itemIcons/Container", Seen(output, "taken"));
+				Assert.Contains("bodyLabel: SENT!", Seen(output, "replied"));
+				Assert.DoesNotContain("window MailItemMenu", Seen(output, "archived"));
+				Assert.DoesNotContain("subjectLabel", Seen(output, "archived"));
+				var mail = server.mailboxes["Birch"].Single();
+				Assert.Equal(new[] { 0 }, mail["iD"].Select(d => (int)d));
+				Assert.True((bool)mail["archived"]);
+				Assert.Equal("Thank you", (string)server.mailboxes["Ash"].Single()["m"]);
+				Assert.Equal(2, b.Part("in")["i"].Where(i => (int)i["it"] == 600).Sum(i => (int)i["a"]));
+			}
 		}
 	}
 }
