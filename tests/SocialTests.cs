@@ -213,4 +213,87 @@ public class SocialTests {
 			}
 		}
 	}
+
+	// An alliance the players formed earlier, its leader first.
+	static Guild Alliance(GameServer server, string name, params string[] members) {
+		var g = new Guild { name = name, owner = members[0], regType = "OPEN", memberLimit = 20, dateAdded = DateTime.UtcNow };
+		foreach (var m in members) {
+			g.ranks[m] = m == members[0] ? 3 : 0;
+			server.users[m].Part("st")["aId"] = name;
+		}
+		return server.guilds[name] = g;
+	}
+
+	[Fact]
+	public void BoardsRankPlayersAndAlliancesPageAndOpenProfiles() {
+		using (var server = NewServer()) {
+			Player(server, "Ash", 300);
+			Player(server, "Birch", 200);
+			for (int i = 1; i <= 50; i++) Player(server, "Player" + i, i);
+			Alliance(server, "Oak Guard", "Ash", "Player1");
+			Alliance(server, "Stone Wall", "Birch", "Player50", "Player49");
+			string output = Play(server, "Ash", "tap leaderboardButton", "wait 2", "show trophies", "tap nextButton", "wait 2", "show page2",
+				"tap prevButton", "wait 2", "show page1", "tap switchSubTypeButton", "wait 2", "show army", "tap pvpTab/inputElement", "wait 2", "show pvp",
+				"tap guildsTab/inputElement", "wait 2", "show guildArmy", "tap allianceArmyRatingItemPrefab(Clone)/inputElement#1", "wait 3", "show guild",
+				"tap closeButton", "wait 1", "tap switchSubTypeButton", "wait 2", "show guilds",
+				"tap playersTab/inputElement", "wait 2", "tap trophyItemPrefab(Clone)/inputElement#2", "wait 3", "show profile", "tap closeButton", "wait 1", "tap closeButton", "wait 1",
+				"tap eventButton", "wait 2", "tap leaderboardTab/inputElement", "wait 2", "show event");
+			string trophies = Seen(output, "trophies");
+			Assert.Contains("titleLabel: TOP HEROES", trophies);
+			Assert.Contains("rankLabel: 1\n  itemContainer/trophyItemPrefab(Clone)/nameLabel: Ash\n  itemContainer/trophyItemPrefab(Clone)/ratingLabel: 300", trophies);
+			Assert.Contains("rankLabel: 50\n  itemContainer/trophyItemPrefab(Clone)/nameLabel: Player3\n", trophies);
+			Assert.Contains("nextButton", trophies);
+			Assert.DoesNotContain("prevButton", trophies);
+			string page2 = Seen(output, "page2");
+			Assert.Contains("pageLabel: Page 2", page2);
+			Assert.Contains("rankLabel: 52\n  itemContainer/trophyItemPrefab(Clone)/nameLabel: Player1\n", page2);
+			Assert.Contains("prevButton", page2);
+			Assert.DoesNotContain("nextButton", page2);
+			Assert.Contains("pageLabel: Page 1", Seen(output, "page1"));
+			Assert.Contains("armyRatingItemPrefab(Clone)/nameLabel: Birch\n  itemContainer/armyRatingItemPrefab(Clone)/ratingLabel: 205", Seen(output, "army"));
+			Assert.Contains("pvpItemPrefab(Clone)/nameLabel: Ash\n  itemContainer/pvpItemPrefab(Clone)/ratingLabel: 30", Seen(output, "pvp"));
+			Assert.Contains("titleLabel: TOP GUILDS", Seen(output, "guilds"));
+			Assert.Contains("rankLabel: 1\n  itemContainer/allianceItemPrefab(Clone)/nameLabel: Oak Guard\n  itemContainer/allianceItemPrefab(Clone)/ratingLabel: 301", Seen(output, "guilds"));
+			Assert.Contains("rankLabel: 1\n  itemContainer/allianceArmyRatingItemPrefab(Clone)/nameLabel: Stone Wall\n  itemContainer/allianceArmyRatingItemPrefab(Clone)/ratingLabel: 314", Seen(output, "guildArmy"));
+			Assert.Contains("infoPanel/titleLabel: Stone Wall", Seen(output, "guild"));
+			Assert.Contains("titleLabel: Birch\n  allianceLabel: Stone Wall\n  trophiesLabel: 200\n  armyRatingLabel: 205", Seen(output, "profile"));
+			Assert.Contains("leaderboardPanel/itemContainer/leaderboardItemPrefab(Clone)/nameLabel: Ash", Seen(output, "event"));
+		}
+	}
+
+	[Fact]
+	public void ProfilesShowReportAndEquip() {
+		using (var server = NewServer()) {
+			var a = Player(server, "Ash", 30, 50);
+			Player(server, "Birch", 20);
+			Player(server, "Cedar", 10);
+			Alliance(server, "Stone Wall", "Birch");
+			// A opens B's profile from the board, reports B and views B's mine; then C's, whose account is gone.
+			string output = Play(server, "Ash", "tap leaderboardButton", "wait 2", "tap trophyItemPrefab(Clone)/inputElement#2", "wait 3", "show profile",
+				"tap reportButton", "wait 0.5", "show reported", "wait 3", "tap viewMineButton", "wait 5", "show mine");
+			Assert.Contains("titleLabel: Birch\n  allianceLabel: Stone Wall\n  trophiesLabel: 20", Seen(output, "profile"));
+			Assert.Contains("bodyLabel: REPORTED!", Seen(output, "reported"));
+			Assert.Equal("Birch", (string)server.reports.Single()["user"]);
+			Assert.Equal("Ash", (string)server.reports.Single()["by"]);
+			Assert.Contains("scene: Game", Seen(output, "mine"));
+			using (var run = LogIn(server, "Ash")) {
+				run.Do("tap leaderboardButton", "wait 2", "show board");
+				run.WaitFor("pageLabel: Page 1");
+				server.users.Remove("Cedar");
+				output = run.Finish("tap trophyItemPrefab(Clone)/inputElement#3", "wait 3", "show gone");
+				Assert.Contains("nameLabel: Cedar", Seen(output, "board"));
+				Assert.Contains("window AlertMenu\n  titleLabel: OOPS\n  bodyLabel: THERE IS NO PLAYER CALLED CEDAR", Seen(output, "gone"));
+			}
+			// A's own profile: level, equipment and items; A equips the Iron Sword and the hero is synced.
+			output = Play(server, "Ash", "tap heroButton", "wait 2", "show info", "tap equipTab/inputElement", "wait 1", "show equip",
+				"tap equipButton/inputElement", "wait 1", "show equipped", "tap tabManager/itemsTab/inputElement", "wait 1", "show items",
+				"tap closeButton", "wait 1", "tap leaderboardButton", "wait 2");
+			Assert.Contains("infoPanel/descriptionLabel: Level 1 - ", Seen(output, "info"));
+			Assert.Contains("infoPanel/xpAmountLabel: 50/100", Seen(output, "info"));
+			Assert.Contains("equipPanel/itemContainer/itemPrefab(Clone)/titleLabel: IRON SWORD", Seen(output, "equip"));
+			Assert.Contains("equipPanel/heroSlots/itemPrefab(Clone)/numberLabel: 10", Seen(output, "equipped"));
+			Assert.Contains("inventoryPanel/storageLabel: INVENTORY: 5/", Seen(output, "items"));
+			Assert.Equal(2, (int)a.Part("pr")["h"]["weaponId"]);
+		}
+	}
 }
