@@ -48,9 +48,9 @@ public class SocialTests {
 		}
 	}
 
-	// Looks at the screen every quarter second for three seconds (a passing message is seen): "show LABEL".
-	static string[] Watch(string label) {
-		return Enumerable.Range(0, 12).SelectMany(i => new[] { "wait 0.25", "show " + label }).ToArray();
+	// Looks at the screen every step for some seconds (a passing message is seen): "show LABEL".
+	static string[] Watch(string label, int seconds = 3, double step = 0.25) {
+		return Enumerable.Range(0, (int)(seconds / step)).SelectMany(i => new[] { "wait " + step.ToString(System.Globalization.CultureInfo.InvariantCulture), "show " + label }).ToArray();
 	}
 
 	// What the screen showed at "show LABEL" (all of them).
@@ -190,7 +190,7 @@ public class SocialTests {
 				Assert.Equal(1, b.mailSequence);
 				// B is told on the next word from the server, reads it, is held up archiving it with the sap unclaimed,
 				// takes the sap, replies and archives it.
-				output = runB.Finish(Steps(Enumerable.Range(0, 40).SelectMany(i => new[] { "wait 1", "show told" }).ToArray(),
+				output = runB.Finish(Steps(Watch("told", 40, 1),
 					"tap mailButton", "wait 1", "show inbox", "tap itemPrefab(Clone)/inputElement", "wait 1", "show read",
 					"tap archiveButton", "wait 1", "show held", "tap button2", "wait 1", "tap itemIcons/Container/itemPrefab(Clone)/inputElement", "wait 1",
 					"tap useButton", "wait 2", "show taken", "tap replyButton", "wait 1", "type messageText Thank you", "tap sendButton", Watch("replied"),
@@ -220,6 +220,7 @@ public class SocialTests {
 		foreach (var m in members) {
 			g.ranks[m] = m == members[0] ? 3 : 0;
 			server.users[m].Part("st")["aId"] = name;
+			server.users[m].Changed("st");
 		}
 		return server.guilds[name] = g;
 	}
@@ -294,6 +295,93 @@ public class SocialTests {
 			Assert.Contains("equipPanel/heroSlots/itemPrefab(Clone)/numberLabel: 10", Seen(output, "equipped"));
 			Assert.Contains("inventoryPanel/storageLabel: INVENTORY: 5/", Seen(output, "items"));
 			Assert.Equal(2, (int)a.Part("pr")["h"]["weaponId"]);
+		}
+	}
+
+	[Fact]
+	public void JoiningTakesOpenAlliancesAtOnceAsksInviteOnesAndRefusesClosedOrFullOnes() {
+		using (var server = NewServer()) {
+			Player(server, "Ash");
+			Player(server, "Birch");
+			Player(server, "Cedar");
+			Player(server, "Dorn");
+			Alliance(server, "Ask Ash", "Ash").regType = "INVITE";
+			Alliance(server, "Shut Gate", "Dorn").regType = "CLOSED";
+			Alliance(server, "Open Oak", "Birch").memberLimit = 1;
+			string[] find(string name) {
+				return new[] { "tap cancelButton", "type inputText " + name, "tap searchButton", "wait 3", "tap allianceItemPrefab(Clone)/inputElement", "wait 3" };
+			}
+			string output = Play(server, "Cedar", Steps("tap guildButton", "wait 2", "tap findTab/inputElement", "type inputText Gate", "tap searchButton", "wait 3",
+				"tap allianceItemPrefab(Clone)/inputElement", "wait 3", "tap joinButton", "wait 1", "show closed", "tap button1", "tap closeButton", "wait 1",
+				find("Open Oak"), "tap joinButton", "wait 1", "show full", "tap button1", "tap closeButton", "wait 1",
+				find("Ask"), "tap joinButton", Watch("asked"), "tap closeButton", "wait 1"));
+			Assert.Contains("bodyLabel: You cannot join a closed guild", Seen(output, "closed"));
+			Assert.Contains("bodyLabel: You cannot join a full guild", Seen(output, "full"));
+			Assert.Contains("bodyLabel: REQUEST SENT!", Seen(output, "asked"));
+			Assert.Equal(new[] { "Cedar" }, server.guilds["Ask Ash"].applications);
+			Assert.Equal("", server.AllianceOf(server.users["Cedar"]));
+			server.guilds["Open Oak"].memberLimit = 20;
+			output = Play(server, "Cedar", Steps("tap guildButton", "wait 2", "tap findTab/inputElement", "type inputText Open Oak", "tap searchButton", "wait 3",
+				"tap allianceItemPrefab(Clone)/inputElement", "wait 3", "tap joinButton", "wait 4", "show joined"));
+			Assert.Contains("window GuildPlayerMenu\n  infoPanel/titleLabel: Open Oak", Seen(output, "joined"));
+			Assert.Equal("Open Oak", server.AllianceOf(server.users["Cedar"]));
+		}
+	}
+
+	[Fact]
+	public void OnlyAdminsChangeRanksWithinMemberToGeneral() {
+		using (var server = NewServer()) {
+			Player(server, "Ash", 30);
+			Player(server, "Birch", 20);
+			Player(server, "Cedar", 10);
+			Alliance(server, "Oak Guard", "Ash", "Birch", "Cedar");
+			// A member sees no rank or kick buttons on the others, and none on the leader.
+			string output = Play(server, "Cedar", "tap guildButton", "wait 2", "tap membersTab/inputElement", "wait 1",
+				"tap memberItemPrefab(Clone)/inputElement#2", "wait 1", "show member", "tap closeButton", "wait 1", "tap memberItemPrefab(Clone)/inputElement#3", "wait 1", "show self");
+			Assert.Contains("tap: donateButton, profileButton, closeButton", Seen(output, "member"));
+			Assert.Contains("tap: closeButton, background", Seen(output, "self"));
+			// The leader can't demote a Member nor promote past General; a General may then rank others but not the leader.
+			output = Play(server, "Ash", "tap guildButton", "wait 2", "tap membersTab/inputElement", "wait 1",
+				"tap memberItemPrefab(Clone)/inputElement#3", "wait 1", "tap rankDownButton", "wait 1", "show bottom", "tap button1", "tap closeButton", "wait 1",
+				"tap memberItemPrefab(Clone)/inputElement#2", "wait 1", "tap rankUpButton", "wait 3", "tap rankUpButton", "wait 3", "show general");
+			Assert.Contains("bodyLabel: You can't demote beyond Member!", Seen(output, "bottom"));
+			Assert.Contains("memberLabel: General", Seen(output, "general"));
+			Assert.Equal(2, server.guilds["Oak Guard"].ranks["Birch"]);
+			output = Play(server, "Birch", "tap guildButton", "wait 2", "tap membersTab/inputElement", "wait 1",
+				"tap memberItemPrefab(Clone)/inputElement#1", "wait 1", "show leader", "tap closeButton", "wait 1",
+				"tap memberItemPrefab(Clone)/inputElement#3", "wait 1", "tap rankUpButton", "wait 3", "show officer");
+			Assert.Contains("nameLabel: Ash\n  memberLabel: Leader\n  tap: donateButton, profileButton, closeButton", Seen(output, "leader"));
+			Assert.Contains("memberLabel: Officer", Seen(output, "officer"));
+			Assert.Equal(1, server.guilds["Oak Guard"].ranks["Cedar"]);
+		}
+	}
+
+	[Fact]
+	public void MailIsFetchedBySequenceAndOnlyStandardMailIsListed() {
+		using (var server = NewServer()) {
+			Player(server, "Ash");
+			var b = Player(server, "Birch");
+			// Two mails and a defence report reach B's box while B is away: B is told of the two and lists them.
+			server.SendMail(b, "Ash", "Message from Ash", "First", null, null, DateTime.UtcNow);
+			server.SendMail(b, "Ash", "Message from Ash", "Second", null, null, DateTime.UtcNow);
+			server.SendMail(b, "_Raiders", "Your mine was raided", "Report", null, null, DateTime.UtcNow, "Defence");
+			using (var run = new GameRun(server: "http://127.0.0.1:" + server.port)) {
+				run.Do(Steps("wait 3", "tap button1", "tap settingsButton", "tap loginButton", "type usernameText Birch", "type passwordText secret", "tap confirmButton",
+					Watch("login", 8, 0.5), "tap mailButton", "wait 1", "show first", "tap itemPrefab(Clone)/inputElement#1", "wait 1", "tap archiveButton", "wait 2", "show archived", "tap closeButton", "wait 0.01"));
+				run.WaitFor("> wait 0.01");
+				Assert.Equal(3, b.mailSequence);
+				// A third mail comes while B plays: only it is fetched, and B's list now holds it and the one kept.
+				server.SendMail(b, "Ash", "Message from Ash", "Third", null, null, DateTime.UtcNow);
+				string output = run.Finish(Steps(Watch("told", 40, 1),
+					"tap mailButton", "wait 1", "show second"));
+				Assert.Contains("notice: YOU HAVE 2 NEW MAILS", Seen(output, "login"));
+				Assert.Equal(2, Seen(output, "first").Split("subjectLabel: Message from Ash").Length - 1);
+				Assert.DoesNotContain("Your mine was raided", output);
+				Assert.Equal(1, Seen(output, "archived").Split("subjectLabel").Length - 1);
+				Assert.Contains("notice: YOU HAVE 1 NEW MAIL", Seen(output, "told"));
+				Assert.Equal(2, Seen(output, "second").Split("subjectLabel: Message from Ash").Length - 1);
+				Assert.True((bool)server.mailboxes["Birch"][1]["archived"]);
+			}
 		}
 	}
 }

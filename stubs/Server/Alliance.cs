@@ -109,7 +109,7 @@ namespace ServerStandIn {
 
 		// Every answer to a member whose copy of the alliance is older carries it (called by Api).
 		void GiveAlliance(Request req) {
-			if (req.user == null || req.answer["error"] != null || !req.form.ContainsKey("uDASid")) return;
+			if (req.user == null || req.answer["error"] != null) return;
 			Guild g;
 			if (!guilds.TryGetValue(AllianceOf(req.user), out g)) return;
 			if (req.Get("uDAId") != g.name || req.GetInt("uDASid", -1) != g.syncId) req.answer["uD2A"] = GuildJson(g);
