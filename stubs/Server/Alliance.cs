@@ -22,7 +22,7 @@ namespace ServerStandIn {
 	}
 
 	public partial class GameServer {
-		public const int GuildNameTaken = 301, NoSuchGuild = 302, InAGuild = 303, NotInGuild = 304, GuildFull = 305, NotAdmin = 306, GuildClosed = 307, NoSuchMember = 308, RankLimit = 309, NotEnoughShards = 310, NotRegistered = 311;
+		public const int GuildNameTaken = 301, NoSuchGuild = 302, InAGuild = 303, NotInGuild = 304, GuildFull = 305, NotAdmin = 306, GuildClosed = 307, NoSuchMember = 308, RankLimit = 309, NotEnoughShards = 310, NeedsAccount = 311;
 
 		public readonly Dictionary<string, Guild> guilds = new Dictionary<string, Guild>(StringComparer.OrdinalIgnoreCase);
 		readonly Dictionary<string, List<JObject>> chatRooms = new Dictionary<string, List<JObject>>();
@@ -40,7 +40,7 @@ namespace ServerStandIn {
 
 		// The asker, who must be a registered player.
 		static User Me(Request req) {
-			if (req.user == null) throw new Refusal(NotRegistered, "Please register first");
+			if (req.user == null) throw new Refusal(NeedsAccount, "Please register first");
 			return req.user;
 		}
 

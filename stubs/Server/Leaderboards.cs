@@ -10,7 +10,7 @@ namespace ServerStandIn {
 	public partial class GameServer {
 		public const int PageSize = 50;
 
-		public static int AttackRank(User u) { return (int?)u.Part("st")["aR"]?["a"] ?? 0; }
+		public static int AttackRankAmount(User u) { return (int?)u.Part("st")["aR"]?["a"] ?? 0; }
 		public static int EventTrophies(User u) { return (int?)u.Part("st")["eS"]?["tr"] ?? 0; }
 
 		List<User> Ranked(Func<User, int> rating) {
@@ -48,7 +48,7 @@ namespace ServerStandIn {
 		JObject ArmyRatingLeaderboard(Request req) { return PlayerBoard(req, ArmyRating, "aRR"); }
 
 		[Command("game.pvpLeaderboard")]
-		JObject PvPLeaderboard(Request req) { return PlayerBoard(req, AttackRank); }
+		JObject PvPLeaderboard(Request req) { return PlayerBoard(req, AttackRankAmount); }
 
 		[Command("game.eventLeaderboard")]
 		JObject EventLeaderboard(Request req) { return PlayerBoard(req, EventTrophies, "eS", "r"); }
