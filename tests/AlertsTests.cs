@@ -9,15 +9,13 @@ using Xunit;
 // J29 (alerts, remote actions, video offers) and J30 (tracking, crash logs, notifications). Each test runs
 // the game against its own server stand-in, whose settings it may change, and looks at what that server got.
 public class AlertsTests {
-	static int FreePort() {
+	static GameServer NewServer() {
 		var probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
-		return port;
+		return new GameServer(port).Start();
 	}
-
-	static GameServer NewServer() { return new GameServer(FreePort()).Start(); }
 
 	static string Url(GameServer server) { return "http://127.0.0.1:" + server.port; }
 
@@ -111,7 +109,7 @@ public class AlertsTests {
 		string crash = Path.Combine(prefs, "crashes", "1.txt");
 		Directory.CreateDirectory(Path.GetDirectoryName(crash));
 		File.WriteAllText(crash, "SIGSEGV in Map.Update");
-		using (var run = new GameRun(prefs, "http://127.0.0.1:" + FreePort())) {
+		using (var run = new GameRun(prefs, "http://127.0.0.1:1")) {
 			run.Do("wait 12", "show");
 			run.WaitFor("window NoInternetMenu");
 		}
