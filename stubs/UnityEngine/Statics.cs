@@ -156,7 +156,7 @@ namespace UnityEngine {
 			var e = message as Exception;
 			inLogCallback = true;
 			try {
-				logCallback(e != null ? e.GetType().Name + ": " + e.Message : message == null ? "Null" : message.ToString(), e != null ? e.StackTrace ?? "" : Environment.StackTrace, type);
+				logCallback(e != null ? e.GetType().Name + ": " + e.Message : message == null ? "Null" : message.ToString(), e != null ? e.StackTrace ?? "" : type == LogType.Log ? "" : Environment.StackTrace, type);
 			}
 			finally { inLogCallback = false; }
 		}
