@@ -61,8 +61,15 @@ static class Host {
 
 	static string PathOf(Transform t, Transform top) {
 		var names = new List<string>();
-		for (; t != null && t != top; t = t.parent) names.Insert(0, t.name);
+		for (; t != null && t != top; t = t.parent) names.Insert(0, NameOf(t));
 		return string.Join("/", names);
+	}
+
+	// A name among same-named siblings (rows of a list): the first plain, the others NAME[i].
+	static string NameOf(Transform t) {
+		int i = 0;
+		for (int k = 0; t.parent != null && t.parent.GetChild(k) != t; k++) if (t.parent.GetChild(k).name == t.name) i++;
+		return i == 0 ? t.name : t.name + "[" + i + "]";
 	}
 
 	// The windows on screen: every active Window2, the front one last.
@@ -89,13 +96,13 @@ static class Host {
 		}
 	}
 
-	// The active object NAME names: its path ends with NAME's names; the one in the front window wins.
+	// The active object NAME names: its path ends with NAME's names (NAME[i] the i-th of same-named siblings); the one in the front window wins.
 	static GameObject Find(string name) {
 		string[] want = name.Split('/');
 		var matches = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => {
 			var tt = t;
 			for (int i = want.Length - 1; i >= 0; i--, tt = tt.parent) {
-				if (tt == null || tt.name != want[i]) return false;
+				if (tt == null || NameOf(tt) != want[i]) return false;
 			}
 			return true;
 		}).ToList();
