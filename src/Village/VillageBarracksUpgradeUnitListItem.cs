@@ -54,16 +54,21 @@ public class VillageBarracksUpgradeUnitListItem : MonoBehaviour
 	{
 		UnitInfo info = CodexUnits.instance.Get(unitStateDef.unitType);
 		
+		if (!unitStateDef.HasNextLevel())
+		{
+			return;
+		}
+		
 		if (ClientManager.client.userData.village.GetTrainingCamp().GetTotalTroops() + ClientManager.client.userData.village.GetBarracks().GetTotalRecruitingUnits() < (ClientManager.client.userData.village.GetTrainingCamp().GetLevelInfo() as TrainingCampLevel).capacity)
 		{
 			if (Requirement.HasRequirements(ClientManager.client.userData, unitStateDef.GetLevelInfo().requirements))
 			{
 				
-				int goldCost = unitStateDef.GetLevelInfo().costs.Find(delegate(Cost obj){ return obj.type == Cost.Type.Gold; }).amount;
+				int goldCost = unitStateDef.GetNextLevelInfo().costs.Find(delegate(Cost obj){ return obj.type == Cost.Type.Gold; }).amount;
 				
 				if (ClientManager.client.userData.resources.gold.CanSpend(goldCost))
 				{
-					ClientManager.client.userData.village.GetBarracks().RecruitUnit(unitStateDef);
+					ClientManager.client.userData.village.GetBarracks().UpgradeUnit(unitStateDef);
 				}
 				else
 				{

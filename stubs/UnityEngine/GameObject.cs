@@ -98,10 +98,10 @@ namespace UnityEngine {
 			return null;
 		}
 
-		// A stand-in for an editor-made prefab carries every component the game asks it for.
+		// A stand-in for an editor-made prefab carries every component the game asks it for (its collider a box).
 		internal Component FindOrSupply(Type type) {
 			var c = FindOwn(type);
-			if (c == null && standIn && Prefabs.CanSupply(type)) c = AddComponent(type);
+			if (c == null && standIn && Prefabs.CanSupply(type)) c = AddComponent(type == typeof(Collider) ? typeof(BoxCollider) : type);
 			return c;
 		}
 

@@ -290,6 +290,24 @@ namespace Client.Data {
 					
 					LocalNotifications.CancelLocalNotification(barracksNotificationId);
 					break;
+				
+				case BarracksQueueItemDef.Type.UpgradeUnit:
+					UnitInfo.Type unitType = (queueItem as BarracksQueueItemUpgradeUnitDef).unitType;
+					trainingCamp.GetTroops().FindAll(obj => obj.type == unitType && obj.HasNextLevel()).ForEach(obj => obj.Upgrade());
+					
+					VillageBuildingStatusDef.Type oldUpgradeStatus = status.type;
+					queue.RemoveAt(0);
+					status.type = VillageBuildingStatusDef.Type.Idle;
+					
+					DoStatusChange(new VillageBuildingStatusChange() {
+						buildingDef = this,
+						newStatus = status.type,
+						oldStatus = oldUpgradeStatus
+					}, new GameNotification() {
+						message = CodexUnits.instance.Get(unitType).name + " upgraded!",
+						type = GameNotification.Type.Item
+					});
+					break;
 			}
 		}
 		

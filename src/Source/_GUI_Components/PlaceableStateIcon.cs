@@ -34,8 +34,8 @@ public class PlaceableStateIcon : UnityEngine.MonoBehaviour
         {
             if (placeableStateDef != null)
             {
-                WindowManager2.GetInstance(WindowManagerType.CORE).OpenWindowOverlay<PlaceableInfoMenu>(new PlaceableInfoMenuParams()
-               { placeableInfo = placeableStateDef.GetInfo(), mode = PlaceableInfoMenu.Mode.VIEW });
+                WindowManager2.GetInstance(WindowManagerType.CORE).OpenWindowOverlay<PlaceableStateDefMenu>(new PlaceableStateDefMenuParams()
+               { placeableStateDef = placeableStateDef, mode = PlaceableStateDefMenu.Mode.VIEW });
             }
         }
     }

@@ -239,6 +239,16 @@ namespace Client.Data
             switch (queueItem.type)
             {
                 case ArchitectQueueItemDef.Type.UpgradePlaceable:
+                    PlaceableStateDef placeableStateDef = GetPlaceableState((queueItem as ArchitectQueueItemUpgradePlaceableDef).placeableType);
+                    placeableStateDef.Upgrade();
+
+                    status.type = VillageBuildingStatusDef.Type.Idle;
+                    queue.RemoveAt(0);
+
+                    DoStatusChange(
+                        new VillageBuildingStatusChange() { buildingDef = this, newStatus = status.type, oldStatus = oldStatus },
+                        new GameNotification { message = placeableStateDef.GetInfo().name + " upgraded!", placeable = placeableStateDef.placeableType, type = GameNotification.Type.Placeable }
+                    );
                     break;
                 case ArchitectQueueItemDef.Type.UpgradeBoost:
                     BoostDef boostDef = GetBoost((queueItem as ArchitectQueueItemUpgradeBoostDef).boostId);

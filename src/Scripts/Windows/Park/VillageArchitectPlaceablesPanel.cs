@@ -71,9 +71,6 @@ public class VillageArchitectPlaceablesPanel : VillageBuildingPanel
         itemContainer.layer = parentWindow.GetScrollingLayer();
 
         itemList.ForEach(item => {
-		
-			//add everythign
-            item.level = item.GetInfo().GetMaxAvailableLevel();
 
             GameObject go = Instantiate(itemPrefab) as GameObject;
             go.transform.parent = itemContainer.transform;

@@ -186,7 +186,21 @@ public class VillageArmouryCraftListItem : MonoBehaviour
 		
 		if(itemInfo.type == ItemInfo.Type.Weapon)
 		{
-			infoLabel.text = (itemInfo as SwordInfo).damage + " Damage";
+			switch((itemInfo as WeaponInfo).weaponType)
+			{
+			case WeaponInfo.Type.Sword:
+				infoLabel.text = (itemInfo as SwordInfo).damage + " Damage";
+				break;
+			case WeaponInfo.Type.Bow:
+				infoLabel.text = CodexItems.instance.GetArrow((itemInfo as BowInfo).arrow).damage + " Damage";
+				break;
+			case WeaponInfo.Type.Staff:
+				infoLabel.text = (itemInfo as StaffInfo).rangeDamage + " Damage";
+				break;
+			case WeaponInfo.Type.Hammer:
+				infoLabel.text = (itemInfo as HammerInfo).damage + " Damage";
+				break;
+			}
 			
 			infoIcon.material.mainTexture = Resources.Load("stats/icon_attackdamage") as Texture2D;
 		}

@@ -205,6 +205,7 @@ public class PlaceableStateDefMenu : Window2
 			definition.level = param.placeableStateDef.level;
 		}
 		placeable.Init(definition);
+		attackable.ApplyTeam(teamInfo);
 		attackable.SetHexEntity(placeable);
 		attackable.ActivateForEditor();
 

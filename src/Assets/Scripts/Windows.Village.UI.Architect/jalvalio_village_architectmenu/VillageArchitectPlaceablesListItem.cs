@@ -55,6 +55,11 @@ public class VillageArchitectPlaceablesListItem : VillageArchitectPlaceablesList
 		{
 			return;
 		}
+		
+		if (!placeableStateDef.HasNextLevel()) //fully upgraded
+		{
+			return;
+		}
 
 		//var
 		PlaceableLevel nextLevelInfo = placeableStateDef.GetNextLevelInfo();
@@ -145,7 +150,7 @@ public class VillageArchitectPlaceablesListItem : VillageArchitectPlaceablesList
 			reqLabel2.Commit();
 			nextLevelReqLabel.Commit();
 
-			levelLabel.text = "LEVEL " + (placeableStateDef.GetInfo().GetMaxAvailableLevel()+1);
+			levelLabel.text = "LEVEL " + placeableStateDef.displayLevel;
 
 		
 			//colours

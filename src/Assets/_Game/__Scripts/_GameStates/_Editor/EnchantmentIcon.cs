@@ -50,16 +50,7 @@ public class EnchantmentIcon : MonoBehaviour
             MageTowerDef mageTower = ClientManager.client.userData.village.GetMageTower();
             if (isInProgress)
             {
-                WindowManager2.GetInstance(WindowManagerType.CORE).OpenWindowOverlay<FinishNowMenu>(new FinishNowMenuParams()
-                    {
-                        title = "OOPS",
-                        message = mageTower.GetFinishNowText(),
-                        crystalCost = CodexGeneral.instance.GetCrystalCostByTime(mageTower.status.timeLeft),
-                        finishFunc = () =>
-                        {
-                            Refresh();
-                        }
-                    });
+                mageTower.AskFinishCurrentAction(Refresh);
             }
             else if (mode == Mode.EDIT)
             {
@@ -74,6 +65,14 @@ public class EnchantmentIcon : MonoBehaviour
                         potentialEnchantmentsList = potentialEnchantmentsList,
                         customCloseFunc = (selectedEnchantmentDef) =>
                         {
+                            if (selectedEnchantmentDef == null)
+                            {
+                                if (this.slotId < itemDef.enchantments.Count)
+                                {
+                                    itemDef.enchantments.RemoveAt(this.slotId);
+                                }
+                                return;
+                            }
                             ClientManager.client.userData.village.GetMageTower().EnchantItem(itemDef, selectedEnchantmentDef, this.slotId);
                         }
                     });
