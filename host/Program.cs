@@ -2,7 +2,7 @@
 // typed commands in place of the screen and touch:
 //   show              the open windows, with the text of their text meshes and the names to tap
 //   tap NAME          a touch (down then up) on the InputElement of the object NAME (a path of names
-//                     where leaf names repeat, e.g. barracks/inputElement)
+//                     where leaf names repeat, e.g. barracks/inputElement; rows of one name: NAME#k)
 //   type NAME TEXT    text into the text input on NAME
 //   wait SECONDS      run frames
 //   quit
@@ -61,15 +61,8 @@ static class Host {
 
 	static string PathOf(Transform t, Transform top) {
 		var names = new List<string>();
-		for (; t != null && t != top; t = t.parent) names.Insert(0, NameOf(t));
+		for (; t != null && t != top; t = t.parent) names.Insert(0, t.name);
 		return string.Join("/", names);
-	}
-
-	// A name among same-named siblings (rows of a list): the first plain, the others NAME[i].
-	static string NameOf(Transform t) {
-		int i = 0;
-		for (int k = 0; t.parent != null && t.parent.GetChild(k) != t; k++) if (t.parent.GetChild(k).name == t.name) i++;
-		return i == 0 ? t.name : t.name + "[" + i + "]";
 	}
 
 	// The windows on screen: every active Window2, the front one last.
@@ -90,19 +83,28 @@ static class Host {
 			foreach (var text in w.GetComponentsInChildren<tk2dTextMesh>()) {
 				if (!string.IsNullOrEmpty(text.text)) Console.WriteLine("  " + PathOf(text.transform, w.transform) + ": " + text.text);
 			}
-			var taps = w.GetComponentsInChildren<MonoBehaviour>().Where(m => Is(m, "InputElement") && !Is(m, "CameraInputHandler") && m.enabled)
-				.Select(m => PathOf(m.transform, w.transform)).Where(p => p.Length > 0).Distinct();
+			var paths = Tappable(w).Select(t => PathOf(t, w.transform)).Where(p => p.Length > 0).ToList();
+			// Rows repeat their names: the k-th of a repeated path is tapped as path#k.
+			var taps = paths.Select((p, i) => paths.Count(q => q == p) > 1 ? p + "#" + (paths.Take(i).Count(q => q == p) + 1) : p);
 			Console.WriteLine("  tap: " + string.Join(", ", taps));
 		}
 	}
 
-	// The active object NAME names: its path ends with NAME's names (NAME[i] the i-th of same-named siblings); the one in the front window wins.
+	static List<Transform> Tappable(Component w) {
+		return w.GetComponentsInChildren<MonoBehaviour>().Where(m => Is(m, "InputElement") && !Is(m, "CameraInputHandler") && m.enabled)
+			.Select(m => m.transform).Distinct().ToList();
+	}
+
+	// The active object NAME names: its path ends with NAME's names; the one in the front window wins
+	// (NAME#k: the k-th of them there, in the order show lists them).
 	static GameObject Find(string name) {
+		int index = 0, hash = name.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(name.Substring(hash + 1), out index)) name = name.Substring(0, hash);
 		string[] want = name.Split('/');
 		var matches = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => {
 			var tt = t;
 			for (int i = want.Length - 1; i >= 0; i--, tt = tt.parent) {
-				if (tt == null || NameOf(tt) != want[i]) return false;
+				if (tt == null || tt.name != want[i]) return false;
 			}
 			return true;
 		}).ToList();
@@ -110,6 +112,11 @@ static class Host {
 		var windows = Windows();
 		for (int i = windows.Count - 1; i >= 0; i--) {
 			var inWindow = matches.Where(m => m.IsChildOf(windows[i].transform)).ToList();
+			if (index > 0 && inWindow.Count > 0) {
+				var rows = Tappable(windows[i]).Where(inWindow.Contains).ToList();
+				if (index > rows.Count) throw new Exception("no " + name + "#" + index);
+				return rows[index - 1].gameObject;
+			}
 			if (inWindow.Count > 0) return inWindow.Last().gameObject;
 		}
 		return matches.OrderBy(m => m.GetInstanceID()).Last().gameObject;

@@ -137,7 +137,7 @@ namespace ServerStandIn {
 			if (host.StartsWith("settings.")) return settings;
 			if (host.StartsWith("receipts.")) return Error(new Refusal(403, "Receipt not valid"));
 			if (host.Contains("api.")) return Api(form);
-			return new JObject { ["ok"] = true };
+			return Service(host, rest, form);
 		}
 
 		static JObject Error(Refusal r) {
@@ -166,6 +166,7 @@ namespace ServerStandIn {
 				if (extra != null) foreach (var p in extra.Properties()) req.answer[p.Name] = p.Value;
 				GiveUserData(req);
 				GiveCodex(req);
+				GiveMarket(req);
 			}
 			catch (TargetInvocationException e) when (e.InnerException is Refusal) {
 				foreach (var p in Error((Refusal)e.InnerException).Properties()) req.answer[p.Name] = p.Value;
