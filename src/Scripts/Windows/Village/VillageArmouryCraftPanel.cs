@@ -39,6 +39,8 @@ public class VillageArmouryCraftPanel : VillageBuildingPanel
 
     private void HandleOnInventoryUpdated()
 	{
+		GlobalAssetManager.GetInstance().HideHintArrow();
+		
         Redraw(currentCategory);
     }
 
