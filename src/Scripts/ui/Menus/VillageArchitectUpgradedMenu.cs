@@ -54,7 +54,7 @@ public class VillageArchitectUpgradedMenu : Window2 {
         List<PlaceableDef> newPlaceables = ClientManager.client.userData.village.GetArchitect().GetNewPlaceablesFromCurrentLevel();
         
         iconSlotsGrid.Init(newPlaceables, PlaceableIcon.Mode.VIEW);
-        ClientManager.client.userData.village.GetArmoury().VerifyLevelNotification(ClientManager.client.userData.village.GetArmoury().level);
+        ClientManager.client.userData.village.GetArchitect().VerifyLevelNotification(ClientManager.client.userData.village.GetArchitect().level);
         OnOpenComplete();
         
         yield break;

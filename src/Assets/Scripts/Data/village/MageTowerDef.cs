@@ -105,7 +105,7 @@ namespace Client.Data {
 				VillageBuildingStatusDef.Type oldStatus = this.status.type;
 				this.status.type = VillageBuildingStatusDef.Type.Processing;
 				this.status.end = ClientManager.client.serverAdjustedUTC.AddSeconds(this.GetUpgradeEnchantmentProcessTime(enchantmentDef.GetNextLevelInfo().time));
-				this.status.initCosts = new List<Cost>(enchantmentDef.GetLevelInfo().enchantCosts);
+				this.status.initCosts = new List<Cost>(enchantmentDef.GetNextLevelInfo().costs);
 				this.DoStatusChange(new VillageBuildingStatusChange(){
 					buildingDef = this,
 					newStatus = this.status.type,
