@@ -7,7 +7,7 @@
 //   wait SECONDS      run frames
 //   quit
 // Unless GAME_SERVER names a server, or --no-server is given, the server stand-in runs beside the game
-// on a free port, on the game's clock.
+// on a free port.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,8 +24,7 @@ static class Host {
 			listener.Start();
 			int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
 			listener.Stop();
-			var start = DateTime.UtcNow;
-			new ServerStandIn.GameServer(port, () => start.AddSeconds(Time.realtimeSinceStartup)).Start();
+			new ServerStandIn.GameServer(port).Start();
 			Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
 		}
 		Engine.LoadSceneNow(scene, false);

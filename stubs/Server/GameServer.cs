@@ -81,7 +81,10 @@ namespace ServerStandIn {
 			return Path.Combine(Path.GetDirectoryName(typeof(GameServer).Assembly.Location), "Data", name);
 		}
 
-		public DateTime Now { get { return clock(); } }
+		// The server's clock, never behind the game's: a game runs its time faster than the wall clock and
+		// sends it with each request (X-Game-Clock), so its timers and the server's agree.
+		DateTime gameClock = DateTime.MinValue;
+		public DateTime Now { get { var c = clock(); return c > gameClock ? c : gameClock; } }
 
 		public static int Sec(DateTime t) {
 			return (int)(t - new DateTime(1970, 1, 1)).TotalSeconds;
@@ -112,7 +115,11 @@ namespace ServerStandIn {
 			foreach (var q in ReadForm(ctx.Request.Url.Query.TrimStart('?'))) form[q.Key] = q.Value;
 			string[] path = ctx.Request.Url.AbsolutePath.Trim('/').Split('/');
 			JObject answer;
-			lock (gate) answer = Route(path[0], path.Skip(1).ToArray(), form);
+			long sent;
+			lock (gate) {
+				if (long.TryParse(ctx.Request.Headers["X-Game-Clock"], out sent) && new DateTime(1970, 1, 1).AddSeconds(sent) > gameClock) gameClock = new DateTime(1970, 1, 1).AddSeconds(sent);
+				answer = Route(path[0], path.Skip(1).ToArray(), form);
+			}
 			var bytes = Encoding.UTF8.GetBytes(answer.ToString(Newtonsoft.Json.Formatting.None));
 			ctx.Response.ContentType = "application/json";
 			ctx.Response.ContentLength64 = bytes.Length;

@@ -20,6 +20,11 @@ namespace UnityEngine {
 		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static int frameCount { get; private set; }
 
+		// The wall clock of this run: its start, plus the game time that has passed (not a Unity member;
+		// WWW sends it so a server stand-in elsewhere keeps the game's pace).
+		public static readonly DateTime startedUtc = DateTime.UtcNow;
+		public static DateTime clockUtc { get { return startedUtc.AddSeconds(realtimeSinceStartup); } }
+
 		internal static void Advance(float step) {
 			unscaledDeltaTime = step;
 			unscaledTime += step;
