@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -9,14 +10,14 @@ using Xunit;
 // J23 (market, store purchases, gift codes) and J24 (daily rewards, promotions), played by an existing
 // player who logs in; the server stand-in runs in the test, so the test can see what it keeps.
 public class MarketTests {
-	static GameServer Server(out User user, int gold, int crystal, int xp = 0) {
+	static GameServer Server(out User user, int gold, int crystal, int xp = 0, int caps = 0) {
 		var probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
 		var server = new GameServer(port).Start();
 		user = new User { username = "merchant", password = "pw", email = "m@example.com" };
-		GameServer.TakeFullData(user, JObject.Parse(@"{'profile':{'sId':1},'inventory':{'sId':1},'missions':{'sId':1,'mC':[2,3],'aM':[]},
+		GameServer.TakeFullData(user, JObject.Parse(@"{'profile':{'sId':1},'inventory':{'sId':1,'i':[" + string.Join(",", System.Linq.Enumerable.Range(0, caps).Select(i => "{'in':" + i + ",'it':300,'a':1}")) + @"]},'missions':{'sId':1,'mC':[2,3],'aM':[]},
 			'village':{'sId':1,'b':[{'__type':'Freezer\\data\\village\\VillageBuildingDef','id':0,'l':0,'lNL':0,'status':{'type':'Idle'}},
 				{'__type':'Freezer\\data\\village\\TrainingCampDef','id':3,'l':0,'lNL':0,'status':{'type':'Idle'},
 				'heldIndTroops':[{'__type':'Freezer\\data\\units\\UnitIndDef','uT':'Soldier','id':1,'n':'Bo','l':1}]}]},
@@ -110,20 +111,23 @@ public class MarketTests {
 	}
 
 	[Fact]
-	public void TheMarketsChecksOfferGoldForCrystalsAskForCrystalsAndRefuseUnmetRequirements() {
+	public void TheMarketsChecksOfferGoldForCrystalsAskForCrystalsAndRefuseUnmetRequirementsAndAFullInventory() {
 		User user;
-		using (var server = Server(out user, 10, 3))
+		// 19 of the 20 slots are taken: the potion takes the last
+		using (var server = Server(out user, 10, 3, caps: 19))
 		using (var run = LogIn(server)) {
 			string output = run.Finish("tap merchantsButton", "tap itemPrefab(Clone)#1/purchaseButton/inputElement", "show", "tap buyButton", "show", "wait 2",
 				"tap gearTab/inputElement", "tap itemPrefab(Clone)#2/purchaseButton/inputElement", "show", "tap crystalButton1/inputElement", "wait 2", "show",
 				"tap closeButton", "tap itemPrefab(Clone)#3/purchaseButton/inputElement", "show",
-				"tap button1", "tap giftCodeTab/inputElement", "type nameText WELCOME", "tap redeemButton", "wait 2");
+				"tap button1", "tap giftCodeTab/inputElement", "type nameText WELCOME", "tap redeemButton", "wait 2",
+				"tap plantsTab/inputElement", "tap itemPrefab(Clone)#1/purchaseButton/inputElement", "show");
 			Assert.Contains("goldAmount/mainLabel: 5", After(output, "tap itemPrefab(Clone)#1/purchaseButton/inputElement"));
 			Assert.Contains("ITEM PURCHASED!", After(output, "tap buyButton"));
 			Assert.Contains("You need 8 more Crystals to buy a Iron Sword", After(output, "tap itemPrefab(Clone)#2/purchaseButton/inputElement"));
 			Assert.Contains("window NotEnoughCrystal2Menu", After(output, "tap crystalButton1/inputElement"));
 			Assert.Contains("titleLabel: NOT YET!", After(output, "tap itemPrefab(Clone)#3/purchaseButton/inputElement"));
-			// 1 crystal bought 5 gold, the potion took 15
+			Assert.Contains("titleLabel: NO ROOM!", After(output, "tap plantsTab/inputElement"));
+			// 1 crystal bought 5 gold, the potion took 15, the gift code gave 50
 			Assert.Equal(2, user.crystal);
 			Assert.Equal(50, user.gold);
 		}
