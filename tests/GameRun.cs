@@ -50,6 +50,28 @@ public sealed class GameRun : IDisposable {
 		throw new TimeoutException("no '" + text + "' in:\n" + Output);
 	}
 
+	// What `show` prints now (the next command's echo marks its end).
+	public string Show() {
+		int from = Output.Length;
+		Do("show", "wait 0");
+		string shown = WaitFor("> wait 0", 120, from);
+		return Output.Substring(from, Output.Length - from - shown.Length);
+	}
+
+	// A returning player logs in through Options and Login, then closes what pops up on the Map
+	// (news, dialogues, a level-up), as a player would before doing anything else.
+	public GameRun LogIn(string name, string password) {
+		Do("wait 3", "tap button1", "tap settingsButton", "tap loginButton", "type usernameText " + name, "type passwordText " + password, "tap confirmButton", "wait 5");
+		for (int i = 0; i < 8; i++) {
+			string shown = Show();
+			if (shown.Contains("window NewsItemMenu")) Do("tap okButton");
+			else if (shown.Contains("window DialogueMenu")) Do("tap button1");
+			else if (shown.Contains("window LevelUpMenu")) Do("tap closeButton");
+			else break;
+		}
+		return this;
+	}
+
 	// Runs the commands to the end of the run and gives everything it printed.
 	public string Finish(params string[] commands) {
 		Do(commands);
