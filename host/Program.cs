@@ -2,7 +2,8 @@
 // typed commands in place of the screen and touch:
 //   show              the open windows, with the text of their text meshes and the names to tap
 //   tap NAME          a touch (down then up) on the InputElement of the object NAME (a path of names
-//                     where leaf names repeat, e.g. barracks/inputElement)
+//                     where leaf names repeat, e.g. barracks/inputElement); an object of the world with
+//                     none is touched where the main camera shows it
 //   type NAME TEXT    text into the text input on NAME
 //   wait SECONDS      run frames
 //   quit
@@ -109,8 +110,17 @@ static class Host {
 	}
 
 	// A touch as CameraInputHandler delivers it after its ray cast: down, then up on the same element.
+	// An object of the world with no InputElement of its own is touched where the main camera shows it
+	// (Input.mousePosition), and the camera's own InputElement takes the touch.
 	static void Tap(GameObject go) {
 		var element = go.GetComponents<MonoBehaviour>().FirstOrDefault(m => Is(m, "InputElement"));
+		if (element == null && Camera.main != null) {
+			var collider = go.GetComponents<Collider>().FirstOrDefault();
+			Vector3 point = Camera.main.WorldToScreenPoint(collider != null ? collider.bounds.center : go.transform.position);
+			element = Camera.main.GetComponents<MonoBehaviour>().FirstOrDefault(m => Is(m, "InputElement"));
+			if (element != null && point.z <= 0f) throw new Exception(go.name + " is not in view");
+			Input.mousePosition = point;
+		}
 		if (element == null) throw new Exception(go.name + " has no InputElement");
 		var inputType = Prefabs.FindType("MouseInput");
 		object input = Activator.CreateInstance(inputType, 0, null);

@@ -325,12 +325,36 @@ namespace UnityEngine {
 		public float length { get { return 1f; } }
 	}
 
+	// One animation the controller plays while a bool parameter is set: the events it sends, by name, to
+	// the Animator's object at their times in the clip, over and over while the bool stays set.
+	[Serializable]
+	public class AnimatorClip {
+		public string param = "";
+		public float length = 1f;
+		public bool loop = true;
+		public List<AnimatorEvent> events = new List<AnimatorEvent>();
+		[NonSerialized] internal float time = -1f;
+	}
+
+	[Serializable]
+	public class AnimatorEvent {
+		public float time;
+		public string name = "";
+	}
+
+	// The animation controller: it keeps the parameters the game sets; what the editor's controller would
+	// do with them comes from view data (Views/Animator.json): root motion moves the object forward at
+	// rootMotionSpeed metres a second times the "Speed" parameter, and each clip sends its events while
+	// its bool is set. Played at Animator.speed.
 	public class Animator : Behaviour {
 		readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
+		static readonly List<Animator> live = new List<Animator>();
 		public float speed { get; set; } = 1f;
 		public AnimatorCullingMode cullingMode { get; set; }
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-		public bool applyRootMotion { get; set; }
+		public bool applyRootMotion { get; set; } = true;
+		public float rootMotionSpeed;
+		public List<AnimatorClip> clips = new List<AnimatorClip>();
 
 		public static int StringToHash(string name) {
 			unchecked {
@@ -342,12 +366,12 @@ namespace UnityEngine {
 
 		public void SetBool(string name, bool value) { parameters[StringToHash(name)] = value; }
 		public void SetBool(int id, bool value) { parameters[id] = value; }
-		public bool GetBool(string name) { object v; return parameters.TryGetValue(StringToHash(name), out v) && (bool)v; }
-		public bool GetBool(int id) { object v; return parameters.TryGetValue(id, out v) && (bool)v; }
+		public bool GetBool(string name) { object v; return parameters.TryGetValue(StringToHash(name), out v) && v is bool && (bool)v; }
+		public bool GetBool(int id) { object v; return parameters.TryGetValue(id, out v) && v is bool && (bool)v; }
 		public void SetFloat(string name, float value) { parameters[StringToHash(name)] = value; }
 		public void SetFloat(int id, float value) { parameters[id] = value; }
 		public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(name, value); }
-		public float GetFloat(string name) { object v; return parameters.TryGetValue(StringToHash(name), out v) ? (float)v : 0f; }
+		public float GetFloat(string name) { object v; return parameters.TryGetValue(StringToHash(name), out v) && v is float ? (float)v : 0f; }
 		public void SetInteger(string name, int value) { parameters[StringToHash(name)] = value; }
 		public void SetTrigger(string name) { parameters[StringToHash(name)] = true; }
 		public void ResetTrigger(string name) { parameters.Remove(StringToHash(name)); }
@@ -356,6 +380,58 @@ namespace UnityEngine {
 		public void Play(string stateName, int layer) { }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
+
+		void OnEnable() { if (!live.Contains(this)) live.Add(this); }
+		void OnDisable() { live.Remove(this); }
+
+		// The engine plays every enabled animator once a frame, after the scripts' Update. Root motion of an
+		// object on a non-kinematic rigidbody goes with the physics step instead, as Unity moves it there.
+		internal static void StepAll(float deltaTime) {
+			foreach (var a in live.ToArray()) {
+				if (IsNull(a) || !a.isActiveAndEnabled) continue;
+				if (!a.OnDynamicBody()) a.RootMotion(deltaTime * a.speed);
+				a.Step(deltaTime * a.speed);
+			}
+		}
+
+		internal static void FixedStepAll(float deltaTime) {
+			foreach (var a in live.ToArray()) {
+				if (!IsNull(a) && a.isActiveAndEnabled && a.OnDynamicBody()) a.RootMotion(deltaTime * a.speed);
+			}
+		}
+
+		bool OnDynamicBody() {
+			var body = gameObject.FindOwn(typeof(Rigidbody)) as Rigidbody;
+			return body != null && !body.isKinematic;
+		}
+
+		void RootMotion(float dt) {
+			if (applyRootMotion && rootMotionSpeed > 0f) {
+				float s = GetFloat("Speed");
+				if (s > 0f) transform.position += transform.forward * (s * rootMotionSpeed * dt);
+			}
+		}
+
+		void Step(float dt) {
+			foreach (var clip in clips) {
+				if (!GetBool(clip.param)) {
+					clip.time = -1f;
+					continue;
+				}
+				if (clip.time < 0f) clip.time = 0f;
+				else if (clip.time >= clip.length) continue;
+				float from = clip.time, to = clip.time + dt;
+				foreach (var e in clip.events) {
+					if (e.time >= from && e.time < to) {
+						gameObject.SendMessage(e.name, SendMessageOptions.DontRequireReceiver);
+						if (IsNull(this) || !GetBool(clip.param)) break;
+					}
+				}
+				if (clip.time < 0f) continue;
+				clip.time = to;
+				if (clip.loop && clip.time >= clip.length) clip.time -= clip.length;
+			}
+		}
 	}
 
 	public class AnimationState {
@@ -564,17 +640,16 @@ namespace UnityEngine {
 		public Vector3 relativeVelocity { get; set; }
 	}
 
-	// Ray casts against the colliders of the active objects; nothing moves by physics here.
+	// Ray casts against the colliders of the active objects; nothing moves by physics here (Simulation tells overlaps).
 	public static class Physics {
-		static readonly HashSet<long> ignoredLayers = new HashSet<long>();
 		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
 		public const int DefaultRaycastLayers = -5;
 		public const int AllLayers = -1;
 
-		public static void IgnoreCollision(Collider a, Collider b) { }
-		public static void IgnoreCollision(Collider a, Collider b, bool ignore) { }
-		public static void IgnoreLayerCollision(int a, int b) { ignoredLayers.Add(((long)a << 32) | (uint)b); }
-		public static void IgnoreLayerCollision(int a, int b, bool ignore) { if (ignore) IgnoreLayerCollision(a, b); }
+		public static void IgnoreCollision(Collider a, Collider b) { Simulation.IgnorePair(a, b, true); }
+		public static void IgnoreCollision(Collider a, Collider b, bool ignore) { Simulation.IgnorePair(a, b, ignore); }
+		public static void IgnoreLayerCollision(int a, int b) { Simulation.IgnoreLayers(a, b, true); }
+		public static void IgnoreLayerCollision(int a, int b, bool ignore) { Simulation.IgnoreLayers(a, b, ignore); }
 
 		public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, Mathf.Infinity, DefaultRaycastLayers); }
 		public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray, distance, DefaultRaycastLayers); }

@@ -286,6 +286,8 @@ namespace UnityEngine {
 
 		// --- the frame ---
 
+		static float fixedTimeLeft;
+
 		public static void Frame() {
 			Time.Advance(FrameStep);
 			var list = behaviours.ToArray();
@@ -293,6 +295,18 @@ namespace UnityEngine {
 				if (Object.IsNull(b) || b.started || !b.isActiveAndEnabled) continue;
 				b.started = true;
 				CallMessage(b, "Start");
+			}
+			// The fixed steps due in this frame's game time: FixedUpdate, then the physics step.
+			fixedTimeLeft += Time.deltaTime;
+			while (Time.fixedDeltaTime > 0f && fixedTimeLeft >= Time.fixedDeltaTime) {
+				fixedTimeLeft -= Time.fixedDeltaTime;
+				Time.inFixedStep = true;
+				foreach (var b in behaviours.ToArray()) {
+					if (!Object.IsNull(b) && b.started && b.isActiveAndEnabled) CallMessage(b, "FixedUpdate");
+				}
+				Time.inFixedStep = false;
+				Animator.FixedStepAll(Time.fixedDeltaTime);
+				Simulation.Step();
 			}
 			foreach (var b in list) {
 				if (!Object.IsNull(b) && b.started && b.isActiveAndEnabled) CallMessage(b, "Update");
@@ -309,6 +323,7 @@ namespace UnityEngine {
 			foreach (var c in coroutines.ToArray()) {
 				if (Ready(c)) Step(c);
 			}
+			Animator.StepAll(Time.deltaTime);
 			foreach (var b in list) {
 				if (!Object.IsNull(b) && b.started && b.isActiveAndEnabled) CallMessage(b, "LateUpdate");
 			}

@@ -14,6 +14,7 @@ namespace UnityEngine {
 		internal bool standIn;      // made in place of an editor-made prefab: carries what the game asks for
 		internal bool keepOnLoad;
 		internal string sceneName;
+		internal HashSet<Type> lacks;  // what the editor-made prefab does not carry: never supplied
 		Transform transformValue;
 
 		public GameObject() : this("New Game Object") { }
@@ -101,8 +102,12 @@ namespace UnityEngine {
 		// A stand-in for an editor-made prefab carries every component the game asks it for.
 		internal Component FindOrSupply(Type type) {
 			var c = FindOwn(type);
-			if (c == null && standIn && Prefabs.CanSupply(type)) c = AddComponent(type);
+			if (c == null && Supplies(type)) c = AddComponent(type);
 			return c;
+		}
+
+		internal bool Supplies(Type type) {
+			return standIn && Prefabs.CanSupply(type) && (lacks == null || !lacks.Any(t => t.IsAssignableFrom(type)));
 		}
 
 		public T GetComponent<T>() {
@@ -149,7 +154,7 @@ namespace UnityEngine {
 
 		public Component GetComponentInChildren(Type type, bool includeInactive) {
 			var c = InChildren(type, includeInactive).FirstOrDefault();
-			if (c == null && standIn && Prefabs.CanSupply(type)) c = AddComponent(type);
+			if (c == null && Supplies(type)) c = AddComponent(type);
 			return c;
 		}
 
@@ -167,7 +172,7 @@ namespace UnityEngine {
 
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive) {
 			var list = InChildren(type, includeInactive).ToArray();
-			if (list.Length == 0 && standIn && Prefabs.CanSupply(type)) list = new[] { AddComponent(type) };
+			if (list.Length == 0 && Supplies(type)) list = new[] { AddComponent(type) };
 			return list;
 		}
 
@@ -180,7 +185,7 @@ namespace UnityEngine {
 				var c = t.gameObject.FindOwn(type);
 				if (c != null) return c;
 			}
-			return standIn && Prefabs.CanSupply(type) ? AddComponent(type) : null;
+			return Supplies(type) ? AddComponent(type) : null;
 		}
 
 		public T[] GetComponentsInParent<T>() {

@@ -36,7 +36,18 @@ namespace UnityEngine {
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializable(t.GetGenericArguments()[0], depth + 1);
 			if (t.IsGenericType || t.IsInterface || t.IsAbstract) return false;
 			if (t.IsValueType) return t.Namespace == "UnityEngine" || t.IsSerializable;
-			return t.IsSerializable && t.GetConstructor(Type.EmptyTypes) != null;
+			return t.IsSerializable && (t.GetConstructor(Type.EmptyTypes) != null || DefaultsCtor(t) != null);
+		}
+
+		// A constructor that can be called with no arguments: all its parameters have defaults.
+		static ConstructorInfo DefaultsCtor(Type t) {
+			return t.GetConstructors().FirstOrDefault(c => c.GetParameters().Length > 0 && c.GetParameters().All(p => p.IsOptional));
+		}
+
+		// A new serialized object: by its parameterless constructor, or one whose parameters all have defaults.
+		internal static object New(Type t) {
+			var ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null ? DefaultsCtor(t) : null;
+			return ctor != null ? ctor.Invoke(ctor.GetParameters().Select(p => p.DefaultValue).ToArray()) : Activator.CreateInstance(t, true);
 		}
 
 		static bool IsPlainClass(Type t) {
@@ -57,7 +68,7 @@ namespace UnityEngine {
 				else if (t.IsArray) f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
 				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(t));
 				else if (IsPlainClass(t)) {
-					var v = Activator.CreateInstance(t, true);
+					var v = New(t);
 					InitFields(v, depth + 1);
 					f.SetValue(o, v);
 				}
@@ -68,6 +79,16 @@ namespace UnityEngine {
 		internal static void Copy(object from, object to, Dictionary<Object, Object> map) {
 			foreach (var f in Fields(from.GetType())) {
 				f.SetValue(to, CopyValue(f.GetValue(from), f.FieldType, map, 0));
+			}
+		}
+
+		// The engine's own components keep their settings (a collider's size, a rigidbody's mass) in properties.
+		internal static void CopyProperties(object from, object to, Dictionary<Object, Object> map) {
+			for (var t = from.GetType(); t != null && t != typeof(Component) && t != typeof(Behaviour); t = t.BaseType) {
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if (!f.Name.EndsWith("k__BackingField") || !IsSerializable(f.FieldType, 0) || f.FieldType.IsArray) continue;
+					f.SetValue(to, CopyValue(f.GetValue(from), f.FieldType, map, 0));
+				}
 			}
 		}
 
@@ -92,7 +113,7 @@ namespace UnityEngine {
 				return dst;
 			}
 			if (IsPlainClass(v.GetType()) && depth < 6) {
-				var copy = Activator.CreateInstance(v.GetType(), true);
+				var copy = New(v.GetType());
 				foreach (var f in Fields(v.GetType())) f.SetValue(copy, CopyValue(f.GetValue(v), f.FieldType, map, depth + 1));
 				return copy;
 			}
@@ -112,6 +133,7 @@ namespace UnityEngine {
 			var copy = CloneTree(source, map, pairs);
 			foreach (var p in pairs) {
 				Serialization.Copy(p.Key, p.Value, map);
+				if (p.Key.GetType().Namespace == "UnityEngine") Serialization.CopyProperties(p.Key, p.Value, map);
 				var b = p.Key as Behaviour;
 				if (b != null && !b.enabled) ((Behaviour)p.Value).enabled = false;
 			}
@@ -126,6 +148,7 @@ namespace UnityEngine {
 		static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map, List<KeyValuePair<Component, Component>> pairs) {
 			var dst = new GameObject(src.name, true);
 			dst.standIn = src.standIn;
+			dst.lacks = src.lacks;
 			dst.layer = src.layer;
 			dst.tag = src.tag;
 			dst.isStatic = src.isStatic;

@@ -10,7 +10,10 @@ using System.Text.Json;
 namespace UnityEngine {
 	public static class Time {
 		public static float time { get; private set; }
-		public static float deltaTime { get; private set; }
+		static float frameDeltaTime;
+		internal static bool inFixedStep;
+		// Within FixedUpdate, as in Unity, deltaTime is the fixed step.
+		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDeltaTime; } private set { frameDeltaTime = value; } }
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
@@ -247,7 +250,8 @@ namespace UnityEngine {
 		public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException("index"); }
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static bool multiTouchEnabled { get; set; }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		// Where the last touch was: the host sets it when it taps a point of the world.
+		public static Vector3 mousePosition { get; set; }
 		public static string inputString { get { return ""; } }
 		public static bool anyKey { get { return false; } }
 		public static bool anyKeyDown { get { return false; } }
