@@ -25,7 +25,7 @@ public class SocialTests {
 				{""__type"": ""Freezer\\data\\village\\TrainingCampDef"", ""id"": 3, ""l"": 0, ""lNL"": 0, ""heldIndTroops"": [{""__type"": ""Freezer\\data\\units\\UnitIndDef"", ""uT"": ""Soldier"", ""id"": 7, ""n"": ""Rolf"", ""l"": 1}]}]},
 			""inventory"": {""sId"": 1, ""i"": [{""in"": 0, ""it"": 300, ""a"": 1}, {""in"": 1, ""it"": 401, ""a"": 1}, {""in"": 2, ""it"": 402, ""a"": 1}, {""in"": 3, ""it"": 650, ""a"": 2}, {""in"": 4, ""it"": 600, ""a"": 1}]},
 			""missions"": {""sId"": 1, ""mC"": [1, 2]},
-			""profile"": {""sId"": 1, ""lRN"": 99, ""h"": {""__type"": ""Freezer\\data\\hero\\HeroDef"", ""helmetId"": 0, ""weaponId"": 1}},
+			""profile"": {""sId"": 1, ""lRN"": 99, ""lXP"": " + (xp < 100 ? 1 : 2) + @", ""h"": {""__type"": ""Freezer\\data\\hero\\HeroDef"", ""helmetId"": 0, ""weaponId"": 1}},
 			""stats"": {""sId"": 1, ""aR"": {""tr"": " + trophies + @", ""a"": " + trophies / 10 + @"}},
 			""resources"": {""g"": 100, ""c"": 5, ""xp"": " + xp + @"},
 			""defences"": {""d"": {""a"": {""sId"": 1, ""r"": ""a"", ""l"": 0, ""d"": {""p"": [], ""s"": [{""id"": ""Start"", ""seed"": 1}]}}}}}"));
@@ -34,9 +34,11 @@ public class SocialTests {
 		return user;
 	}
 
+	// The player logs in and closes what pops up (a level-up, the elders' gift).
 	static GameRun LogIn(GameServer server, string name) {
-		var run = new GameRun(server: "http://127.0.0.1:" + server.port);
-		return run.Do("wait 3", "tap button1", "tap settingsButton", "tap loginButton", "type usernameText " + name, "type passwordText secret", "tap confirmButton", "wait 5");
+		var run = new GameRun(server: "http://127.0.0.1:" + server.port).LogIn(name, "secret");
+		if (run.Show().Contains("window AlertMenu")) run.Do("tap button2");
+		return run;
 	}
 
 	// Logs the player in, runs the commands, and gives the output from the login on.
@@ -71,10 +73,10 @@ public class SocialTests {
 	[Fact]
 	public void AlliancesAreCreatedJoinedRunAndLeft() {
 		using (var server = NewServer()) {
-			var a = Player(server, "Ash", 30);
+			var a = Player(server, "Ash", 30, 150);
 			Player(server, "Birch", 20);
 			Player(server, "Cedar", 10);
-			// A creates an open alliance; B's first name is taken, then B creates one that takes requests.
+			// A (a level 2 hero) creates an open alliance; B's first name is taken, then B creates one that takes requests.
 			string output = Play(server, "Ash", "tap guildButton", "wait 2", "tap createTab/inputElement",
 				"type nameInputText Oak Guard", "type descriptionInputText We guard the oaks", "tap createButton", "wait 4", "show created");
 			Assert.Contains("infoPanel/leaderContentLabel: Ash", Seen(output, "created"));
@@ -126,7 +128,7 @@ public class SocialTests {
 			Assert.Contains("bodyLabel: PURCHASED\n FOR GUILD!", Seen(output, "bought"));
 			Assert.DoesNotContain("window GuildMemberInfoAdminMenu", Seen(output, "kicked"));
 			Assert.Equal(5, server.guilds["Oak Guard"].shards);
-			Assert.Contains(a.Part("in")["i"], i => (int)i["it"] == 301);
+			Assert.Contains(a.Part("in")["i"], i => (int)i["it"] == 302);
 			Assert.Equal("", server.AllianceOf(server.users["Cedar"]));
 			// B approves C's request; C leaves, asks again and is turned down.
 			output = Play(server, "Birch", Steps("tap guildButton", "wait 2", "tap membersTab/inputElement", "wait 1", "tap pendingTab/inputElement", "wait 2",
