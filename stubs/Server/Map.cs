@@ -84,10 +84,10 @@ namespace ServerStandIn {
 			return new JObject { ["defence"] = defence };
 		}
 
-		// Each expedition the client says is over: still running (Pending), ambushed when its troops'
-		// levels add up to less than the expedition's level, else a success: the troops come back (one
-		// level up while below the Barracks' level), the carried item is used up for a bonus item, and
-		// the loot sack holds gold by level and troops. A region b expedition upgrades the mine's gate.
+		// Each expedition the client says is over: still running (Pending); ambushed when its troops'
+		// levels and carried items add up to less than the expedition's level; else a success: the troops
+		// come back (one level up while below the Barracks' level), the carried item is used up for a bonus
+		// item, and the loot sack holds gold by level and troops. A region b expedition upgrades the gate.
 		[Command("game.completeExpeditions")]
 		JObject CompleteExpeditions(Request req) {
 			var user = LoggedIn(req);
@@ -111,7 +111,7 @@ namespace ServerStandIn {
 					continue;
 				}
 				int level = (int?)info["l"] ?? 1;
-				if (troops.Sum(t => ((int?)t["l"] ?? 0) + 1) < level) {
+				if (troops.Sum(t => ((int?)t["l"] ?? 0) + 1) + items.Count < level) {
 					result["t"] = "Ambush";
 					continue;
 				}
