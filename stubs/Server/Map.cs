@@ -84,10 +84,11 @@ namespace ServerStandIn {
 			return new JObject { ["defence"] = defence };
 		}
 
-		// Each expedition the client says is over: still running (Pending); ambushed when its troops'
-		// levels and carried items add up to less than the expedition's level; else a success: the troops
-		// come back (one level up while below the Barracks' level), the carried item is used up for a bonus
-		// item, and the loot sack holds gold by level and troops. A region b expedition upgrades the gate.
+		// Each expedition the client says is over (its own timer, or finished now for crystal): ambushed
+		// when its troops' levels and carried items add up to less than the expedition's level; else a
+		// success: the troops come back (one level up while below the Barracks' level), the carried item
+		// is used up for a bonus item, and the loot sack holds gold by level and troops. A region b
+		// expedition upgrades the mine's gate.
 		[Command("game.completeExpeditions")]
 		JObject CompleteExpeditions(Request req) {
 			var user = LoggedIn(req);
@@ -96,7 +97,7 @@ namespace ServerStandIn {
 			foreach (var exp in (req.GetJson("e")?["exp"] as JArray ?? new JArray()).OfType<JObject>()) {
 				int id = (int?)exp["id"] ?? -1;
 				var region = codex["cWo"]["regions"].OfType<JObject>().FirstOrDefault(r => r["ex"] is JArray && r["ex"].Any(e => (int)e["id"] == id));
-				if (region == null) throw new Refusal(NoSuchLocation, "There is no such Mini Quest running");
+				if (region == null) throw new Refusal(NoSuchLocation, "There is no such Mini Quest");
 				var info = region["ex"].First(e => (int)e["id"] == id);
 				var troops = exp["iT"] as JArray ?? new JArray();
 				var items = exp["sI"] as JArray ?? new JArray();
@@ -106,10 +107,6 @@ namespace ServerStandIn {
 					["bIL"] = new JArray(), ["lSIL"] = new JArray(), ["iDU"] = false, ["dUC"] = 0
 				};
 				results.Add(result);
-				if (Sec(req.now) < ((int?)exp["eT"]?["sec"] ?? 0)) {
-					result["t"] = "Pending";
-					continue;
-				}
 				int level = (int?)info["l"] ?? 1;
 				if (troops.Sum(t => ((int?)t["l"] ?? 0) + 1) + items.Count < level) {
 					result["t"] = "Ambush";

@@ -1,0 +1,158 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Newtonsoft.Json.Linq;
+using ServerStandIn;
+using Xunit;
+
+// J14 (defences), J15 (world map, locations, mines) and J16 (expeditions).
+public class MapDefTests {
+	// A server whose clock runs ahead as the game's does (the host runs frames faster than real time),
+	// so the client's timers, set by the game's time and reset to the server's on each answer, run out.
+	static GameServer NewServer() {
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		var start = DateTime.UtcNow;
+		return new GameServer(port, () => start.AddTicks((DateTime.UtcNow - start).Ticks * 20)).Start();
+	}
+
+	// A returning player past the first quests who owns mine "a" (one Log Wall, its gold full) and a
+	// village: Headquarters, Barracks, a Camp with a Soldier, an Architect; two Health Potions.
+	static User Player(GameServer server, string name) {
+		var user = new User { username = name, password = "secret", dateAdded = DateTime.UtcNow, lastUpdate = DateTime.UtcNow };
+		GameServer.TakeFullData(user, JObject.Parse(@"{
+			""village"":{""sId"":1,""b"":[{""__type"":""Freezer\\data\\village\\VillageBuildingDef"",""id"":0,""l"":0,""lNL"":0},
+				{""__type"":""Freezer\\data\\village\\BarracksDef"",""id"":2,""l"":0,""lNL"":0},
+				{""__type"":""Freezer\\data\\village\\TrainingCampDef"",""id"":3,""l"":0,""lNL"":0,""heldIndTroops"":[{""uT"":""Soldier"",""id"":1,""n"":""Sol"",""l"":0,""lNL"":0}]},
+				{""__type"":""Freezer\\data\\village\\ArchitectDef"",""id"":4,""l"":0,""lNL"":0}]},
+			""profile"":{""sId"":1,""lRN"":99}, ""stats"":{""sId"":1,""aR"":{""t"":2}},
+			""missions"":{""sId"":1,""mC"":[2,3],""aM"":[],""aE"":[],""eC"":0},
+			""inventory"":{""sId"":1,""i"":[{""in"":5,""it"":650,""a"":2,""d"":0,""e"":[]}]},
+			""resources"":{""g"":100,""c"":5,""xp"":0},
+			""defences"":{""d"":{""a"":{""sId"":1,""r"":""a"",""l"":0,""_s"":""Active"",""_lC"":{""sec"":0,""usec"":0},""d"":{""p"":[{""__type"":""Freezer\\data\\defence\\PlaceableDef"",""t"":""LogWall"",""l"":0}],""s"":[{""id"":""Start"",""seed"":1}]}}}}}"));
+		server.users[name] = user;
+		return user;
+	}
+
+	static GameRun LogIn(GameServer server, string name) {
+		var run = new GameRun(server: "http://127.0.0.1:" + server.port);
+		return run.Do("wait 3", "tap button1", "tap settingsButton", "tap loginButton", "type usernameText " + name, "type passwordText secret", "tap confirmButton", "wait 5");
+	}
+
+	// What the last such command printed, up to the next command.
+	static string Last(string output, string command) {
+		string from = output.Substring(output.LastIndexOf("> " + command));
+		int end = from.IndexOf("\n> ");
+		return end < 0 ? from : from.Substring(0, end);
+	}
+
+	// J15: a locked region says what unlocks it; region a shows its locations and the mine, whose
+	// gold goes into the village and which levels up through the interval; the server keeps the mine.
+	[Fact]
+	public void TheMapShowsRegionsAndLocationsAndTheMineCollectsAndLevelsUp() {
+		using (var server = NewServer()) {
+			var user = Player(server, "miner");
+			using (var run = LogIn(server, "miner")) {
+				string output = run.Finish("tap regionB/inputElement", "show locked", "tap button1",
+					"tap regionA/inputElement", "wait 2", "tap button1", "tap locationIconPrefab(Clone)/inputElement", "show location", "tap closeButton",
+					"tap myDefenceIconPrefab(Clone)/inputElement", "tap collectButton", "tap myDefenceIconPrefab(Clone)/inputElement", "tap levelButton", "show info",
+					"tap upgradeButton", "tap closeButton", "wait 25", "show levelup", "tap closeButton", "wait 31");
+				Assert.Contains("titleLabel: THREKHELD", Last(output, "show locked"));
+				Assert.Contains("Unlocks at Headquarters L2", Last(output, "show locked"));
+				Assert.Contains("window LocationInfoMenu\n  titleLabel: BANDIT CAMP", Last(output, "show location"));
+				Assert.Contains("titleLabel: MERILAS MINE\n  levelLabel: 1", Last(output, "show info"));
+				Assert.Contains("subLabel: Your Merilas Gold mine is now Level 2!", Last(output, "show levelup"));
+				Assert.DoesNotContain("! Exception", output);
+			}
+			// 100 Gold collected from the full mine, 20 spent on the upgrade; the mine came back as o_uD3_de.
+			Assert.Equal(180, user.gold);
+			Assert.Equal(1, (int)user.defences["a"]["l"]);
+		}
+	}
+
+	// J14 sync: a mine the server holds newer (another device levelled it up) comes back as i_uD3_d and
+	// replaces the client's; the client's next change goes out as o_uD3_de on top of it.
+	[Fact]
+	public void AMineNewerOnTheServerComesBackAndTheNextChangeGoesOnTop() {
+		using (var server = NewServer()) {
+			var user = Player(server, "twin");
+			using (var run = LogIn(server, "twin")) {
+				run.Do("show logged-in").WaitFor("> show logged-in");
+				var mine = user.defences["a"];
+				mine["l"] = 2;
+				mine["sId"] = (int)mine["sId"] + 1;
+				string output = run.Finish("wait 31", "tap regionA/inputElement", "wait 2", "tap button1",
+					"tap myDefenceIconPrefab(Clone)/inputElement", "tap collectButton", "tap myDefenceIconPrefab(Clone)/inputElement", "tap levelButton", "show info", "wait 31");
+				Assert.Contains("titleLabel: MERILAS MINE\n  levelLabel: 3", Last(output, "show info"));
+				Assert.DoesNotContain("! Exception", output);
+			}
+			// The collect changed the level 3 mine (sync id 3) and brought its 400 Gold.
+			Assert.Equal(2, (int)user.defences["a"]["l"]);
+			Assert.Equal(3, (int)user.defences["a"]["sId"]);
+			Assert.Equal(500, user.gold);
+		}
+	}
+
+	// J15 looted rule: looted is what the server's mine stats say (mS.a.iL); repairing asks the server
+	// (game.repairMine), whose stats answer clears it, and the mine goes back to collecting.
+	[Fact]
+	public void ALootedMineIsRepairedByTheServersStats() {
+		using (var server = NewServer()) {
+			var user = Player(server, "looted");
+			user.Part("st")["mS"] = new JObject { ["a"] = new JObject { ["re"] = "a", ["iL"] = true } };
+			using (var run = LogIn(server, "looted")) {
+				string output = run.Finish("show looted", "tap okButton", "tap myDefenceIconPrefab(Clone)/inputElement", "show broken",
+					"tap repairButton", "wait 2", "show repaired", "wait 31");
+				Assert.Contains("window MineLootedAlertMenu\n  titleLabel: MERILAS LOOTED!", Last(output, "show looted"));
+				Assert.Contains("myDefenceIconPrefab(Clone)/repairButton", Last(output, "show broken"));
+				Assert.DoesNotContain("myDefenceIconPrefab(Clone)/collectButton", Last(output, "show broken"));
+				Assert.Contains("myDefenceIconPrefab(Clone)/collectButton", Last(output, "show repaired"));
+				Assert.DoesNotContain("myDefenceIconPrefab(Clone)/repairButton", Last(output, "show repaired"));
+				Assert.DoesNotContain("! Exception", output);
+			}
+			Assert.False((bool)user.Part("st")["mS"]["a"]["iL"]);
+			Assert.Equal("Shielded", (string)user.defences["a"]["_s"]);
+		}
+	}
+
+	// J16: a Mini Quest needs a troop; sent with a troop and a potion and finished now for crystal, it
+	// comes back through the interval (game.completeExpeditions) with loot and a bonus item, and the
+	// troop returns to the Camp; sent without the potion the troop is ambushed.
+	[Fact]
+	public void AnExpeditionWithATroopAndAnItemBringsLootAndTheTroopBack() {
+		using (var server = NewServer()) {
+			var user = Player(server, "explorer");
+			using (var run = LogIn(server, "explorer")) {
+				string output = run.Finish("tap regionA/inputElement", "wait 2", "tap button1",
+					"tap expeditionIconPrefab(Clone)/inputElement", "tap startButton", "show no-troop", "tap button1",
+					"tap unitSlots/Container/itemPrefab(Clone)/inputElement", "tap assignButton",
+					"tap itemSlots/Container/itemPrefab(Clone)/inputElement", "show items", "tap itemListPanel/itemContainer/itemPrefab(Clone)/inputElement",
+					"tap startButton", "show started", "tap startButton", "tap button2", "wait 2", "tap expeditionIconPrefab(Clone)/inputElement", "show result",
+					"tap okButton", "tap okButton", "wait 31", "show collected",
+					"tap expeditionIconPrefab(Clone)/inputElement", "tap unitSlots/Container/itemPrefab(Clone)/inputElement", "tap assignButton",
+					"tap startButton", "tap startButton", "tap button2", "wait 2", "tap expeditionIconPrefab(Clone)/inputElement", "show ambushed", "tap button1", "wait 31");
+				Assert.Contains("bodyLabel: You need to assign troops to be able to start the Quest!", Last(output, "show no-troop"));
+				Assert.Contains("window ExpeditionInstanceMenu\n  titleLabel: BERRY HUNT", Last(output, "show started"));
+				string result = Last(output, "show result");
+				Assert.Contains("window ExpeditionResultMenu\n  titleLabel: MINI QUEST", result);
+				Assert.Contains("itemsGrid/Container/itemPrefab(Clone)/resourceAmountLabel: 20", result);
+				Assert.Contains("troopsGrid/Container/itemPrefab(Clone)/nameLabel: SOL", result);
+				Assert.Contains("window ExpeditionBonusItemMenu\n  itemLabel: Holmwood Sap", result);
+				Assert.Contains("bodyLabel: Your troops were ambushed", Last(output, "show ambushed"));
+				Assert.DoesNotContain("! Exception", output);
+			}
+			// 20 Gold of loot, 2 crystal spent, one potion used, the sap kept; the Soldier lost in the ambush.
+			Assert.Equal(120, user.gold);
+			Assert.Equal(3, user.crystal);
+			var items = user.Part("in")["i"].ToDictionary(i => (int)i["it"], i => (int)i["a"]);
+			Assert.Equal(1, items[650]);
+			Assert.Equal(1, items[600]);
+			var camp = user.Part("vi")["b"].First(b => (int)b["id"] == 3);
+			Assert.Empty(camp["heldIndTroops"]);
+			Assert.Empty(user.Part("mi")["aE"]);
+		}
+	}
+}
