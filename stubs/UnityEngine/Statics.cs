@@ -10,7 +10,10 @@ using System.Text.Json;
 namespace UnityEngine {
 	public static class Time {
 		public static float time { get; private set; }
-		public static float deltaTime { get; private set; }
+		static float frameDeltaTime;
+		internal static bool inFixedStep;
+		// Within FixedUpdate, as in Unity, deltaTime is the fixed step.
+		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDeltaTime; } private set { frameDeltaTime = value; } }
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
@@ -19,6 +22,11 @@ namespace UnityEngine {
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static int frameCount { get; private set; }
+
+		// The wall clock of this run: its start, plus the game time that has passed (not a Unity member;
+		// WWW sends it so a server stand-in elsewhere keeps the game's pace).
+		public static readonly DateTime startedUtc = DateTime.UtcNow;
+		public static DateTime clockUtc { get { return startedUtc.AddSeconds(realtimeSinceStartup); } }
 
 		internal static void Advance(float step) {
 			unscaledDeltaTime = step;
@@ -156,7 +164,7 @@ namespace UnityEngine {
 			var e = message as Exception;
 			inLogCallback = true;
 			try {
-				logCallback(e != null ? e.GetType().Name + ": " + e.Message : message == null ? "Null" : message.ToString(), e != null ? e.StackTrace ?? "" : Environment.StackTrace, type);
+				logCallback(e != null ? e.GetType().Name + ": " + e.Message : message == null ? "Null" : message.ToString(), e != null ? e.StackTrace ?? "" : type == LogType.Log ? "" : Environment.StackTrace, type);
 			}
 			finally { inLogCallback = false; }
 		}
@@ -267,7 +275,8 @@ namespace UnityEngine {
 		public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException("index"); }
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static bool multiTouchEnabled { get; set; }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		// Where the last touch was: the host sets it when it taps a point of the world.
+		public static Vector3 mousePosition { get; set; }
 		public static string inputString { get { return ""; } }
 		public static bool anyKey { get { return false; } }
 		public static bool anyKeyDown { get { return false; } }
