@@ -8,15 +8,12 @@ using Xunit;
 
 // J14 (defences), J15 (world map, locations, mines) and J16 (expeditions).
 public class MapDefTests {
-	// A server whose clock runs ahead as the game's does (the host runs frames faster than real time),
-	// so the client's timers, set by the game's time and reset to the server's on each answer, run out.
 	static GameServer NewServer() {
 		var probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
-		var start = DateTime.UtcNow;
-		return new GameServer(port, () => start.AddTicks((DateTime.UtcNow - start).Ticks * 20)).Start();
+		return new GameServer(port).Start();
 	}
 
 	// A returning player past the first quests who owns mine "a" (one Log Wall, its gold full) and a
@@ -38,8 +35,7 @@ public class MapDefTests {
 	}
 
 	static GameRun LogIn(GameServer server, string name) {
-		var run = new GameRun(server: "http://127.0.0.1:" + server.port);
-		return run.Do("wait 3", "tap button1", "tap settingsButton", "tap loginButton", "type usernameText " + name, "type passwordText secret", "tap confirmButton", "wait 5");
+		return new GameRun(server: "http://127.0.0.1:" + server.port).LogIn(name, "secret");
 	}
 
 	// What the last such command printed, up to the next command.
