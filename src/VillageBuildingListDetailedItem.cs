@@ -86,6 +86,9 @@ public class VillageBuildingListDetailedItem : MonoBehaviour
 				case 9:
 					WindowManager2.GetInstance().OpenWindow<VillageApothecaryMenu>(new VillageApothecaryMenuParams());
 					break;
+				case 8:
+					WindowManager2.GetInstance().OpenWindow<MenagerieMenu>();
+					break;
 				}
 			}
 		}

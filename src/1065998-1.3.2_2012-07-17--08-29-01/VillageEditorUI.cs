@@ -222,7 +222,7 @@ public class VillageEditorUI : MonoBehaviour
 			else if (element == addButton)
 			{
 				GlobalAssetManager.GetInstance().HideHintArrow();
-				WindowManager2.GetInstance().OpenWindow<VillageSelectBuildingMenu>();
+				WindowManager2.GetInstance().OpenWindow<VillageSelectCategoryMenu>();
 				OnOpenVillageWindow();
 			}
 			else if (element == closeButton)

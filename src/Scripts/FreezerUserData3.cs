@@ -17,6 +17,7 @@ public class FreezerUserData3 : IJSONEncodable, IJSONEntity {
 	public FreezerUserData3VillageDef village = new FreezerUserData3VillageDef();
 	public FreezerUserData3ResourcesDef resources = new FreezerUserData3ResourcesDef();
 	public FreezerUserData3StatsDef stats = new FreezerUserData3StatsDef();
+	public MenagerieInventoryDef menagerie = new MenagerieInventoryDef();
 	public Client.Data.Codex.Alliance alliance = new Client.Data.Codex.Alliance (); //mine for alliances
 
 	private List<SubCommand> pendingCommands = new List<SubCommand>();
@@ -84,6 +85,7 @@ public class FreezerUserData3 : IJSONEncodable, IJSONEntity {
 		village = new FreezerUserData3VillageDef();
 		resources = new FreezerUserData3ResourcesDef();
 		stats = new FreezerUserData3StatsDef();
+		menagerie = new MenagerieInventoryDef();
 		alliance = new Client.Data.Codex.Alliance ();
 		pendingCommands.Clear ();
 		processedCommands.Clear ();
@@ -98,6 +100,7 @@ public class FreezerUserData3 : IJSONEncodable, IJSONEntity {
 		json.Get<FreezerUserData3VillageDef> ("village", ref village); 
 		json.Get<FreezerUserData3ResourcesDef> ("resources", ref resources); 
 		json.Get<FreezerUserData3StatsDef> ("stats", ref stats); 
+		json.Get<MenagerieInventoryDef> ("menagerie", ref menagerie); 
 	}
 	
 	public virtual string ConvertToJSON() {
@@ -109,6 +112,7 @@ public class FreezerUserData3 : IJSONEncodable, IJSONEntity {
 		j.Put("resources", resources);
 		j.Put("village", village);
 		j.Put("stats", stats);
+		j.Put("menagerie", menagerie);
 		return j.ConvertToJSON();
 	}
 	#endregion

@@ -62,7 +62,8 @@ namespace ServerStandIn {
 				["missions"] = Part("mi"),
 				["village"] = Part("vi"),
 				["resources"] = Resources(),
-				["stats"] = Part("st")
+				["stats"] = Part("st"),
+				["menagerie"] = Part("me")
 			};
 		}
 
@@ -93,7 +94,7 @@ namespace ServerStandIn {
 		// Takes the whole user data a client sends on registering.
 		public static void TakeFullData(User user, JObject data) {
 			if (data == null) return;
-			var names = new Dictionary<string, string> { { "profile", "pr" }, { "inventory", "in" }, { "missions", "mi" }, { "village", "vi" }, { "stats", "st" } };
+			var names = new Dictionary<string, string> { { "profile", "pr" }, { "inventory", "in" }, { "missions", "mi" }, { "village", "vi" }, { "stats", "st" }, { "menagerie", "me" } };
 			foreach (var n in names) {
 				if (data[n.Key] is JObject) user.parts[n.Value] = (JObject)data[n.Key];
 			}

@@ -80,6 +80,12 @@ public class VillageSelectPlantMenu : Window2
 				t.gameObject.layer = itemContainer.layer;
 			}
 			itemPanel.SetVillageBuildingInfo(info);
+			if (!isLock)
+			{
+				VillageBuildingPreviewPanel_Active placePanel = itemObj.GetComponent<VillageBuildingPreviewPanel_Active>();
+				placePanel.SetVillageBuildingInfo(info);
+				placePanel.OnPlace += HandleOnPlace;
+			}
 			xPos += 60f;
 			curItemCamId++;
 		});

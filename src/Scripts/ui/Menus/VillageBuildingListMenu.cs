@@ -12,12 +12,14 @@ public class VillageBuildingListMenu : Window2 {
     
     public InputElement closeButton;
     public GameObject itemPrefab;
+    public GameObject plantItemPrefab;
     public ScrollArea scrollArea;
     public GameObject itemContainer;
     
     VillageBuildingListMenuParams param;
 
     List<VillageBuildingListDetailedItem> buildingItemList = new List<VillageBuildingListDetailedItem>();
+    List<VillagePlantListDetailedItem> plantItemList = new List<VillagePlantListDetailedItem>();
     
     protected override void Enable()
     {
@@ -50,6 +52,7 @@ public class VillageBuildingListMenu : Window2 {
         base.SetClickEnabled (isEnabled);
         
         buildingItemList.ForEach(obj => { obj.SetEnabled(isEnabled); });
+        plantItemList.ForEach(obj => { obj.SetEnabled(isEnabled); });
     }
     
     private void DrawBuildings()
@@ -61,15 +64,30 @@ public class VillageBuildingListMenu : Window2 {
         // destroy old
         buildingItemList.ForEach(obj => { Destroy(obj.gameObject); });
         buildingItemList.Clear();
+        plantItemList.ForEach(obj => { Destroy(obj.gameObject); });
+        plantItemList.Clear();
         itemContainer.layer = GetScrollingLayer();
         
         ClientManager.client.userData.village.buildings.ForEach(building => {
             
-            GameObject item = Instantiate(itemPrefab) as GameObject;
+            bool isPlant = building.GetInfo().category == Client.Data.Codex.VillageBuildingInfo.Category.Plants;
+            GameObject item = Instantiate(isPlant ? plantItemPrefab : itemPrefab) as GameObject;
             item.transform.parent = itemContainer.transform;
             item.transform.localPosition = new Vector3(startX, curY, 0f);
             item.transform.localScale = Vector3.one;
             
+            if (isPlant)
+            {
+                VillagePlantListDetailedItem plant = item.GetComponent<VillagePlantListDetailedItem>();
+                plant.Init(building);
+                curY -= gapY;
+                foreach (Transform trans in item.GetComponentsInChildren<Transform>(true)) {
+                    trans.gameObject.layer = itemContainer.layer;
+                }
+                plantItemList.Add(plant);
+                return;
+            }
+
             VillageBuildingListDetailedItem script = item.GetComponent<VillageBuildingListDetailedItem>();    
             script.Init(building);
             
@@ -128,6 +146,7 @@ public class VillageBuildingListMenu : Window2 {
         {
             yield return new WaitForSeconds(1f);
             buildingItemList.ForEach(obj => { obj.Refresh(); });
+            plantItemList.ForEach(obj => { obj.Refresh(); });
         }
     }
     

@@ -96,6 +96,7 @@ public class MenagerieMenu : Window2 {
 	#region Opening and Closing
 	
 	override protected IEnumerator ProcessOpen (Window2Params parameters) {
+		pets = ClientManager.client.userData.menagerie.pets;
 		OnOpenComplete();
 		
 		RefreshDisplay();

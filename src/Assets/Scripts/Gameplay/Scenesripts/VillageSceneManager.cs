@@ -19,6 +19,7 @@ public class VillageSceneManager : MonoBehaviour
 	public VillageBuilding storehouse;
 	public VillageBuilding mageTower;
 	public VillageBuilding laboratory;
+	public VillageBuilding menagerie;
 	public VillageEditorInput villageEditorInput;
 	public VillageEditorUI villageEditorUI;
 	public Transform defaultHeroLocation;
@@ -120,6 +121,7 @@ public class VillageSceneManager : MonoBehaviour
 		storehouse.inputElement.inputAction += HandleinputAction;
 		mageTower.inputElement.inputAction += HandleinputAction;
 		laboratory.inputElement.inputAction += HandleinputAction;
+		menagerie.inputElement.inputAction += HandleinputAction;
 		
 		WindowManager2.GetInstance().OnAllWindowsClosed += HandleOnAllWindowsClosed;
 		windowManager = WindowManager2.GetInstance();
@@ -145,6 +147,7 @@ public class VillageSceneManager : MonoBehaviour
 		storehouse.inputElement.inputAction -= HandleinputAction;
 		mageTower.inputElement.inputAction -= HandleinputAction;
 		laboratory.inputElement.inputAction -= HandleinputAction;
+		menagerie.inputElement.inputAction -= HandleinputAction;
 		
 		windowManager.OnAllWindowsClosed -= HandleOnAllWindowsClosed;
 		
@@ -207,6 +210,10 @@ public class VillageSceneManager : MonoBehaviour
 			{
                 WindowManager2.GetInstance().OpenWindow<VillageApothecaryMenu>(new VillageApothecaryMenuParams());
 			}
+			else if(element == menagerie.inputElement)
+			{
+                WindowManager2.GetInstance().OpenWindow<MenagerieMenu>();
+			}
 		}
 	}
 	
@@ -261,6 +268,7 @@ public class VillageSceneManager : MonoBehaviour
         storehouse.gameObject.SetActive(false);
         mageTower.gameObject.SetActive(false);
         laboratory.gameObject.SetActive(false);
+        menagerie.gameObject.SetActive(false);
 	}
 	
 	/// <summary>
@@ -320,6 +328,11 @@ public class VillageSceneManager : MonoBehaviour
 				laboratory.gameObject.SetActive(true);
 				laboratory.Init(buildingDef);
 				laboratory.ApplyDef();
+				break;
+			case 8: // Menagerie
+				menagerie.gameObject.SetActive(true);
+				menagerie.Init(buildingDef);
+				menagerie.ApplyDef();
 				break;
             }
         }
