@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+// J3 village, J4 headquarters, J11 storehouse and gold vault, J12 plants, J13 menagerie: a guest's
+// village, all on the client (a guest buys gold for no crystal, and a guest's gold tops out at 100).
+public class VillageTests {
+	// From the start into the village: the first dialogue, its forest, the village icon and its edit button.
+	static readonly string[] Enter = { "tap button1", "tap regionA/inputElement", "tap myVillageMapIcon/inputElement", "tap editButton", "wait 3" };
+	// A headquarters built (its 5 s run out), then back on the Map with the village icon open.
+	static readonly string[] Headquarters = Enter.Concat(new[] {
+		"tap button1", "tap addButton", "tap buildingsButton", "tap placeButton", "show", "tap buyButton", "wait 2",
+		"tap button1", "wait 5", "tap closeButton", "wait 3", "tap button1", "tap regionA/inputElement", "tap myVillageMapIcon/inputElement" }).ToArray();
+	// The headquarters upgraded to level 2 from the Map's building list, then back in the village.
+	static readonly string[] Level2 = Headquarters.Concat(new[] {
+		"tap buildingsButton", "tap inputElement#1", "tap upgradeButton", "tap confirmUpgradeButton/inputElement", "tap buyButton", "wait 1",
+		"tap finishButton", "tap closeButton", "wait 1", "tap myVillageMapIcon/inputElement", "tap editButton", "wait 3" }).ToArray();
+	// With the armoury the tutorial asks for (the k-th building offered), back to the Map's building list.
+	static string[] ToList(int armoury = 6) {
+		return new[] { "tap addButton", "tap buildingsButton", "tap placeButton#" + armoury, "tap buyButton", "wait 2", "tap closeButton", "wait 3",
+			"tap button1", "tap regionA/inputElement", "tap myVillageMapIcon/inputElement", "tap buildingsButton" };
+	}
+
+	static List<string> Shows(string output) {
+		return output.Split("\n> show\n").Skip(1).Select(s => s.Split("\n> ")[0]).ToList();
+	}
+
+	static List<string> Run(params string[][] steps) {
+		using (var run = new GameRun()) {
+			string output = run.Finish(steps.SelectMany(s => s).ToArray());
+			Assert.DoesNotContain("nothing named", output);
+			return Shows(output);
+		}
+	}
+
+	[Fact]
+	public void BuildListUpgradeCancelAndFinishTheHeadquarters() {
+		var shows = Run(Headquarters, new[] { "tap buildingsButton", "show", "tap inputElement#1", "tap upgradeButton", "tap confirmUpgradeButton/inputElement",
+			"tap buyButton", "wait 1", "show", "tap cancelButton", "show", "tap button1", "wait 1", "show",
+			"tap upgradeButton", "tap confirmUpgradeButton/inputElement", "show", "tap finishButton", "wait 1", "show" });
+		Assert.Contains("You can use Skylithium Crystal to build a Headquarters", shows[0]);
+		// The build's timer ran out on the interval: the list has it at level 1.
+		Assert.Contains("titleLabel: HEADQUARTERS\n  itemContainer/itemPrefab(Clone)/descriptionLabel: Level 1", shows[1]);
+		Assert.Contains("UPGRADING TO LEVEL 2", shows[2]);
+		Assert.Contains("titleLabel: CANCEL?", shows[3]);
+		Assert.DoesNotContain("UPGRADING", shows[4]);
+		// The cancel gave the 50 gold back: the second upgrade needs no more gold.
+		Assert.Contains("UPGRADING TO LEVEL 2", shows[5]);
+		Assert.DoesNotContain("NotEnoughGoldMenu", shows[5]);
+		Assert.Contains("levelLabel: Level 2", shows[6]);
+		Assert.Contains("GOLD CAPACITY: 1000", shows[6]);
+	}
+
+	[Fact]
+	public void AnUpgradeWaitsForItsRequirement() {
+		var shows = Run(Level2, ToList(), new[] { "tap inputElement#1", "tap upgradeButton", "show", "tap confirmUpgradeButton/inputElement", "show" });
+		Assert.Contains("requirementStatus1/contentLabel1: REQUIRES\n  infoPanelHolder/infoPanelPrefab(Clone)/upgradePanel/requirementStatus1/contentLabel2: L2 HERO", shows[1]);
+		Assert.Contains("titleLabel: NOT YET!\n  bodyLabel: You need a Level 2 Hero to upgrade your Headquarters", shows[2]);
+	}
+
+	[Fact]
+	public void TheHeadquartersShowsEquipmentAndItems() {
+		var shows = Run(Level2, ToList(), new[] { "tap inputElement#1", "tap equipTab/inputElement", "wait 1", "show", "tap itemsTab/inputElement", "wait 2", "show" });
+		Assert.Contains("equipPanel/itemContainer/itemPrefab(Clone)/titleLabel: RUSTY SWORD", shows[1]);
+		Assert.Contains("inventoryPanel/storageLabel: TOTAL STORAGE: 2/30 ITEMS", shows[2]);
+		Assert.Contains("inventoryPanel/itemContainer/itemPrefab(Clone)/inputElement", shows[2]);
+	}
+
+	[Fact]
+	public void StorehouseAndGoldVaultShowTheirCapacitiesAndTheGoldStoreFills() {
+		var shows = Run(Level2, new[] { "tap addButton", "tap buildingsButton", "tap placeButton#1", "tap buyButton", "wait 2", "tap button1", "wait 11",
+			"tap addButton", "tap buildingsButton", "tap placeButton#4", "tap buyButton", "wait 11" }, ToList(4), new[] {
+			"tap inputElement#2", "wait 1", "show", "tap closeButton", "wait 1", "tap myVillageMapIcon/inputElement", "tap buildingsButton",
+			"tap inputElement#3", "tap inventoryTab/inputElement", "wait 2", "show", "tap infoTab/inputElement", "show", "tap closeButton", "wait 1",
+			"tap goldButton", "show", "tap buyButton", "wait 1", "tap goldButton", "show" });
+		Assert.Contains("goldVaultInfoPanel/goldCapacityLabel: GOLD CAPACITY: 500", shows[1]);
+		// The storehouse's 10 slots add to the headquarters' 30.
+		Assert.Contains("inventoryPanel/storageLabel: TOTAL STORAGE: 2/40 ITEMS", shows[2]);
+		Assert.Contains("storehouseInfoPanel/itemCapacityLabel: ITEM CAPACITY: 10", shows[3]);
+		Assert.Contains("titleLabel: FILL GOLD STORES", shows[4]);
+		Assert.Contains("goldAmount/mainLabel: 100", shows[4]);
+		// Filled: no capacity is left.
+		Assert.Contains("goldAmount/mainLabel: 0", shows[5]);
+	}
+
+	[Fact]
+	public void APlantIsPlacedKeepsTheBuilderAndGrowsReadyToHarvest() {
+		var shows = Run(Level2, new[] { "tap addButton", "tap plantsButton", "show", "tap placeButton#1", "show", "tap buyButton", "wait 2", "tap button1",
+			"tap addButton", "tap buildingsButton", "tap placeButton#6", "show", "tap finishButton", "tap buyButton", "wait 2", "tap closeButton", "wait 3",
+			"tap button1", "tap regionA/inputElement", "tap myVillageMapIcon/inputElement", "tap buildingsButton", "show" });
+		Assert.Contains("nameLabel: GLOWBERRY BUSH", shows[1]);
+		Assert.Contains("You can use Skylithium Crystal to build a Glowberry Bush", shows[2]);
+		// The growing plant keeps the one builder: the armoury waits, or the plant is finished now.
+		Assert.Contains("titleLabel: OH NO!\n  descriptionLabel: Your builder is busy building your Glowberry Bush", shows[3]);
+		Assert.Contains("plantItemPrefab(Clone)/titleLabel: GLOWBERRY BUSH\n  itemContainer/plantItemPrefab(Clone)/timeLabel: Ready to harvest!", shows[4]);
+		Assert.Contains("plantItemPrefab(Clone)/harvestButton", shows[4]);
+		Assert.Contains("titleLabel: ARMOURY", shows[4]);
+	}
+}
