@@ -1,10 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Newtonsoft.Json.Linq;
+using ServerStandIn;
 using Xunit;
 
 // J3 village, J4 headquarters, J11 storehouse and gold vault, J12 plants, J13 menagerie: a guest's
-// village, all on the client (a guest buys gold for no crystal, and a guest's gold tops out at 100).
+// village, all on the client (a guest buys gold for no crystal, and a guest's gold tops out at 100);
+// then a registered player's, who logs in to the server stand-in that keeps the village, inventory
+// and resources the client syncs.
 public class VillageTests {
 	// From the start into the village: the first dialogue, its forest, the village icon and its edit button.
 	static readonly string[] Enter = { "tap button1", "tap regionA/inputElement", "tap myVillageMapIcon/inputElement", "tap editButton", "wait 3" };
@@ -96,5 +102,96 @@ public class VillageTests {
 		Assert.Contains("plantItemPrefab(Clone)/titleLabel: GLOWBERRY BUSH\n  itemContainer/plantItemPrefab(Clone)/timeLabel: Ready to harvest!", shows[4]);
 		Assert.Contains("plantItemPrefab(Clone)/harvestButton", shows[4]);
 		Assert.Contains("titleLabel: ARMOURY", shows[4]);
+	}
+
+	// A registered player with a headquarters at the given level and one mission done (so the Map
+	// asks for no quest), and what the test adds; the client logs in, then runs the steps.
+	static string LoggedIn(User user, int hqLevel, string moreBuildings, params string[] steps) {
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		user.username = "vera";
+		user.password = "secret";
+		user.parts["vi"] = JObject.Parse(@"{""sId"":1,""b"":[" + Building("VillageBuildingDef", 0, hqLevel) + moreBuildings + "]}");
+		user.parts["mi"] = JObject.Parse(@"{""sId"":1,""mC"":[2],""aM"":[]}");
+		using (var server = new GameServer(port).Start())
+		using (var run = new GameRun(server: "http://127.0.0.1:" + port)) {
+			server.users["vera"] = user;
+			string output = run.Finish(new[] { "tap button1", "wait 1", "tap settingsButton", "tap loginButton", "type usernameText vera",
+				"type passwordText secret", "tap confirmButton", "wait 5" }.Concat(steps).ToArray());
+			Assert.DoesNotContain("nothing named", output);
+			return output;
+		}
+	}
+
+	static string Building(string type, int id, int level) {
+		return @"{""__type"":""Freezer\\data\\village\\" + type + @""",""l"":" + level + @",""id"":" + id + @",""status"":{""type"":""Idle""},""lNL"":" + level + "}";
+	}
+
+	[Fact]
+	public void APlayerFinishesAnUpgradeWithCrystalsAndSeesItOnTheMap() {
+		var user = new User { gold = 100, crystal = 5 };
+		var shows = Shows(LoggedIn(user, 0, "", "tap myVillageMapIcon/inputElement", "tap editButton", "wait 3", "tap button1",
+			"tap headquarters/inputElement", "tap upgradeButton", "tap confirmUpgradeButton/inputElement", "wait 1", "show", "tap finishButton", "wait 1", "show",
+			"tap closeButton", "wait 2", "tap button1", "tap addButton", "tap buildingsButton", "tap placeButton#6", "wait 2", "tap closeButton", "wait 3", "show", "wait 35"));
+		Assert.Contains("statusInfoPrefab(Clone)/costLabel: 1", shows[0]);
+		Assert.Contains("levelLabel: Level 2", shows[1]);
+		// Back on the Map, the headquarters' upgraded screen names what its new level unlocks.
+		Assert.Contains("window VillageHeadquartersUpgradedMenu\n  iconHolder/buildingIconPrefab(Clone)/titleLabel: MENAGERIE", shows[2]);
+		// The server took the spent gold (50 + 30 for the armoury) and crystal from the synced sub-commands.
+		Assert.Equal(20, user.gold);
+		Assert.Equal(4, user.crystal);
+		Assert.Equal(1, (int)user.parts["vi"]["b"][0]["l"]);
+	}
+
+	[Fact]
+	public void APlayerEquipsAWeaponAtTheHeadquarters() {
+		var user = new User();
+		user.parts["in"] = JObject.Parse(@"{""sId"":1,""i"":[{""in"":0,""it"":401,""a"":1},{""in"":1,""it"":402,""a"":1},{""in"":2,""it"":300,""a"":1}]}");
+		user.parts["pr"] = JObject.Parse(@"{""sId"":1,""h"":{""helmetId"":2,""torsoId"":-1,""armsId"":-1,""handsId"":-1,""legsId"":-1,""weaponId"":0}}");
+		var shows = Shows(LoggedIn(user, 1, "", "tap myVillageMapIcon/inputElement", "tap buildingsButton", "tap inputElement#1", "tap equipTab/inputElement",
+			"wait 1", "show", "tap equipButton/inputElement", "wait 1", "show", "wait 35"));
+		// The rusty sword is in hand: only the iron sword has an equip button, then only the rusty one.
+		Assert.Contains("titleLabel: RUSTY SWORD", shows[0]);
+		Assert.Contains("titleLabel: IRON SWORD", shows[0]);
+		Assert.Contains("equipButton/inputElement", shows[0]);
+		Assert.Contains("equipButton/inputElement", shows[1]);
+		// The hero's new weapon went to the server with the profile.
+		Assert.Equal(1, (int)user.parts["pr"]["h"]["weaponId"]);
+	}
+
+	[Fact]
+	public void APlayerHarvestsAGrownPlant() {
+		var user = new User();
+		var output = LoggedIn(user, 1, "," + Building("VillageBuildingDef", 20, 0), "tap myVillageMapIcon/inputElement", "tap buildingsButton", "show",
+			"tap harvestButton", "wait 3", "tap closeButton", "wait 1", "tap myVillageMapIcon/inputElement", "tap buildingsButton", "show");
+		var shows = Shows(output);
+		Assert.Contains("plantItemPrefab(Clone)/timeLabel: Ready to harvest!", shows[0]);
+		// The server gave the yield (2 glowberry seeds) and set the plant growing again for its harvest time.
+		Assert.Contains(" sec left", shows[1]);
+		var seeds = user.parts["in"]["i"].First(i => (int)i["it"] == 605);
+		Assert.Equal(2, (int)seeds["a"]);
+	}
+
+	[Fact]
+	public void APlayerPagesThroughThePetsOfTheMenagerie() {
+		var user = new User();
+		user.parts["me"] = JObject.Parse(@"{""pets"":[{""slotId"":0,""type"":""Dragon"",""level"":0},{""slotId"":1,""type"":""Warthog"",""level"":0}]}");
+		var shows = Shows(LoggedIn(user, 1, "," + Building("VillageBuildingDef", 8, 0), "tap myVillageMapIcon/inputElement", "tap buildingsButton",
+			"tap inputElement#2", "wait 1", "show", "tap nextButton", "show", "tap nextButton", "show"));
+		Assert.Contains("window MenagerieMenu\n  titleLabel: DRAGON", shows[0]);
+		Assert.Contains("titleLabel: WARTHOG", shows[1]);
+		Assert.Contains("titleLabel: DRAGON", shows[2]);
+	}
+
+	[Fact]
+	public void APlayerFillsTheGoldStoreWithCrystals() {
+		var user = new User { gold = 100, crystal = 60 };
+		var shows = Shows(LoggedIn(user, 1, "", "tap goldButton", "show", "tap buyButton", "wait 35"));
+		// 900 gold to the headquarters' 1000: 100 at 10 a crystal, 800 at 20.
+		Assert.Contains("buyAmountLabel: 50\n  goldAmount/mainLabel: 900", shows[0]);
+		Assert.Equal(1000, user.gold);
+		Assert.Equal(10, user.crystal);
 	}
 }
