@@ -640,7 +640,7 @@ public class Map : MonoBehaviour
 			} else if (element == scoutButton) {
 				ClientManager.client.userData.missions.ProgressOnRequirementEvent(Requirement.Type.Rescout,currentRegion.id);
 				FetchDefencesToAttack(false);
-			} else if (element == myVillageShortcutButton) {
+			} else if (element == myVillageShortcutButton || element == myVillageButton) {
 				GoToVillage();
 			} else if (element == heroButton) {
 				OpenMyProfile();
