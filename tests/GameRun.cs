@@ -54,8 +54,8 @@ public sealed class GameRun : IDisposable {
 	public string Finish(params string[] commands) {
 		Do(commands);
 		Do("quit");
-		process.WaitForExit(300000);
-		Thread.Sleep(100);
+		// The timed wait does not wait for the output still in the pipes; the untimed one does.
+		if (process.WaitForExit(300000)) process.WaitForExit();
 		return Output;
 	}
 
