@@ -1,7 +1,53 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Newtonsoft.Json.Linq;
+using ServerStandIn;
 using Xunit;
 
 // J17 battle: the intro mine a new guest wins from the Map, the location fights, and the rules they rest on.
 public class BattleTests {
+	// A returning level-3 player who owns mine "a", with a barracks and camp holding two troops, and items.
+	static GameServer Warrior(string items, bool camp = true) {
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		var server = new GameServer(port).Start();
+		server.settings["pingInterval"] = 3600;
+		var user = new User { username = "warrior", password = "secret", gold = 100, crystal = 5, xp = 300 };
+		var village = new JArray();
+		foreach (var b in camp ? new[] { "VillageBuildingDef:0", "BarracksDef:2", "TrainingCampDef:3" } : new[] { "VillageBuildingDef:0" }) {
+			int id = int.Parse(b.Split(':')[1]), level = id == 0 ? 1 : 0;
+			village.Add(JObject.Parse("{__type:'Freezer\\\\data\\\\village\\\\" + b.Split(':')[0] + "',id:" + id + ",l:" + level + ",lNL:" + level + ",status:{type:'Idle'}," +
+				"heldIndTroops:[{uT:'Soldier',id:1,n:'Bob',l:0},{uT:'Archer',id:2,n:'Ann',l:0}]}"));
+		}
+		user.parts["vi"] = new JObject { ["b"] = village };
+		user.parts["pr"] = JObject.Parse("{h:{helmetId:-1,torsoId:-1,armsId:-1,handsId:-1,legsId:-1,weaponId:0},lXP:3,lHQ:1,tES:1,lRN:99}");
+		user.parts["in"] = JObject.Parse("{i:[{in:0,it:401,a:1}" + items + "]}");
+		user.parts["mi"] = JObject.Parse("{mC:[2]}");
+		user.defences["a"] = JObject.Parse("{sId:1,r:'a',l:0,d:{p:[],s:[{_id:'Start',s:1},{_id:'End_RA',s:2}]}}");
+		server.users[user.username] = user;
+		return server;
+	}
+
+	// Logs in, opens the Bandit Camp from region A (past the region's scouting alert) and fills the loadout:
+	// the first item of the list and the first troop.
+	static GameRun ToLoadout(GameServer server) {
+		return new GameRun(server: "http://127.0.0.1:" + server.port).Do("wait 3", "tap button1", "tap settingsButton", "tap loginButton",
+			"type usernameText warrior", "type passwordText secret", "tap confirmButton", "wait 5", "tap button2", "wait 1",
+			"tap regionA/inputElement", "wait 2", "tap button1", "tap button1", "wait 1", "tap locationIconPrefab(Clone)/inputElement", "wait 1",
+			"tap attackButton", "wait 2", "show");
+	}
+
+	static string Show(string output, int back = 1) {
+		int at = output.Length;
+		for (int i = 0; i < back; i++) at = output.LastIndexOf("> show", at - 1);
+		int end = output.IndexOf("> ", at + 6);
+		return end < 0 ? output.Substring(at) : output.Substring(at, end - at);
+	}
+
 	[Fact]
 	public void ANewGuestWinsTheIntroMineAndOwnsMineA() {
 		using (var run = new GameRun()) {
@@ -17,6 +63,32 @@ public class BattleTests {
 			string map = output.Substring(output.LastIndexOf("> show"));
 			Assert.Contains("scene: Map", map);
 			Assert.Contains("regionA/mineLocation/myDefenceIconPrefab(Clone)/inputElement", map);
+			Assert.DoesNotContain("! Exception", output);
+		}
+	}
+
+	[Fact]
+	public void ALocationIsWonWithATroopAndAPotionAndItsLootReachesThePlayer() {
+		using (var server = Warrior(",{in:1,it:650,a:2}"))
+		using (var run = ToLoadout(server)) {
+			run.WaitFor("window LoadoutMenu");
+			string output = run.Finish("tap itemSlots/Container/itemPrefab(Clone)/inputElement#1", "wait 1", "tap itemListPanel/itemContainer/itemPrefab(Clone)/inputElement#1", "wait 1",
+				"tap unitSlots/Container/itemPrefab(Clone)/inputElement#1", "wait 1", "tap itemContainer/itemPrefab(Clone)/assignButton#1", "wait 1", "show",
+				"tap okButton", "wait 8", "tap button1", "tap unitIcon1/inputElement", "wait 2",
+				"tap ForestArcher", "wait 15", "tap ForestTower", "wait 10", "tap itemIcon1/inputElement", "wait 15", "tap GoldMine", "wait 45", "show",
+				"tap closeButton", "wait 6", "tap button1", "wait 4", "show");
+			Assert.Contains("unitSlots/Container/itemPrefab(Clone)/levelLabel: 1", Show(output, 3));
+			string won = Show(output, 2);
+			Assert.Contains("window LocationCompleteAttackMenu", won);
+			Assert.Contains("completeLabel: The bandits are gone.", won);
+			Assert.Contains("troopSlots/Container/itemPrefab(Clone)/nameLabel: BOB", won);
+			Assert.Contains("scene: Map", Show(output));
+			var user = server.users["warrior"];
+			Assert.Equal(110, user.gold);
+			Assert.Equal(6, user.crystal);
+			var inventory = (JArray)user.parts["in"]["i"];
+			Assert.Equal(1, (int)inventory.Single(i => (int)i["it"] == 650)["a"]);
+			Assert.Contains(inventory, i => (int)i["it"] == 600);
 			Assert.DoesNotContain("! Exception", output);
 		}
 	}

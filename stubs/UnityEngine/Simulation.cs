@@ -33,6 +33,22 @@ namespace UnityEngine {
 			else ignoredLayers.Remove(k);
 		}
 
+		static bool settingsRead;
+
+		// The project's layer collision matrix: Views/Physics.json {"ignore": [["LayerA", "LayerB" or "*"], ...]}.
+		static void ReadSettings() {
+			settingsRead = true;
+			var data = Prefabs.View("Physics");
+			if (data == null || !data.Value.TryGetProperty("ignore", out var pairs)) return;
+			foreach (var pair in pairs.EnumerateArray()) {
+				int a = LayerMask.NameToLayer(pair[0].GetString());
+				string other = pair[1].GetString();
+				for (int b = 0; b < 32; b++) {
+					if (other == "*" || LayerMask.NameToLayer(other) == b) IgnoreLayers(a, b, true);
+				}
+			}
+		}
+
 		static bool LayersIgnored(int a, int b) {
 			long k = a < b ? ((long)a << 32) | (uint)b : ((long)b << 32) | (uint)a;
 			return ignoredLayers.Contains(k);
@@ -53,6 +69,7 @@ namespace UnityEngine {
 
 		// One physics step: finds the overlaps of the live colliders and sends what changed.
 		internal static void Step() {
+			if (!settingsRead) ReadSettings();
 			var all = Engine.FindObjectsOfType(typeof(Collider), false).Cast<Collider>().Where(c => !(c is CharacterController)).ToArray();
 			var bodies = all.Select(BodyOf).ToArray();
 			var nowTriggers = new Dictionary<long, KeyValuePair<Collider, Collider>>();

@@ -5,5 +5,5 @@ public enum GameInfoMode
     TEST,
     INTRO,
     CAMP_RAID,
-    STANDARD = PVP
+    STANDARD = PVE
 }

@@ -32,7 +32,7 @@ namespace Client.Data.Codex
         public string description;
         public string completeText;
         public string region;
-        public DefenceDef defence = new DefenceDef();
+        public DefenceDef defence = new UserDefenceDef();
         public string lore;
         public MapPosition position = new MapPosition();
         public List<Requirement> visReq = new List<Requirement>();
