@@ -75,6 +75,7 @@ namespace ServerStandIn {
 				}
 			}
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			LoadCreators();
 		}
 
 		public static string DataFile(string name) {

@@ -120,6 +120,7 @@ public class CheatInventoryMenu : Window2
 		}
 
 		weaponInfoLabel.text = weapons[weaponIndex].name.ToUpper();
+		weaponInfoLabel.Commit();
 	}
 
 	private void GiveMeWeapon()
@@ -147,6 +148,7 @@ public class CheatInventoryMenu : Window2
 		}
 		
 		armourInfoLabel.text = armours[armourIndex].name.ToUpper();
+		armourInfoLabel.Commit();
 	}
 
 	private void GiveMeArmour()
@@ -174,6 +176,7 @@ public class CheatInventoryMenu : Window2
 		}
 		
 		itemInfoLabel.text = items[itemIndex].name.ToUpper();
+		itemInfoLabel.Commit();
 	}
 
 	private void GiveMeItem()
