@@ -2,7 +2,11 @@
 // typed commands in place of the screen and touch:
 //   show              the open windows, with the text of their text meshes and the names to tap
 //   tap NAME          a touch (down then up) on the InputElement of the object NAME (a path of names
-//                     where leaf names repeat, e.g. barracks/inputElement; rows of one name: NAME#k)
+//                     where leaf names repeat, e.g. barracks/inputElement; rows of one name: NAME#k);
+//                     on a scene object with none (a placeable), a touch at its place on the screen,
+//                     through the scene camera's InputElement (the editors' camera)
+//   tap NAME TO       on a scene object: pressed there, dragged to TO (an object, or a floor hex "x,y,z")
+//                     and let go there
 //   type NAME TEXT    text into the text input on NAME
 //   wait SECONDS      run frames
 //   quit
@@ -41,7 +45,7 @@ static class Host {
 					case "quit": Engine.Quit(); return 0;
 					case "show": Show(); break;
 					case "wait": Engine.RunFor(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)); break;
-					case "tap": Tap(Find(parts[1])); Engine.RunFor(Settle); break;
+					case "tap": if (parts.Length > 2) Drag(Find(parts[1]), parts[2]); else Tap(Find(parts[1])); Engine.RunFor(Settle); break;
 					case "type": Type(Find(parts[1]), parts.Length > 2 ? parts[2] : ""); Engine.RunFor(Settle); break;
 					default: Console.WriteLine("commands: show | tap NAME | type NAME TEXT | wait SECONDS | quit"); break;
 				}
@@ -78,6 +82,13 @@ static class Host {
 			.Where(m => Is(m, "InputElement") && !Is(m, "CameraInputHandler") && !windows.Any(w => m.transform.IsChildOf(w.transform)))
 			.Select(m => PathOf(m.transform, m.transform.root.parent)).Distinct().OrderBy(p => p);
 		Console.WriteLine("  tap: " + string.Join(", ", sceneTaps));
+		// In an editor: where its camera is, and the placeables on the hex grid.
+		var cam = EditorCamera();
+		if (cam != null) {
+			Console.WriteLine("  view: at " + Round(cam.transform.position) + " facing " + Round(cam.transform.forward));
+			var placed = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(m => Is(m, "HexEntity")).Select(Placed).Where(p => p != null);
+			Console.WriteLine("  placeables: " + string.Join(", ", placed.OrderBy(p => p)));
+		}
 		foreach (var w in windows) {
 			Console.WriteLine("window " + w.GetType().Name);
 			foreach (var text in w.GetComponentsInChildren<tk2dTextMesh>()) {
@@ -125,11 +136,64 @@ static class Host {
 	// A touch as CameraInputHandler delivers it after its ray cast: down, then up on the same element.
 	static void Tap(GameObject go) {
 		var element = go.GetComponents<MonoBehaviour>().FirstOrDefault(m => Is(m, "InputElement"));
+		if (element == null && EditorCamera() != null) {
+			Drag(go, null);
+			return;
+		}
 		if (element == null) throw new Exception(go.name + " has no InputElement");
 		var inputType = Prefabs.FindType("MouseInput");
 		object input = Activator.CreateInstance(inputType, 0, null);
 		element.GetType().GetMethod("OnNewInput").Invoke(element, new[] { input });
 		Engine.Frame();
+		element.GetType().GetMethod("OnInputUp").Invoke(element, new[] { input });
+	}
+
+	// The camera the scene's editor input is on: one carrying an InputElement of its own.
+	static Camera EditorCamera() {
+		return UnityEngine.Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.GetComponents<MonoBehaviour>().Any(m => Is(m, "InputElement") && m.enabled));
+	}
+
+	static string Round(Vector3 v) {
+		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.0},{1:0.0},{2:0.0}", v.x, v.y, v.z);
+	}
+
+	// A placeable (HexEntity) with its hex and turn; null for one not placed (no definition yet).
+	static string Placed(MonoBehaviour m) {
+		object v, turn;
+		try {
+			v = m.GetType().GetProperty("hexPosition").GetValue(m);
+			turn = m.GetType().GetProperty("hexRotation").GetValue(m);
+		} catch (System.Reflection.TargetInvocationException) { return null; }
+		var t = v.GetType();
+		return PathOf(m.transform, m.transform.root.parent) + " at hex " + t.GetField("x").GetValue(v) + "," + t.GetField("y").GetValue(v) + "," + t.GetField("z").GetValue(v) + " turned " + turn;
+	}
+
+	// A floor point: the world centre of hex "x,y,z" on the scene's hex grid, or the place of an object.
+	static Vector3 Point(string name) {
+		var c = name.Split(',');
+		if (c.Length != 3) return Find(name).transform.position;
+		var holder = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Select(m => m.GetType().GetProperty("hexGrid")?.GetValue(m)).FirstOrDefault(g => g != null);
+		if (holder == null) throw new Exception("no hex grid here");
+		var vector = Activator.CreateInstance(Prefabs.FindType("HexVector"), int.Parse(c[0]), int.Parse(c[1]), int.Parse(c[2]), 1, 1);
+		var hex = holder.GetType().GetMethod("GetHexAtHexVector").Invoke(holder, new[] { vector });
+		if (hex == null) throw new Exception("no hex " + name);
+		return (Vector3)hex.GetType().GetField("globalLoc").GetValue(hex);
+	}
+
+	// A press on a scene object where the editor's camera shows it, moved to the screen point of TO, let go there.
+	static void Drag(GameObject go, string to) {
+		var cam = EditorCamera();
+		if (cam == null) throw new Exception("no editor camera here");
+		var element = cam.GetComponents<MonoBehaviour>().First(m => Is(m, "InputElement"));
+		var input = Activator.CreateInstance(Prefabs.FindType("MouseInput"), 0, null);
+		Input.mousePosition = cam.WorldToScreenPoint(go.transform.position);
+		element.GetType().GetMethod("OnNewInput").Invoke(element, new[] { input });
+		Engine.Frame();
+		if (to != null) {
+			Input.mousePosition = cam.WorldToScreenPoint(Point(to));
+			element.GetType().GetMethod("OnInputMove").Invoke(element, new[] { input });
+			Engine.Frame();
+		}
 		element.GetType().GetMethod("OnInputUp").Invoke(element, new[] { input });
 	}
 

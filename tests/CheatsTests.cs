@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 using ServerStandIn;
+using UnityEngine;
 using Xunit;
 
 // J31 (cheat menus) and J32 (village editor, section and hex grid editor).
@@ -90,5 +91,76 @@ public class CheatsTests {
 			Assert.Equal(GameServer.CodeUsed, (int)redeem(maker, "welcome")["error"]["code"]);
 			Assert.Equal(3, Call(server, maker, "game.getMaxHeroes")["heroes"].Count(h => (int)h["he"]["it"] == 302));
 		}
+	}
+
+	// J32 village editor: the creator's headquarters, on the village's hex grid.
+	[Fact]
+	public void TheVillageEditorTurnsAndZoomsTheViewAndSelectsMovesAndRotatesABuilding() {
+		using (var server = NewServer())
+		using (var run = LogIn(server, "maker", "tap button2", "tap okButton")) {
+			string output = run.Finish("tap myVillageMapIcon/editButton", "wait 3", "show start", "tap itemRotateRightButton/inputElement", "show unselected",
+				"tap viewRotateLeftButton", "tap zoomInButton", "show view", "tap headquarters", "tap itemRotateRightButton/inputElement", "tap headquarters 1,-1,0",
+				"show moved", "tap itemRotateLeftButton/inputElement", "tap itemRotateLeftButton/inputElement", "show end");
+			Assert.Contains("view: at 0.0,22.0,-16.0 facing 0.0,-0.8,0.6\n  placeables: VillageSceneManager/headquarters at hex 0,0,0 turned 0", Last(output, "show start"));
+			Assert.Contains("headquarters at hex 0,0,0 turned 0", Last(output, "show unselected"));
+			Assert.DoesNotContain("view: at 0.0,22.0,-16.0", Last(output, "show view"));
+			Assert.Contains("headquarters at hex 1,-1,0 turned 60", Last(output, "show moved"));
+			// Turned back twice, it wraps round to 300.
+			Assert.Contains("headquarters at hex 1,-1,0 turned 300", Last(output, "show end"));
+			Assert.DoesNotContain("! ", output);
+		}
+	}
+
+	class Piece : HexEntity {
+		public void Flags(int flags) { positionFlags = flags; }
+	}
+
+	// A piece standing on hex x,y,z (walkable ground only), also covering the offsets from it.
+	static Piece Place(SuperHexGrid grid, int x, int y, int z, params HexVector[] offsets) {
+		var piece = new GameObject("piece").AddComponent<Piece>();
+		piece.targetObject = piece.gameObject;
+		piece.baseOffsets = offsets.ToList();
+		piece.Flags(1);
+		piece.Init(new HexEntityDef { position = new HexVector(x, y, z) });
+		grid.AddHexEntity(piece);
+		return piece;
+	}
+
+	// What the editors rest on: a hex holds one entity; moves and turns that would leave the grid, stand on
+	// another's hex or on ground the entity may not take are refused and change nothing; a move frees the old hexes.
+	[Fact]
+	public void TheHexGridKeepsOneEntityPerHex() {
+		var go = new GameObject("grid");
+		go.transform.localRotation = Quaternion.Euler(-90f, 0f, 0f);
+		go.AddComponent<MeshFilter>();
+		var hexes = new List<HexVector>();
+		for (int x = -2; x <= 2; x++) for (int z = -2; z <= 2; z++) if (Math.Abs(x + z) <= 2) hexes.Add(new HexVector(x, -x - z, z, 1, x == 2 && z == -2 ? 0 : 1));
+		var section = go.AddComponent<HexGrid>();
+		section.InitWithHexVectors(hexes);
+		var grid = new SuperHexGrid();
+		grid.AddHexes(section.GetHexes());
+		grid.FinaliseHexes();
+		Func<int, int, int, Vector3> at = (x, y, z) => grid.GetHexAtHexVector(new HexVector(x, y, z)).globalLoc;
+
+		var wide = Place(grid, 0, 0, 0, new HexVector(1, -1, 0));
+		var small = Place(grid, -1, 1, 0);
+		Assert.Equal(wide.uid, grid.GetHexAtHexVector(new HexVector(1, -1, 0)).ownership);
+		Assert.False(grid.MoveHexEntity(small, at(1, -1, 0)));
+		Assert.False(grid.MoveHexEntity(small, at(2, 0, -2)));
+		Assert.False(grid.MoveHexEntity(small, at(0, 0, 0) + new Vector3(40f, 0f, 0f)));
+		Assert.True(new HexVector(-1, 1, 0) == small.hexPosition);
+		Assert.Null(grid.FindNearestHex(new HexVector(-2, 2, 0), new List<HexVector> { new HexVector(9, -9, 0) }));
+		Assert.True(grid.IsRegionEmpty(grid.FindNearestHex(new HexVector(0, 0, 0)).pos, new List<HexVector>()));
+
+		// Turned half round, the wide one's second hex would land on the small one's: refused; a sixth is free.
+		Assert.False(grid.CanRotateHexEntity(wide, 3));
+		grid.RotateHexEntity(wide, 3);
+		Assert.Equal(0, wide.hexRotation);
+		Assert.True(grid.CanRotateHexEntity(wide, 1));
+
+		Assert.True(grid.MoveHexEntity(wide, at(0, -1, 1)));
+		Assert.Equal(0, grid.GetHexAtHexVector(new HexVector(0, 0, 0)).ownership);
+		Assert.True(grid.MoveHexEntity(small, at(0, 0, 0)));
+		Assert.Equal(small.uid, grid.GetHexAtHexVector(new HexVector(0, 0, 0)).ownership);
 	}
 }

@@ -111,6 +111,8 @@ public class VillageEditorUI : MonoBehaviour
 		zoomInButton.inputAction += HandleinputAction;
 		zoomOutButton.inputAction += HandleinputAction;
 		infoButton.inputElement.inputAction += HandleinputAction;
+		itemRotateLeftButton.inputElement.inputAction += HandleinputAction;
+		itemRotateRightButton.inputElement.inputAction += HandleinputAction;
 		mailButton.inputAction += HandleinputAction;
 		chatButton.inputAction += HandleinputAction;
 		settingsButton.inputAction += HandleinputAction;
@@ -134,6 +136,8 @@ public class VillageEditorUI : MonoBehaviour
 		zoomInButton.inputAction -= HandleinputAction;
 		zoomOutButton.inputAction -= HandleinputAction;
 		infoButton.inputElement.inputAction -= HandleinputAction;
+		itemRotateLeftButton.inputElement.inputAction -= HandleinputAction;
+		itemRotateRightButton.inputElement.inputAction -= HandleinputAction;
 		mailButton.inputAction -= HandleinputAction;
 		chatButton.inputAction -= HandleinputAction;
 		settingsButton.inputAction -= HandleinputAction;
@@ -401,6 +405,9 @@ public class VillageEditorUI : MonoBehaviour
 		
 		cam.transform.LookAt(Vector3.zero);
 		cam.transform.RotateAround(Vector3.zero, Vector3.up, rotationSpeed);
+		
+		if (isZooming)
+			cam.transform.Translate(cam.transform.forward * pinchZoomRate, Space.World);
 	}
 	
 	//--------------------------------------------------------------

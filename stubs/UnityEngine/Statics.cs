@@ -267,7 +267,8 @@ namespace UnityEngine {
 		public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException("index"); }
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static bool multiTouchEnabled { get; set; }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		// Where the host's touch is (a tap on a scene object sets it).
+		public static Vector3 mousePosition { get; set; }
 		public static string inputString { get { return ""; } }
 		public static bool anyKey { get { return false; } }
 		public static bool anyKeyDown { get { return false; } }

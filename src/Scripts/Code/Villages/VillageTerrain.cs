@@ -25,6 +25,9 @@ public class VillageTerrain : MonoBehaviour {
 	void Awake() {
         hexGrid = new SuperHexGrid();
 		SetFactionMaterials(FactionType.NORMAL);
+		mainHexGrid.Init();
+		hexGrid.AddHexes(mainHexGrid.GetHexes());
+		hexGrid.FinaliseHexes();
 	}
 	
 private void SetFactionMaterials(FactionType factionType) {

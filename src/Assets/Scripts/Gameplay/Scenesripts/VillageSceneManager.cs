@@ -89,6 +89,7 @@ public class VillageSceneManager : MonoBehaviour
 		
         villageEditorUI.gameObject.SetActive(true);
         villageEditorUI.OpenTempWindow();
+        villageEditorInput.Init(0f);
 		
 		RefreshBuildings();
 		
