@@ -3,15 +3,15 @@
 //   show              the open windows, with the text of their text meshes and the names to tap
 //   tap NAME          a touch (down then up) on the InputElement of the object NAME (a path of names
 //                     where leaf names repeat, e.g. barracks/inputElement; rows of one name: NAME#k);
-//                     on a scene object with none (a placeable), a touch at its place on the screen,
-//                     through the scene camera's InputElement (the editors' camera)
-//   tap NAME TO       on a scene object: pressed there, dragged to TO (an object, or a floor hex "x,y,z")
-//                     and let go there
+//                     an object of the world with none is touched where the camera shows it (the main
+//                     camera, or in an editor the editor's), and the camera's own InputElement takes it
+//   tap NAME TO       on an object of the world: pressed there, dragged to TO (an object, or a floor hex
+//                     "x,y,z") and let go there
 //   type NAME TEXT    text into the text input on NAME
 //   wait SECONDS      run frames
 //   quit
 // Unless GAME_SERVER names a server, or --no-server is given, the server stand-in runs beside the game
-// on a free port, on the game's clock.
+// on a free port.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,8 +28,7 @@ static class Host {
 			listener.Start();
 			int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
 			listener.Stop();
-			var start = DateTime.UtcNow;
-			new ServerStandIn.GameServer(port, () => start.AddSeconds(Time.realtimeSinceStartup)).Start();
+			new ServerStandIn.GameServer(port).Start();
 			Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
 		}
 		Engine.LoadSceneNow(scene, false);
@@ -134,9 +133,10 @@ static class Host {
 	}
 
 	// A touch as CameraInputHandler delivers it after its ray cast: down, then up on the same element.
+	// An object of the world with no InputElement of its own is touched where the camera shows it.
 	static void Tap(GameObject go) {
 		var element = go.GetComponents<MonoBehaviour>().FirstOrDefault(m => Is(m, "InputElement"));
-		if (element == null && EditorCamera() != null) {
+		if (element == null && TouchCamera() != null) {
 			Drag(go, null);
 			return;
 		}
@@ -148,9 +148,24 @@ static class Host {
 		element.GetType().GetMethod("OnInputUp").Invoke(element, new[] { input });
 	}
 
-	// The camera the scene's editor input is on: one carrying an InputElement of its own.
+	// The camera whose own InputElement takes touches on the world: the main camera, or an editor's.
+	static Camera TouchCamera() {
+		Func<Camera, bool> takes = c => c.enabled && c.GetComponents<MonoBehaviour>().Any(m => Is(m, "InputElement") && m.enabled);
+		var main = Camera.main;
+		return main != null && takes(main) ? main : UnityEngine.Object.FindObjectsOfType<Camera>().FirstOrDefault(takes);
+	}
+
+	// In an editor (village or defence), its camera.
 	static Camera EditorCamera() {
-		return UnityEngine.Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.GetComponents<MonoBehaviour>().Any(m => Is(m, "InputElement") && m.enabled));
+		var cam = TouchCamera();
+		return cam != null && cam.GetComponents<MonoBehaviour>().Any(m => m.GetType().Name.EndsWith("EditorInput")) ? cam : null;
+	}
+
+	// Where the camera shows a point of the world: the host's touch goes there.
+	static Vector3 ScreenPoint(Camera cam, Vector3 world, string name) {
+		Vector3 point = cam.WorldToScreenPoint(world);
+		if (point.z <= 0f) throw new Exception(name + " is not in view");
+		return point;
 	}
 
 	static string Round(Vector3 v) {
@@ -180,17 +195,19 @@ static class Host {
 		return (Vector3)hex.GetType().GetField("globalLoc").GetValue(hex);
 	}
 
-	// A press on a scene object where the editor's camera shows it, moved to the screen point of TO, let go there.
+	// A press on an object of the world where the camera shows it, moved to where it shows TO (none: not
+	// moved), let go there; the camera's own InputElement takes it.
 	static void Drag(GameObject go, string to) {
-		var cam = EditorCamera();
-		if (cam == null) throw new Exception("no editor camera here");
-		var element = cam.GetComponents<MonoBehaviour>().First(m => Is(m, "InputElement"));
+		var cam = TouchCamera();
+		if (cam == null) throw new Exception("no camera takes touches here");
+		var element = cam.GetComponents<MonoBehaviour>().First(m => Is(m, "InputElement") && m.enabled);
+		var collider = go.GetComponents<Collider>().FirstOrDefault();
+		Input.mousePosition = ScreenPoint(cam, collider != null ? collider.bounds.center : go.transform.position, go.name);
 		var input = Activator.CreateInstance(Prefabs.FindType("MouseInput"), 0, null);
-		Input.mousePosition = cam.WorldToScreenPoint(go.transform.position);
 		element.GetType().GetMethod("OnNewInput").Invoke(element, new[] { input });
 		Engine.Frame();
 		if (to != null) {
-			Input.mousePosition = cam.WorldToScreenPoint(Point(to));
+			Input.mousePosition = ScreenPoint(cam, Point(to), to);
 			element.GetType().GetMethod("OnInputMove").Invoke(element, new[] { input });
 			Engine.Frame();
 		}
