@@ -85,7 +85,7 @@ static class Host {
 		var cam = EditorCamera();
 		if (cam != null) {
 			Console.WriteLine("  view: at " + Round(cam.transform.position) + " facing " + Round(cam.transform.forward));
-			var placed = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(m => Is(m, "HexEntity")).Select(Placed).Where(p => p != null);
+			var placed = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(m => Is(m, "HexEntity") && m.gameObject.activeInHierarchy).Select(Placed).Where(p => p != null);
 			Console.WriteLine("  placeables: " + string.Join(", ", placed.OrderBy(p => p)));
 		}
 		foreach (var w in windows) {
