@@ -120,6 +120,7 @@ namespace ServerStandIn {
 			}
 			var cmds = req.GetJson("o_uD3_cmds")?["cmds"] as JArray;
 			if (cmds != null) foreach (var c in cmds.OfType<JObject>()) ApplySubCommand(user, c);
+			CheckRaids(req);
 		}
 
 		// The resource sub-commands the client has already applied to its own copy.

@@ -29,12 +29,14 @@ public class DefensiveAttackReportsCollectMenu : Window2
     protected override void Enable()
 	{		
 		closeButton.inputAction += HandleinputAction;
+		collectButton.inputAction += HandleinputAction;
         background.inputAction += HandleinputAction;
 	}
 	
 	protected override void Disable()
 	{
 		closeButton.inputAction -= HandleinputAction;
+		collectButton.inputAction -= HandleinputAction;
         background.inputAction -= HandleinputAction;
 	}
 
@@ -73,6 +75,7 @@ public class DefensiveAttackReportsCollectMenu : Window2
 			});
 
 			param.attackReport.hasCollectedLoot = true;
+			CacheManager.SaveDefensiveAttackReport(param.attackReport);
 			
 			List<string> updateList = new List<string>();
 			updateList.Add(param.attackReport.id);

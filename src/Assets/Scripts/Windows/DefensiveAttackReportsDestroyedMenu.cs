@@ -13,6 +13,7 @@ public class DefensiveAttackReportsDestroyedMenu : Window2
 {
 	public tk2dTextMesh titleLabel;
 	public InputElement closeButton;
+	public InputElement archiveButton;
 	public PlaceableIconSlotsGrid itemGrid;
 	public tk2dTextMesh emptyLabel;
 	
@@ -26,12 +27,14 @@ public class DefensiveAttackReportsDestroyedMenu : Window2
     protected override void Enable()
 	{		
 		closeButton.inputAction += HandleinputAction;
+		archiveButton.inputAction += HandleinputAction;
         background.inputAction += HandleinputAction;
 	}
 	
 	protected override void Disable()
 	{
 		closeButton.inputAction -= HandleinputAction;
+		archiveButton.inputAction -= HandleinputAction;
         background.inputAction -= HandleinputAction;
 	}
 
@@ -41,6 +44,13 @@ public class DefensiveAttackReportsDestroyedMenu : Window2
 		{	
 			if (element == closeButton)
 			{				
+				CloseSelf();
+			}
+			else if (element == archiveButton)
+			{
+				CacheManager.DeleteDefensiveAttackReport(param.attackReport);
+				ClientManager.client.Send(new ArchiveDefensiveAttackReportRequest(param.attackReport.id));
+				WindowManager2.GetInstance().FindWindow<DefensiveAttackReportsMenu>().DrawReports();
 				CloseSelf();
 			}
 		}

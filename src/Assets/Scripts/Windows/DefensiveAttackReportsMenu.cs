@@ -53,7 +53,7 @@ public class DefensiveAttackReportsMenu : Window2
 		}
 	}
 	
-	private void DrawReports()
+	public void DrawReports()
 	{
 		float residualAtMessageHeight = 31.0f;
         float residualAtResultHeight = 20.0f;

@@ -68,6 +68,11 @@ public static class CacheManager
 		defensiveAttackReports.Save(report.sequenceId, report);
 	}
 
+	public static void DeleteDefensiveAttackReport(AttackReport report)
+	{
+		defensiveAttackReports.Delete(report.sequenceId);
+	}
+
 	public static int GetTotalCampRaidReports()
 	{
 		return campRaidReports.Count;

@@ -140,7 +140,7 @@ public class DefensiveAttackReportLootedMenuItem : MonoBehaviour
 	public void Refresh()
 	{
 		revengeButton.gameObject.SetActive(attackReport.wasLooted && !attackReport.hasSuccessfullyRevenged && !isRepeatAttacker);
-		collectButton.gameObject.SetActive(!attackReport.wasLooted && !attackReport.hasCollectedLoot && attackReport.defenderResult.items.Count > 0);
+		collectButton.gameObject.SetActive(!attackReport.hasCollectedLoot && attackReport.defenderResult.items.Count > 0);
 		
 		titleLabel.text = (attackReport.attackerResult.userId + (attackReport.wasLooted ? " looted your mine!" : " was defeated!")).ToUpper();
 		titleLabel.Commit();

@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Newtonsoft.Json.Linq;
+using ServerStandIn;
+using Xunit;
+
+// J18 (PvP: scouting, attacks, village raids) and J19 (defensive and camp raid reports).
+public class PvPTests {
+	static GameServer NewServer() {
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		return new GameServer(port).Start();
+	}
+
+	// A returning player past the first quests, who owns mine "a" and has two troops in the training camp.
+	static User Player(GameServer server, string name, int gold = 100, int xp = 0) {
+		var user = new User { username = name, password = "secret", dateAdded = DateTime.UtcNow, lastUpdate = DateTime.UtcNow.AddHours(-1) };
+		GameServer.TakeFullData(user, JObject.Parse(@"{""village"":{""sId"":1,""b"":[{""__type"":""Freezer\\data\\village\\VillageBuildingDef"",""id"":0,""l"":0},
+			{""__type"":""Freezer\\data\\village\\TrainingCampDef"",""id"":3,""l"":0,""heldIndTroops"":[{""uT"":""Soldier"",""id"":1,""n"":""Ann"",""l"":0},{""uT"":""Archer"",""id"":2,""n"":""Bo"",""l"":0}]}]},
+			""missions"":{""sId"":1,""mC"":[2,10]}, ""resources"":{""g"":" + gold + @",""c"":5,""xp"":" + xp + @"},
+			""defences"":{""d"":{""a"":{""sId"":1,""r"":""a"",""l"":0,""d"":{""p"":[],""s"":[{""id"":""Start"",""seed"":1}]}}}}}"));
+		server.users[name] = user;
+		return user;
+	}
+
+	// A report as the server keeps it for the defender after an attack on their mine.
+	static void Attacked(GameServer server, User defender, string attacker, bool looted) {
+		defender.defensiveReportSequence++;
+		var reports = server.defensiveReports.TryGetValue(defender.username, out var list) ? list : server.defensiveReports[defender.username] = new List<JObject>();
+		reports.Add(JObject.Parse(@"{""_id"":""r" + defender.defensiveReportSequence + @""",""d"":{""sec"":" + GameServer.Sec(DateTime.UtcNow.AddMinutes(-5)) + @"},""r"":""a"",""pD"":40,
+			""wL"":" + (looted ? 1 : 0) + @",""gL"":60,""at"":""" + attacker + @""",""de"":""" + defender.username + @""",""dR"":{""u"":""" + defender.username + @""",""tC"":-10,""i"":[{""it"":400,""a"":1}]},
+			""aR"":{""u"":""" + attacker + @""",""tC"":10},""sId"":" + defender.defensiveReportSequence + @",""hCXP"":false,""hCL"":false,""hSR"":false,""aL"":1}"));
+	}
+
+	static GameRun LogIn(GameServer server, string name, string prefs = null) {
+		var run = new GameRun(prefs, "http://127.0.0.1:" + server.port);
+		return run.Do("wait 3", "tap button1", "tap settingsButton", "tap loginButton", "type usernameText " + name, "type passwordText secret", "tap confirmButton", "wait 5");
+	}
+
+	static string Last(string output, string command) {
+		return output.Substring(output.LastIndexOf("> " + command));
+	}
+
+	[Fact]
+	public void AScoutFindsAnotherPlayersMineAndAttacksIt() {
+		using (var server = NewServer()) {
+			Player(server, "alice");
+			Player(server, "bob");
+			using (var run = LogIn(server, "alice")) {
+				string output = run.Finish("tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap button1",
+					"tap playerDefenceIconPrefab(Clone)/inputElement", "wait 1", "show", "tap attackButton", "wait 3");
+				string info = Last(output, "show");
+				Assert.Contains("window MapUserDefenceInfoMenu", info);
+				Assert.Contains("usernameLabel: bob", info);
+				Assert.Contains("titleLabel: MERILAS MINE", info);
+				Assert.Contains("goldToLoot/mainLabel: 100", info);
+				Assert.DoesNotContain("! Exception", output);
+			}
+			// The attack holds bob's mine for alice; its report id names the gold the mine held.
+			var mine = server.users["bob"].Part("st")["mS"]["a"];
+			Assert.Equal("alice", (string)mine["l"]["owner"]);
+			Assert.Equal("UnderAttack", (string)mine["s"]);
+			Assert.Equal(100, (int)server.attacks.Values.Single()["lG"]);
+		}
+	}
+
+	[Fact]
+	public void WithNobodyToScoutTheGameSaysSoAndWithoutTheGoldItAsksForIt() {
+		using (var server = NewServer()) {
+			var alice = Player(server, "alice", xp: 300);
+			using (var run = LogIn(server, "alice")) {
+				run.Do("tap button2", "tap okButton", "tap button1", "tap okButton", "tap closeButton", "tap regionA/inputElement", "wait 3", "show nobody");
+				Assert.Contains("bodyLabel: NO OTHER PLAYERS WERE FOUND. TRY AGAIN SOON", run.WaitFor("> show nobody"));
+				// Meanwhile the gold is spent elsewhere; the next ping brings the server's resources.
+				alice.gold = 2;
+				string gold = Last(run.Finish("tap button1", "tap button1", "wait 35", "tap scoutButton", "wait 2", "show"), "show");
+				Assert.Contains("window NotEnoughGoldMenu", gold);
+				Assert.Contains("descriptionLabel: You can use Skylithium Crystal to scout for other players", gold);
+				Assert.Contains("goldAmount/mainLabel: 8", gold);
+			}
+			Assert.Equal(2, server.users["alice"].gold);
+		}
+	}
+
+	[Fact]
+	public void ADefenderSeesTheNewReportCollectsWhatItGivesAndArchivesIt() {
+		using (var server = NewServer()) {
+			var alice = Player(server, "alice");
+			Player(server, "bob");
+			Attacked(server, alice, "bob", true);
+			using (var run = LogIn(server, "alice")) {
+				string output = run.Finish("tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap button1", "tap button1",
+					"tap myDefenceIconPrefab(Clone)/logButton", "wait 1", "show list", "tap lootedItemPrefab(Clone)/inputElement", "show attacker", "tap closeButton",
+					"tap collectButton", "tap collectButton", "wait 2", "show collected", "tap reportButton", "tap archiveButton", "wait 2", "show archived");
+				string list = Last(output, "show list");
+				Assert.Contains("lootedItemPrefab(Clone)/titleLabel: BOB LOOTED YOUR MINE!", list);
+				Assert.Contains("lootedItemPrefab(Clone)/perLabel: 40%", list);
+				Assert.Contains("lootedItemPrefab(Clone)/collectButton", list);
+				Assert.Contains("window UserProfileMenu\n  titleLabel: bob", Last(output, "show attacker"));
+				Assert.DoesNotContain("lootedItemPrefab(Clone)/collectButton", Last(output, "show collected"));
+				Assert.DoesNotContain("lootedItemPrefab", Last(output, "show archived"));
+				Assert.DoesNotContain("! Exception", output);
+			}
+			// The dagger reached alice's inventory; the report was seen, collected, then archived.
+			Assert.Contains(alice.Part("in")["i"], i => (int)i["it"] == 400);
+			Assert.Empty(server.defensiveReports["alice"]);
+		}
+	}
+
+	// The client fetches only the reports past the sequence number it has, and keeps the others between runs.
+	[Fact]
+	public void OnlyReportsPastTheKnownSequenceAreFetched() {
+		using (var server = NewServer()) {
+			var alice = Player(server, "alice");
+			Attacked(server, alice, "bob", true);
+			string prefs = System.IO.Directory.CreateTempSubdirectory("prefs").FullName;
+			using (var run = LogIn(server, "alice", prefs)) run.Finish("tap okButton", "tap okButton", "wait 2");
+			server.defensiveReports["alice"][0]["aR"]["u"] = "carol";
+			Attacked(server, alice, "dave", false);
+			using (var run = new GameRun(prefs, "http://127.0.0.1:" + server.port)) {
+				string output = run.Finish("wait 3", "tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap button1", "tap button1",
+					"tap myDefenceIconPrefab(Clone)/logButton", "wait 1", "show");
+				string list = Last(output, "show");
+				Assert.Contains("defeatedItemPrefab(Clone)/titleLabel: DAVE WAS DEFEATED!", list);
+				Assert.Contains("lootedItemPrefab(Clone)/titleLabel: BOB LOOTED YOUR MINE!", list);
+				Assert.DoesNotContain("CAROL", list);
+			}
+		}
+	}
+}
