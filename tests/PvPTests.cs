@@ -132,4 +132,56 @@ public class PvPTests {
 			}
 		}
 	}
+
+	[Fact]
+	public void ARaidOnAPlayerWhoIsOnlineWaitsForThemAndCanBeCancelled() {
+		using (var server = NewServer()) {
+			var alice = Player(server, "alice");
+			var bob = Player(server, "bob");
+			Attacked(server, alice, "bob", true);
+			bob.lastUpdate = DateTime.UtcNow;
+			using (var run = LogIn(server, "alice")) {
+				string output = run.Finish("tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap button1", "tap button1",
+					"tap myDefenceIconPrefab(Clone)/logButton", "wait 1", "tap lootedItemPrefab(Clone)/inputElement", "tap raidVillageButton", "wait 3", "show camp",
+					"tap raidButton", "wait 3", "show waiting", "tap cancelButton", "wait 2", "show cancelled");
+				string camp = Last(output, "show camp");
+				Assert.Contains("window UserRaidCampMenu\n  goldToLoot/mainLabel: 20\n  titleLabel: bob", camp);
+				Assert.Contains("itemContainer/itemPrefab(Clone)/levelLabel: Level 1 Archer", camp);
+				Assert.Contains("titleLabel: Troops are travelling to bob.", Last(output, "show waiting"));
+				Assert.DoesNotContain("UserRaidCampWaitingMenu", Last(output, "show cancelled"));
+				Assert.DoesNotContain("! Exception", output);
+			}
+			var raid = server.raids.Values.Single();
+			Assert.Equal("WaitCancelled", (string)raid["fT"]);
+			Assert.Equal("open", (string)bob.Part("st")["rS"]);
+		}
+	}
+
+	// A request as the client sends it, signed with the user's key.
+	static JObject Send(GameServer server, User user, string cmd, params string[] fields) {
+		var form = new Dictionary<string, string> { ["cmd"] = cmd, ["username"] = user.username, ["userKey"] = GameServer.Md5(user.userKey + user.username + cmd) };
+		for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
+		return server.Api(form);
+	}
+
+	// The client sends the raid's end again while an answer is late: the raid ends once.
+	[Fact]
+	public void ARaidCompletedTwiceEndsOnce() {
+		using (var server = NewServer()) {
+			var alice = Player(server, "alice");
+			var bob = Player(server, "bob");
+			var raid = (JObject)Send(server, alice, "game.attackUserVillage", "u", "bob", "aL", "1")["report"];
+			Assert.Equal("InProgress", (string)raid["s"]);
+			Assert.Equal("underAttack", (string)bob.Part("st")["rS"]);
+			var killed = new[] { "rId", (string)raid["_id"], "wR", "1", "iR", "0", "aTK", @"{""aTK"":[]}", "dTK", @"{""dTK"":[{""uT"":""Soldier"",""id"":1,""l"":0}]}" };
+			var first = Send(server, alice, "game.completeVillageAttack", killed);
+			var again = Send(server, alice, "game.completeVillageAttack", killed);
+			Assert.Equal(first["cRR"].ToString(), again["cRR"].ToString());
+			Assert.Equal(20, (int)first["cRR"]["gL"]);
+			Assert.Equal(80, bob.gold);
+			Assert.Equal(new[] { 2 }, bob.Part("vi")["b"][1]["heldIndTroops"].Select(t => (int)t["id"]));
+			Assert.Equal(1, (int)Send(server, bob, "guest.ping")["user"]["cRR"]["s"]);
+			Assert.Equal("open", (string)bob.Part("st")["rS"]);
+		}
+	}
 }
