@@ -184,4 +184,30 @@ public class PvPTests {
 			Assert.Equal("open", (string)bob.Part("st")["rS"]);
 		}
 	}
+
+	// Raided while playing: the defender's client is held until the raid ends, then fetches its report.
+	[Fact]
+	public void ADefenderWhoIsPlayingIsHeldDuringTheRaidAndThenSeesItsReport() {
+		using (var server = NewServer()) {
+			var alice = Player(server, "alice");
+			var bob = Player(server, "bob");
+			using (var run = LogIn(server, "bob")) {
+				run.Do("tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap button1", "show playing");
+				run.WaitFor("> show playing");
+				var raid = (JObject)Send(server, alice, "game.attackUserVillage", "u", "bob", "aL", "1")["report"];
+				Assert.Equal("PendingDefender", (string)raid["s"]);
+				run.Do("wait 35", "show held");
+				run.WaitFor("> show held");
+				Assert.Equal("InProgress", (string)Send(server, alice, "game.checkPendingAttackUserVillage", "id", (string)raid["_id"])["report"]["s"]);
+				Send(server, alice, "game.completeVillageAttack", "rId", (string)raid["_id"], "wR", "1", "iR", "0", "aTK", @"{""aTK"":[]}", "dTK", @"{""dTK"":[]}");
+				string output = run.Finish("wait 10", "tap myVillageMapIcon/logsButton", "wait 1", "show");
+				string held = Last(output, "show held");
+				Assert.Contains("window UserRaidCampUnderAttackMenu", held.Substring(0, held.IndexOf("> wait 10")));
+				string list = Last(output, "show");
+				Assert.Contains("lootedItemPrefab(Clone)/titleLabel: ALICE RAIDED YOUR VILLAGE!", list);
+				Assert.Contains("lootedItemPrefab(Clone)/goldLabel: -20", list);
+				Assert.DoesNotContain("! Exception", output);
+			}
+		}
+	}
 }
