@@ -23,7 +23,7 @@ public class PvPTests {
 		GameServer.TakeFullData(user, JObject.Parse(@"{""village"":{""sId"":1,""b"":[{""__type"":""Freezer\\data\\village\\VillageBuildingDef"",""id"":0,""l"":0},
 			{""__type"":""Freezer\\data\\village\\TrainingCampDef"",""id"":3,""l"":0,""heldIndTroops"":[{""uT"":""Soldier"",""id"":1,""n"":""Ann"",""l"":0},{""uT"":""Archer"",""id"":2,""n"":""Bo"",""l"":0}]}]},
 			""missions"":{""sId"":1,""mC"":[2,10]}, ""resources"":{""g"":" + gold + @",""c"":5,""xp"":" + xp + @"},
-			""defences"":{""d"":{""a"":{""sId"":1,""r"":""a"",""l"":0,""d"":{""p"":[],""s"":[{""id"":""Start"",""seed"":1}]}}}}}"));
+			""defences"":{""d"":{""a"":{""sId"":1,""r"":""a"",""l"":0,""d"":{""p"":[],""s"":[{""_id"":""Start"",""s"":11},{""_id"":""A"",""s"":12},{""_id"":""End_RA"",""s"":99}]}}}}}"));
 		server.users[name] = user;
 		return user;
 	}
@@ -47,25 +47,37 @@ public class PvPTests {
 	}
 
 	[Fact]
-	public void AScoutFindsAnotherPlayersMineAndAttacksIt() {
+	public void AScoutFindsAnotherPlayersMineAndLootsIt() {
 		using (var server = NewServer()) {
-			Player(server, "alice");
-			Player(server, "bob");
+			var alice = Player(server, "alice");
+			var bob = Player(server, "bob");
 			using (var run = LogIn(server, "alice")) {
 				string output = run.Finish("tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap button1",
-					"tap playerDefenceIconPrefab(Clone)/inputElement", "wait 1", "show", "tap attackButton", "wait 3");
-				string info = Last(output, "show");
+					"tap playerDefenceIconPrefab(Clone)/inputElement", "wait 1", "show info", "tap attackButton", "wait 15", "tap GoldMine", "wait 60", "show");
+				string info = Last(output, "show info");
 				Assert.Contains("window MapUserDefenceInfoMenu", info);
 				Assert.Contains("usernameLabel: bob", info);
 				Assert.Contains("titleLabel: MERILAS MINE", info);
 				Assert.Contains("goldToLoot/mainLabel: 100", info);
+				string won = Last(output, "show");
+				Assert.Contains("window GameCompleteAttackMenu\n  titleLabel: BOB'S\n MINE LOOTED!", won);
+				Assert.Contains("mineGoldLabel: 100", won);
+				Assert.Contains("trophyChangedLabel: +10", won);
 				Assert.DoesNotContain("! Exception", output);
 			}
-			// The attack holds bob's mine for alice; its report id names the gold the mine held.
-			var mine = server.users["bob"].Part("st")["mS"]["a"];
-			Assert.Equal("alice", (string)mine["l"]["owner"]);
-			Assert.Equal("UnderAttack", (string)mine["s"]);
-			Assert.Equal(100, (int)server.attacks.Values.Single()["lG"]);
+			// Bob's mine is looted, his report holds what alice's client sent; the trophies (and those for clearing her scouts) are alice's.
+			Assert.True((bool)bob.Part("st")["mS"]["a"]["iL"]);
+			var report = server.defensiveReports["bob"].Single();
+			Assert.Equal(1, (int)report["wL"]);
+			Assert.Equal("alice", (string)report["at"]);
+			Assert.Equal(100, (int)report["gL"]);
+			Assert.Equal(400, (int)report["dR"]["i"][0]["it"]);
+			Assert.Equal(20, (int)alice.Part("st")["aR"]["tr"]);
+			using (var run = LogIn(server, "bob")) {
+				string output = run.Finish("tap okButton", "tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap okButton", "tap button1",
+					"tap myDefenceIconPrefab(Clone)/logButton", "wait 1", "show");
+				Assert.Contains("lootedItemPrefab(Clone)/titleLabel: ALICE LOOTED YOUR MINE!", Last(output, "show"));
+			}
 		}
 	}
 
@@ -208,6 +220,29 @@ public class PvPTests {
 				Assert.Contains("lootedItemPrefab(Clone)/goldLabel: -20", list);
 				Assert.DoesNotContain("! Exception", output);
 			}
+		}
+	}
+
+	// An attack holds the mine against others until it ends; one that fails leaves the mine as it was.
+	[Fact]
+	public void AFailedAttackLeavesTheMineAndReportsTheDefeat() {
+		using (var server = NewServer()) {
+			var alice = Player(server, "alice");
+			var bob = Player(server, "bob");
+			var carol = Player(server, "carol");
+			string id = (string)Send(server, alice, "game.startPvPAttack", "uid", "bob", "r", "a", "iR", "0", "aL", "1")["reportId"];
+			Assert.Equal(601, (int)Send(server, carol, "game.startPvPAttack", "uid", "bob", "r", "a")["error"]["code"]);
+			Assert.Equal(new[] { "alice" }, Send(server, carol, "game.fetchDefencesToAttack", "region", "a", "amount", "3", "prev", "[]")["users"].Select(u => (string)u));
+			var answer = Send(server, alice, "game.completeAttack", "rId", id, "p", "0", "iL", "0", "gL", "0", "sDL", "0", "dI", @"{""dI"":[]}");
+			Assert.Equal(0, (int)answer["aR"]["wL"]);
+			Assert.Null(answer["cS_g"]);
+			var mine = bob.Part("st")["mS"]["a"];
+			Assert.False((bool)mine["iL"]);
+			Assert.Equal("Active", (string)mine["s"]);
+			Assert.Equal(1, (int)mine["at"]);
+			Assert.Equal(0, (int)alice.Part("st")["aR"]["tr"]);
+			Assert.Equal(1, (int)Send(server, bob, "guest.ping")["user"]["dAR"]["s"]);
+			Assert.Equal(100, (int)Send(server, carol, "game.startPvPAttack", "uid", "bob", "r", "a")["def"]["_lG"]);
 		}
 	}
 }

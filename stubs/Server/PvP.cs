@@ -114,8 +114,9 @@ namespace ServerStandIn {
 			return new JObject { ["reportId"] = id, ["def"] = defence };
 		}
 
-		// The PvP part of game.completeAttack (the battle's command hands a PvP attack here): the report, built
-		// from what the attacker sent, goes to the defender; a loot marks the mine looted. Null for no PvP attack.
+		// The end of a PvP attack (the client sends game.completeAttack only for PvP): the report, built from
+		// what the attacker sent, goes to the defender; a loot marks the mine looted. Null for no such attack.
+		[Command("game.completeAttack")]
 		public JObject CompletePvPAttack(Request req) {
 			var me = LoggedIn(req);
 			JObject attack;
