@@ -1,0 +1,248 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Newtonsoft.Json.Linq;
+using ServerStandIn;
+using Xunit;
+
+// J18 (PvP: scouting, attacks, village raids) and J19 (defensive and camp raid reports).
+public class PvPTests {
+	static GameServer NewServer() {
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		return new GameServer(port).Start();
+	}
+
+	// A returning player past the first quests, who owns mine "a" and has two troops in the training camp.
+	static User Player(GameServer server, string name, int gold = 100, int xp = 0) {
+		var user = new User { username = name, password = "secret", dateAdded = DateTime.UtcNow, lastUpdate = DateTime.UtcNow.AddHours(-1) };
+		GameServer.TakeFullData(user, JObject.Parse(@"{""village"":{""sId"":1,""b"":[{""__type"":""Freezer\\data\\village\\VillageBuildingDef"",""id"":0,""l"":0},
+			{""__type"":""Freezer\\data\\village\\TrainingCampDef"",""id"":3,""l"":0,""heldIndTroops"":[{""uT"":""Soldier"",""id"":1,""n"":""Ann"",""l"":0},{""uT"":""Archer"",""id"":2,""n"":""Bo"",""l"":0}]}]},
+			""missions"":{""sId"":1,""mC"":[2,10]}, ""resources"":{""g"":" + gold + @",""c"":5,""xp"":" + xp + @"},
+			""defences"":{""d"":{""a"":{""sId"":1,""r"":""a"",""l"":0,""d"":{""p"":[],""s"":[{""_id"":""Start"",""s"":11},{""_id"":""A"",""s"":12},{""_id"":""End_RA"",""s"":99}]}}}}}"));
+		server.users[name] = user;
+		return user;
+	}
+
+	// A report as the server keeps it for the defender after an attack on their mine.
+	static void Attacked(GameServer server, User defender, string attacker, bool looted) {
+		defender.defensiveReportSequence++;
+		var reports = server.defensiveReports.TryGetValue(defender.username, out var list) ? list : server.defensiveReports[defender.username] = new List<JObject>();
+		reports.Add(JObject.Parse(@"{""_id"":""r" + defender.defensiveReportSequence + @""",""d"":{""sec"":" + GameServer.Sec(DateTime.UtcNow.AddMinutes(-5)) + @"},""r"":""a"",""pD"":40,
+			""wL"":" + (looted ? 1 : 0) + @",""gL"":60,""at"":""" + attacker + @""",""de"":""" + defender.username + @""",""dR"":{""u"":""" + defender.username + @""",""tC"":-10,""i"":[{""it"":400,""a"":1}]},
+			""aR"":{""u"":""" + attacker + @""",""tC"":10},""sId"":" + defender.defensiveReportSequence + @",""hCXP"":false,""hCL"":false,""hSR"":false,""aL"":1}"));
+	}
+
+	static GameRun LogIn(GameServer server, string name, string prefs = null) {
+		var run = new GameRun(prefs, "http://127.0.0.1:" + server.port);
+		return run.Do("wait 3", "tap button1", "tap settingsButton", "tap loginButton", "type usernameText " + name, "type passwordText secret", "tap confirmButton", "wait 5");
+	}
+
+	static string Last(string output, string command) {
+		return output.Substring(output.LastIndexOf("> " + command));
+	}
+
+	[Fact]
+	public void AScoutFindsAnotherPlayersMineAndLootsIt() {
+		using (var server = NewServer()) {
+			var alice = Player(server, "alice");
+			var bob = Player(server, "bob");
+			using (var run = LogIn(server, "alice")) {
+				string output = run.Finish("tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap button1",
+					"tap playerDefenceIconPrefab(Clone)/inputElement", "wait 1", "show info", "tap attackButton", "wait 15", "tap GoldMine", "wait 60", "show");
+				string info = Last(output, "show info");
+				Assert.Contains("window MapUserDefenceInfoMenu", info);
+				Assert.Contains("usernameLabel: bob", info);
+				Assert.Contains("titleLabel: MERILAS MINE", info);
+				Assert.Contains("goldToLoot/mainLabel: 100", info);
+				string won = Last(output, "show");
+				Assert.Contains("window GameCompleteAttackMenu\n  titleLabel: BOB'S\n MINE LOOTED!", won);
+				Assert.Contains("mineGoldLabel: 100", won);
+				Assert.Contains("trophyChangedLabel: +10", won);
+				Assert.DoesNotContain("! Exception", output);
+			}
+			// Bob's mine is looted, his report holds what alice's client sent; the trophies (and those for clearing her scouts) are alice's.
+			Assert.True((bool)bob.Part("st")["mS"]["a"]["iL"]);
+			var report = server.defensiveReports["bob"].Single();
+			Assert.Equal(1, (int)report["wL"]);
+			Assert.Equal("alice", (string)report["at"]);
+			Assert.Equal(100, (int)report["gL"]);
+			Assert.Equal(400, (int)report["dR"]["i"][0]["it"]);
+			Assert.Equal(20, (int)alice.Part("st")["aR"]["tr"]);
+			using (var run = LogIn(server, "bob")) {
+				string output = run.Finish("tap okButton", "tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap okButton", "tap button1",
+					"tap myDefenceIconPrefab(Clone)/logButton", "wait 1", "show");
+				Assert.Contains("lootedItemPrefab(Clone)/titleLabel: ALICE LOOTED YOUR MINE!", Last(output, "show"));
+			}
+		}
+	}
+
+	[Fact]
+	public void WithNobodyToScoutTheGameSaysSoAndWithoutTheGoldItAsksForIt() {
+		using (var server = NewServer()) {
+			var alice = Player(server, "alice", xp: 300);
+			using (var run = LogIn(server, "alice")) {
+				run.Do("tap button2", "tap okButton", "tap button1", "tap okButton", "tap closeButton", "tap regionA/inputElement", "wait 3", "show nobody");
+				Assert.Contains("bodyLabel: NO OTHER PLAYERS WERE FOUND. TRY AGAIN SOON", run.WaitFor("> show nobody"));
+				// Meanwhile the gold is spent elsewhere; the next ping brings the server's resources.
+				alice.gold = 2;
+				string gold = Last(run.Finish("tap button1", "tap button1", "wait 35", "tap scoutButton", "wait 2", "show"), "show");
+				Assert.Contains("window NotEnoughGoldMenu", gold);
+				Assert.Contains("descriptionLabel: You can use Skylithium Crystal to scout for other players", gold);
+				Assert.Contains("goldAmount/mainLabel: 8", gold);
+			}
+			Assert.Equal(2, server.users["alice"].gold);
+		}
+	}
+
+	[Fact]
+	public void ADefenderSeesTheNewReportCollectsWhatItGivesAndArchivesIt() {
+		using (var server = NewServer()) {
+			var alice = Player(server, "alice");
+			Player(server, "bob");
+			Attacked(server, alice, "bob", true);
+			using (var run = LogIn(server, "alice")) {
+				string output = run.Finish("tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap button1", "tap button1",
+					"tap myDefenceIconPrefab(Clone)/logButton", "wait 1", "show list", "tap lootedItemPrefab(Clone)/inputElement", "show attacker", "tap closeButton",
+					"tap collectButton", "tap collectButton", "wait 2", "show collected", "tap reportButton", "tap archiveButton", "wait 2", "show archived");
+				string list = Last(output, "show list");
+				Assert.Contains("lootedItemPrefab(Clone)/titleLabel: BOB LOOTED YOUR MINE!", list);
+				Assert.Contains("lootedItemPrefab(Clone)/perLabel: 40%", list);
+				Assert.Contains("lootedItemPrefab(Clone)/collectButton", list);
+				Assert.Contains("window UserProfileMenu\n  titleLabel: bob", Last(output, "show attacker"));
+				Assert.DoesNotContain("lootedItemPrefab(Clone)/collectButton", Last(output, "show collected"));
+				Assert.DoesNotContain("lootedItemPrefab", Last(output, "show archived"));
+				Assert.DoesNotContain("! Exception", output);
+			}
+			// The dagger reached alice's inventory; the report was seen, collected, then archived.
+			Assert.Contains(alice.Part("in")["i"], i => (int)i["it"] == 400);
+			Assert.Empty(server.defensiveReports["alice"]);
+		}
+	}
+
+	// The client fetches only the reports past the sequence number it has, and keeps the others between runs.
+	[Fact]
+	public void OnlyReportsPastTheKnownSequenceAreFetched() {
+		using (var server = NewServer()) {
+			var alice = Player(server, "alice");
+			Attacked(server, alice, "bob", true);
+			string prefs = System.IO.Directory.CreateTempSubdirectory("prefs").FullName;
+			using (var run = LogIn(server, "alice", prefs)) run.Finish("tap okButton", "tap okButton", "wait 2");
+			server.defensiveReports["alice"][0]["aR"]["u"] = "carol";
+			Attacked(server, alice, "dave", false);
+			using (var run = new GameRun(prefs, "http://127.0.0.1:" + server.port)) {
+				string output = run.Finish("wait 3", "tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap button1", "tap button1",
+					"tap myDefenceIconPrefab(Clone)/logButton", "wait 1", "show");
+				string list = Last(output, "show");
+				Assert.Contains("defeatedItemPrefab(Clone)/titleLabel: DAVE WAS DEFEATED!", list);
+				Assert.Contains("lootedItemPrefab(Clone)/titleLabel: BOB LOOTED YOUR MINE!", list);
+				Assert.DoesNotContain("CAROL", list);
+			}
+		}
+	}
+
+	[Fact]
+	public void ARaidOnAPlayerWhoIsOnlineWaitsForThemAndCanBeCancelled() {
+		using (var server = NewServer()) {
+			var alice = Player(server, "alice");
+			var bob = Player(server, "bob");
+			Attacked(server, alice, "bob", true);
+			bob.lastUpdate = DateTime.UtcNow;
+			using (var run = LogIn(server, "alice")) {
+				string output = run.Finish("tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap button1", "tap button1",
+					"tap myDefenceIconPrefab(Clone)/logButton", "wait 1", "tap lootedItemPrefab(Clone)/inputElement", "tap raidVillageButton", "wait 3", "show camp",
+					"tap raidButton", "wait 3", "show waiting", "tap cancelButton", "wait 2", "show cancelled");
+				string camp = Last(output, "show camp");
+				Assert.Contains("window UserRaidCampMenu\n  goldToLoot/mainLabel: 20\n  titleLabel: bob", camp);
+				Assert.Contains("itemContainer/itemPrefab(Clone)/levelLabel: Level 1 Archer", camp);
+				Assert.Contains("titleLabel: Troops are travelling to bob.", Last(output, "show waiting"));
+				Assert.DoesNotContain("UserRaidCampWaitingMenu", Last(output, "show cancelled"));
+				Assert.DoesNotContain("! Exception", output);
+			}
+			var raid = server.raids.Values.Single();
+			Assert.Equal("WaitCancelled", (string)raid["fT"]);
+			Assert.Equal("open", (string)bob.Part("st")["rS"]);
+		}
+	}
+
+	// A request as the client sends it, signed with the user's key.
+	static JObject Send(GameServer server, User user, string cmd, params string[] fields) {
+		var form = new Dictionary<string, string> { ["cmd"] = cmd, ["username"] = user.username, ["userKey"] = GameServer.Md5(user.userKey + user.username + cmd) };
+		for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
+		return server.Api(form);
+	}
+
+	// The client sends the raid's end again while an answer is late: the raid ends once.
+	[Fact]
+	public void ARaidCompletedTwiceEndsOnce() {
+		using (var server = NewServer()) {
+			var alice = Player(server, "alice");
+			var bob = Player(server, "bob");
+			var raid = (JObject)Send(server, alice, "game.attackUserVillage", "u", "bob", "aL", "1")["report"];
+			Assert.Equal("InProgress", (string)raid["s"]);
+			Assert.Equal("underAttack", (string)bob.Part("st")["rS"]);
+			var killed = new[] { "rId", (string)raid["_id"], "wR", "1", "iR", "0", "aTK", @"{""aTK"":[]}", "dTK", @"{""dTK"":[{""uT"":""Soldier"",""id"":1,""l"":0}]}" };
+			var first = Send(server, alice, "game.completeVillageAttack", killed);
+			var again = Send(server, alice, "game.completeVillageAttack", killed);
+			Assert.Equal(first["cRR"].ToString(), again["cRR"].ToString());
+			Assert.Equal(20, (int)first["cRR"]["gL"]);
+			Assert.Equal(80, bob.gold);
+			Assert.Equal(new[] { 2 }, bob.Part("vi")["b"][1]["heldIndTroops"].Select(t => (int)t["id"]));
+			Assert.Equal(1, (int)Send(server, bob, "guest.ping")["user"]["cRR"]["s"]);
+			Assert.Equal("open", (string)bob.Part("st")["rS"]);
+		}
+	}
+
+	// Raided while playing: the defender's client is held until the raid ends, then fetches its report.
+	[Fact]
+	public void ADefenderWhoIsPlayingIsHeldDuringTheRaidAndThenSeesItsReport() {
+		using (var server = NewServer()) {
+			var alice = Player(server, "alice");
+			var bob = Player(server, "bob");
+			using (var run = LogIn(server, "bob")) {
+				run.Do("tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap button1", "show playing");
+				run.WaitFor("> show playing");
+				var raid = (JObject)Send(server, alice, "game.attackUserVillage", "u", "bob", "aL", "1")["report"];
+				Assert.Equal("PendingDefender", (string)raid["s"]);
+				run.Do("wait 35", "show held");
+				run.WaitFor("> show held");
+				Assert.Equal("InProgress", (string)Send(server, alice, "game.checkPendingAttackUserVillage", "id", (string)raid["_id"])["report"]["s"]);
+				Send(server, alice, "game.completeVillageAttack", "rId", (string)raid["_id"], "wR", "1", "iR", "0", "aTK", @"{""aTK"":[]}", "dTK", @"{""dTK"":[]}");
+				string output = run.Finish("wait 10", "tap myVillageMapIcon/logsButton", "wait 1", "show");
+				string held = Last(output, "show held");
+				Assert.Contains("window UserRaidCampUnderAttackMenu", held.Substring(0, held.IndexOf("> wait 10")));
+				string list = Last(output, "show");
+				Assert.Contains("lootedItemPrefab(Clone)/titleLabel: ALICE RAIDED YOUR VILLAGE!", list);
+				Assert.Contains("lootedItemPrefab(Clone)/goldLabel: -20", list);
+				Assert.DoesNotContain("! Exception", output);
+			}
+		}
+	}
+
+	// An attack holds the mine against others until it ends; one that fails leaves the mine as it was.
+	[Fact]
+	public void AFailedAttackLeavesTheMineAndReportsTheDefeat() {
+		using (var server = NewServer()) {
+			var alice = Player(server, "alice");
+			var bob = Player(server, "bob");
+			var carol = Player(server, "carol");
+			string id = (string)Send(server, alice, "game.startPvPAttack", "uid", "bob", "r", "a", "iR", "0", "aL", "1")["reportId"];
+			Assert.Equal(601, (int)Send(server, carol, "game.startPvPAttack", "uid", "bob", "r", "a")["error"]["code"]);
+			Assert.Equal(new[] { "alice" }, Send(server, carol, "game.fetchDefencesToAttack", "region", "a", "amount", "3", "prev", "[]")["users"].Select(u => (string)u));
+			var answer = Send(server, alice, "game.completeAttack", "rId", id, "p", "0", "iL", "0", "gL", "0", "sDL", "0", "dI", @"{""dI"":[]}");
+			Assert.Equal(0, (int)answer["aR"]["wL"]);
+			Assert.Null(answer["cS_g"]);
+			var mine = bob.Part("st")["mS"]["a"];
+			Assert.False((bool)mine["iL"]);
+			Assert.Equal("Active", (string)mine["s"]);
+			Assert.Equal(1, (int)mine["at"]);
+			Assert.Equal(0, (int)alice.Part("st")["aR"]["tr"]);
+			Assert.Equal(1, (int)Send(server, bob, "guest.ping")["user"]["dAR"]["s"]);
+			Assert.Equal(100, (int)Send(server, carol, "game.startPvPAttack", "uid", "bob", "r", "a")["def"]["_lG"]);
+		}
+	}
+}
