@@ -3,7 +3,10 @@
 //   show              the open windows, with the text of their text meshes and the names to tap
 //   tap NAME          a touch (down then up) on the InputElement of the object NAME (a path of names
 //                     where leaf names repeat, e.g. barracks/inputElement; rows of one name: NAME#k);
-//                     an object of the world with none is touched where the main camera shows it
+//                     an object of the world with none is touched where the camera shows it (the main
+//                     camera, or in an editor the editor's), and the camera's own InputElement takes it
+//   tap NAME TO       on an object of the world: pressed there, dragged to TO (an object, or a floor hex
+//                     "x,y,z") and let go there
 //   type NAME TEXT    text into the text input on NAME
 //   wait SECONDS      run frames
 //   quit
@@ -41,7 +44,7 @@ static class Host {
 					case "quit": Engine.Quit(); return 0;
 					case "show": Show(); break;
 					case "wait": Engine.RunFor(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)); break;
-					case "tap": Tap(Find(parts[1])); Engine.RunFor(Settle); break;
+					case "tap": if (parts.Length > 2) Drag(Find(parts[1]), parts[2]); else Tap(Find(parts[1])); Engine.RunFor(Settle); break;
 					case "type": Type(Find(parts[1]), parts.Length > 2 ? parts[2] : ""); Engine.RunFor(Settle); break;
 					default: Console.WriteLine("commands: show | tap NAME | type NAME TEXT | wait SECONDS | quit"); break;
 				}
@@ -81,6 +84,13 @@ static class Host {
 		// The game's passing notices (GameNotificationUI), shown for a few seconds.
 		foreach (var notice in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(m => Is(m, "GameNotificationUIItem"))) {
 			foreach (var text in notice.GetComponentsInChildren<tk2dTextMesh>()) if (!string.IsNullOrEmpty(text.text)) Console.WriteLine("  notice: " + text.text);
+		}
+		// In an editor: where its camera is, and the placeables on the hex grid.
+		var cam = EditorCamera();
+		if (cam != null) {
+			Console.WriteLine("  view: at " + Round(cam.transform.position) + " facing " + Round(cam.transform.forward));
+			var placed = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(m => Is(m, "HexEntity") && m.gameObject.activeInHierarchy).Select(Placed).Where(p => p != null);
+			Console.WriteLine("  placeables: " + string.Join(", ", placed.OrderBy(p => p)));
 		}
 		foreach (var w in windows) {
 			Console.WriteLine("window " + w.GetType().Name);
@@ -127,22 +137,84 @@ static class Host {
 	}
 
 	// A touch as CameraInputHandler delivers it after its ray cast: down, then up on the same element.
-	// An object of the world with no InputElement of its own is touched where the main camera shows it
-	// (Input.mousePosition), and the camera's own InputElement takes the touch.
+	// An object of the world with no InputElement of its own is touched where the camera shows it.
 	static void Tap(GameObject go) {
 		var element = go.GetComponents<MonoBehaviour>().FirstOrDefault(m => Is(m, "InputElement"));
-		if (element == null && Camera.main != null) {
-			var collider = go.GetComponents<Collider>().FirstOrDefault();
-			Vector3 point = Camera.main.WorldToScreenPoint(collider != null ? collider.bounds.center : go.transform.position);
-			element = Camera.main.GetComponents<MonoBehaviour>().FirstOrDefault(m => Is(m, "InputElement"));
-			if (element != null && point.z <= 0f) throw new Exception(go.name + " is not in view");
-			Input.mousePosition = point;
+		if (element == null && TouchCamera() != null) {
+			Drag(go, null);
+			return;
 		}
 		if (element == null) throw new Exception(go.name + " has no InputElement");
 		var inputType = Prefabs.FindType("MouseInput");
 		object input = Activator.CreateInstance(inputType, 0, null);
 		element.GetType().GetMethod("OnNewInput").Invoke(element, new[] { input });
 		Engine.Frame();
+		element.GetType().GetMethod("OnInputUp").Invoke(element, new[] { input });
+	}
+
+	// The camera whose own InputElement takes touches on the world: the main camera, or an editor's.
+	static Camera TouchCamera() {
+		Func<Camera, bool> takes = c => c.enabled && c.GetComponents<MonoBehaviour>().Any(m => Is(m, "InputElement") && m.enabled);
+		var main = Camera.main;
+		return main != null && takes(main) ? main : UnityEngine.Object.FindObjectsOfType<Camera>().FirstOrDefault(takes);
+	}
+
+	// In an editor (village or defence), its camera.
+	static Camera EditorCamera() {
+		var cam = TouchCamera();
+		return cam != null && cam.GetComponents<MonoBehaviour>().Any(m => m.GetType().Name.EndsWith("EditorInput")) ? cam : null;
+	}
+
+	// Where the camera shows a point of the world: the host's touch goes there.
+	static Vector3 ScreenPoint(Camera cam, Vector3 world, string name) {
+		Vector3 point = cam.WorldToScreenPoint(world);
+		if (point.z <= 0f) throw new Exception(name + " is not in view");
+		return point;
+	}
+
+	static string Round(Vector3 v) {
+		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.0},{1:0.0},{2:0.0}", v.x, v.y, v.z);
+	}
+
+	// A placeable (HexEntity) with its hex and turn; null for one not placed (no definition yet).
+	static string Placed(MonoBehaviour m) {
+		object v, turn;
+		try {
+			v = m.GetType().GetProperty("hexPosition").GetValue(m);
+			turn = m.GetType().GetProperty("hexRotation").GetValue(m);
+		} catch (System.Reflection.TargetInvocationException) { return null; }
+		var t = v.GetType();
+		return PathOf(m.transform, m.transform.root.parent) + " at hex " + t.GetField("x").GetValue(v) + "," + t.GetField("y").GetValue(v) + "," + t.GetField("z").GetValue(v) + " turned " + turn;
+	}
+
+	// A floor point: the world centre of hex "x,y,z" on the scene's hex grid, or the place of an object.
+	static Vector3 Point(string name) {
+		var c = name.Split(',');
+		if (c.Length != 3) return Find(name).transform.position;
+		var holder = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Select(m => m.GetType().GetProperty("hexGrid")?.GetValue(m)).FirstOrDefault(g => g != null);
+		if (holder == null) throw new Exception("no hex grid here");
+		var vector = Activator.CreateInstance(Prefabs.FindType("HexVector"), int.Parse(c[0]), int.Parse(c[1]), int.Parse(c[2]), 1, 1);
+		var hex = holder.GetType().GetMethod("GetHexAtHexVector").Invoke(holder, new[] { vector });
+		if (hex == null) throw new Exception("no hex " + name);
+		return (Vector3)hex.GetType().GetField("globalLoc").GetValue(hex);
+	}
+
+	// A press on an object of the world where the camera shows it, moved to where it shows TO (none: not
+	// moved), let go there; the camera's own InputElement takes it.
+	static void Drag(GameObject go, string to) {
+		var cam = TouchCamera();
+		if (cam == null) throw new Exception("no camera takes touches here");
+		var element = cam.GetComponents<MonoBehaviour>().First(m => Is(m, "InputElement") && m.enabled);
+		var collider = go.GetComponents<Collider>().FirstOrDefault();
+		Input.mousePosition = ScreenPoint(cam, collider != null ? collider.bounds.center : go.transform.position, go.name);
+		var input = Activator.CreateInstance(Prefabs.FindType("MouseInput"), 0, null);
+		element.GetType().GetMethod("OnNewInput").Invoke(element, new[] { input });
+		Engine.Frame();
+		if (to != null) {
+			Input.mousePosition = ScreenPoint(cam, Point(to), to);
+			element.GetType().GetMethod("OnInputMove").Invoke(element, new[] { input });
+			Engine.Frame();
+		}
 		element.GetType().GetMethod("OnInputUp").Invoke(element, new[] { input });
 	}
 
