@@ -34,6 +34,8 @@ namespace UnityEngine {
 		}
 
 		static bool settingsRead;
+		// Layers that collide with nothing at all ("*"), whatever layer the other object is on.
+		static readonly HashSet<int> ignoredWithAll = new HashSet<int>();
 
 		// The project's layer collision matrix: Views/Physics.json {"ignore": [["LayerA", "LayerB" or "*"], ...]}.
 		static void ReadSettings() {
@@ -43,6 +45,7 @@ namespace UnityEngine {
 			foreach (var pair in pairs.EnumerateArray()) {
 				int a = LayerMask.NameToLayer(pair[0].GetString());
 				string other = pair[1].GetString();
+				if (other == "*") ignoredWithAll.Add(a);
 				for (int b = 0; b < 32; b++) {
 					if (other == "*" || LayerMask.NameToLayer(other) == b) IgnoreLayers(a, b, true);
 				}
@@ -50,6 +53,7 @@ namespace UnityEngine {
 		}
 
 		static bool LayersIgnored(int a, int b) {
+			if (ignoredWithAll.Contains(a) || ignoredWithAll.Contains(b)) return true;
 			long k = a < b ? ((long)a << 32) | (uint)b : ((long)b << 32) | (uint)a;
 			return ignoredLayers.Contains(k);
 		}
