@@ -236,7 +236,7 @@ public class SocialTests {
 			Alliance(server, "Oak Guard", "Ash", "Player1");
 			Alliance(server, "Stone Wall", "Birch", "Player50", "Player49");
 			string output = Play(server, "Ash", "tap leaderboardButton", "wait 2", "show trophies", "tap nextButton", "wait 2", "show page2",
-				"tap prevButton", "wait 2", "show page1", "tap switchSubTypeButton", "wait 2", "show army", "tap pvpTab/inputElement", "wait 2", "show pvp",
+				"tap prevButton", "wait 2", "show page1", "tap switchSubTypeButton", "wait 2", "show army", "tap pvpTab/inputElement", "wait 2", "show pvp", "tap mineTab/inputElement", "wait 2", "show mines",
 				"tap guildsTab/inputElement", "wait 2", "show guildArmy", "tap allianceArmyRatingItemPrefab(Clone)/inputElement#1", "wait 3", "show guild",
 				"tap closeButton", "wait 1", "tap switchSubTypeButton", "wait 2", "show guilds",
 				"tap playersTab/inputElement", "wait 2", "tap trophyItemPrefab(Clone)/inputElement#2", "wait 3", "show profile", "tap closeButton", "wait 1", "tap closeButton", "wait 1",
@@ -255,6 +255,7 @@ public class SocialTests {
 			Assert.Contains("pageLabel: Page 1", Seen(output, "page1"));
 			Assert.Contains("armyRatingItemPrefab(Clone)/nameLabel: Birch\n  itemContainer/armyRatingItemPrefab(Clone)/ratingLabel: 205", Seen(output, "army"));
 			Assert.Contains("pvpItemPrefab(Clone)/nameLabel: Ash\n  itemContainer/pvpItemPrefab(Clone)/ratingLabel: 30", Seen(output, "pvp"));
+			Assert.Contains("titleLabel: TOP MINES\n  itemContainer/mineItemPrefab(Clone)/rankLabel: 1\n  itemContainer/mineItemPrefab(Clone)/nameLabel: Ash", Seen(output, "mines"));
 			Assert.Contains("titleLabel: TOP GUILDS", Seen(output, "guilds"));
 			Assert.Contains("rankLabel: 1\n  itemContainer/allianceItemPrefab(Clone)/nameLabel: Oak Guard\n  itemContainer/allianceItemPrefab(Clone)/ratingLabel: 301", Seen(output, "guilds"));
 			Assert.Contains("rankLabel: 1\n  itemContainer/allianceArmyRatingItemPrefab(Clone)/nameLabel: Stone Wall\n  itemContainer/allianceArmyRatingItemPrefab(Clone)/ratingLabel: 314", Seen(output, "guildArmy"));
