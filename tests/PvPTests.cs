@@ -21,7 +21,7 @@ public class PvPTests {
 	static User Player(GameServer server, string name, int gold = 100, int xp = 0) {
 		var user = new User { username = name, password = "secret", dateAdded = DateTime.UtcNow, lastUpdate = DateTime.UtcNow.AddHours(-1) };
 		GameServer.TakeFullData(user, JObject.Parse(@"{""village"":{""sId"":1,""b"":[{""__type"":""Freezer\\data\\village\\VillageBuildingDef"",""id"":0,""l"":0},
-			{""__type"":""Freezer\\data\\village\\TrainingCampDef"",""id"":3,""l"":0,""heldIndTroops"":[{""uT"":""Soldier"",""id"":1,""n"":""Ann"",""l"":0},{""uT"":""Archer"",""id"":2,""n"":""Bo"",""l"":0}]}]},
+			{""__type"":""Freezer\\data\\village\\TrainingCampDef"",""id"":3,""l"":0,""heldIndTroops"":[{""uT"":""Soldier"",""id"":1,""n"":""Ann"",""l"":0},{""uT"":""Soldier"",""id"":2,""n"":""Bo"",""l"":0}]}]},
 			""missions"":{""sId"":1,""mC"":[2,10]}, ""resources"":{""g"":" + gold + @",""c"":5,""xp"":" + xp + @"},
 			""defences"":{""d"":{""a"":{""sId"":1,""r"":""a"",""l"":0,""d"":{""p"":[],""s"":[{""_id"":""Start"",""s"":11},{""_id"":""A"",""s"":12},{""_id"":""End_RA"",""s"":99}]}}}}}"));
 		server.users[name] = user;
@@ -145,6 +145,38 @@ public class PvPTests {
 		}
 	}
 
+	// Raided while away: the camps fight at once, each troop that falls is replaced, until one side has none left.
+	[Fact]
+	public void ARaidOnAnAwayPlayersCampIsFoughtToTheEndAndReported() {
+		using (var server = NewServer()) {
+			var alice = Player(server, "alice");
+			var bob = Player(server, "bob");
+			Attacked(server, alice, "bob", true);
+			using (var run = LogIn(server, "alice")) {
+				string output = run.Finish("tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap button1", "tap button1",
+					"tap myDefenceIconPrefab(Clone)/logButton", "wait 1", "tap lootedItemPrefab(Clone)/inputElement", "tap raidVillageButton", "wait 3",
+					"tap raidButton", "wait 5", "show fight", "wait 30", "show end", "tap mapButton", "wait 5", "show map");
+				Assert.Contains("GameSceneManager/campRaidUI/retreatButton", Last(output, "show fight"));
+				string end = Last(output, "show end");
+				Assert.Contains("window UserRaidCompleteMenu", end);
+				Assert.Contains("attackerLabel: alice\n  defenderLabel: bob", end);
+				Assert.Contains("scene: Map", Last(output, "show map"));
+				Assert.DoesNotContain("! Exception", output);
+			}
+			var raid = server.raids.Values.Single();
+			Assert.Equal("Completed", (string)raid["fT"]);
+			// The side that lost all its troops lost the raid.
+			Assert.Equal((bool)raid["wR"] ? 2 : ((JArray)raid["dTK"]).Count, ((JArray)raid["dTK"]).Count);
+			Assert.Equal((bool)raid["wR"] ? ((JArray)raid["aTK"]).Count : 2, ((JArray)raid["aTK"]).Count);
+			Assert.Equal(2 - ((JArray)raid["dTK"]).Count, ((JArray)bob.Part("vi")["b"][1]["heldIndTroops"]).Count);
+			Assert.Same(raid, server.campRaidReports["bob"].Single());
+			using (var run = LogIn(server, "bob")) {
+				string list = Last(run.Finish("tap okButton", "tap okButton", "tap myVillageMapIcon/logsButton", "wait 1", "show"), "show");
+				Assert.Contains((bool)raid["wR"] ? "titleLabel: ALICE RAIDED YOUR VILLAGE!" : "titleLabel: ALICE FAILED TO RAID YOUR VILLAGE!", list);
+			}
+		}
+	}
+
 	[Fact]
 	public void ARaidOnAPlayerWhoIsOnlineWaitsForThemAndCanBeCancelled() {
 		using (var server = NewServer()) {
@@ -158,7 +190,7 @@ public class PvPTests {
 					"tap raidButton", "wait 3", "show waiting", "tap cancelButton", "wait 2", "show cancelled");
 				string camp = Last(output, "show camp");
 				Assert.Contains("window UserRaidCampMenu\n  goldToLoot/mainLabel: 20\n  titleLabel: bob", camp);
-				Assert.Contains("itemContainer/itemPrefab(Clone)/levelLabel: Level 1 Archer", camp);
+				Assert.Contains("itemContainer/itemPrefab(Clone)/titleLabel: BO", camp);
 				Assert.Contains("titleLabel: Troops are travelling to bob.", Last(output, "show waiting"));
 				Assert.DoesNotContain("UserRaidCampWaitingMenu", Last(output, "show cancelled"));
 				Assert.DoesNotContain("! Exception", output);
