@@ -584,7 +584,7 @@ public class Map : MonoBehaviour
 		guildButton.gameObject.SetActive(ClientManager.client.userData.resources.xpStatus.currentLevel.id >= CodexGeneral.instance.minGuildLevel);
 		merchantsButton.gameObject.SetActive(ClientManager.client.isLoggedIn && !ClientManager.client.userData.village.IsEmpty());
 		leaderboardButton.gameObject.SetActive(ClientManager.client.isLoggedIn && !ClientManager.client.userData.village.IsEmpty());
-		eventButton.gameObject.SetActive(false);
+		eventButton.gameObject.SetActive(CodexGeneral.instance.GetActiveEvent() != null && CodexGeneral.instance.GetActiveEvent().IsRunning());
 		currentPromoInfo.gameObject.SetActive(ClientManager.client.userData.resources.xpStatus.currentLevel.id >= CodexGeneral.instance.promoButtonLevel);
 		
 		switch(mapLayer) {
@@ -640,7 +640,7 @@ public class Map : MonoBehaviour
 			} else if (element == scoutButton) {
 				ClientManager.client.userData.missions.ProgressOnRequirementEvent(Requirement.Type.Rescout,currentRegion.id);
 				FetchDefencesToAttack(false);
-			} else if (element == myVillageShortcutButton) {
+			} else if (element == myVillageShortcutButton || element == myVillageButton) {
 				GoToVillage();
 			} else if (element == heroButton) {
 				OpenMyProfile();
@@ -761,7 +761,7 @@ public class Map : MonoBehaviour
 	}
 	
 	void OpenChat() {
-		WindowManager2.GetInstance().OpenChat();
+		WindowManager2.GetInstance().OpenWindow<PreChatMenu>();
 	}
 	
 	void OpenGuild() {
