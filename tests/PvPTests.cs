@@ -14,7 +14,10 @@ public class PvPTests {
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
-		return new GameServer(port).Start();
+		// Only the test's own players: no creator accounts to scout.
+		var server = new GameServer(port).Start();
+		server.users.Clear();
+		return server;
 	}
 
 	// A returning player past the first quests, who owns mine "a" and has two troops in the training camp.
@@ -151,10 +154,9 @@ public class PvPTests {
 		using (var server = NewServer()) {
 			var alice = Player(server, "alice");
 			var bob = Player(server, "bob");
-			Attacked(server, alice, "bob", true);
 			using (var run = LogIn(server, "alice")) {
-				string output = run.Finish("tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap button1", "tap button1",
-					"tap myDefenceIconPrefab(Clone)/logButton", "wait 1", "tap lootedItemPrefab(Clone)/inputElement", "tap raidVillageButton", "wait 3",
+				string output = run.Finish("tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap button1",
+					"tap playerDefenceIconPrefab(Clone)/inputElement", "wait 1", "tap usernameButton", "wait 2", "tap raidVillageButton", "wait 3",
 					"tap raidButton", "wait 5", "show fight", "wait 30", "show end", "tap mapButton", "wait 5", "show map");
 				Assert.Contains("GameSceneManager/campRaidUI/retreatButton", Last(output, "show fight"));
 				string end = Last(output, "show end");

@@ -90,7 +90,7 @@ namespace ServerStandIn {
 			if (found.Count == 0) throw new Refusal(NothingToScout, "No other players were found. Try again soon");
 			return new JObject {
 				["users"] = new JArray(found.Select(u => u.username)),
-				["alliances"] = new JArray(found.Select(u => (string)u.Part("st")["aId"] ?? "")),
+				["alliances"] = new JArray(found.Select(u => AllianceOf(u))),
 				["defences"] = new JArray(found.Select(u => DefenceToAttack(u, region, req.now)))
 			};
 		}
@@ -149,7 +149,7 @@ namespace ServerStandIn {
 				["dR"] = new JObject { ["u"] = owner.username, ["r"] = req.GetJson("rD"), ["xp"] = 0, ["rC"] = 0, ["tC"] = -trophies, ["i"] = req.GetJson("dI")?["dI"] ?? new JArray() },
 				["aR"] = new JObject { ["u"] = me.username, ["r"] = req.GetJson("rA"), ["xp"] = 0, ["rC"] = 0, ["tC"] = trophies, ["i"] = req.GetJson("aI")?["aI"] ?? new JArray() },
 				["rC"] = 0, ["sId"] = owner.defensiveReportSequence, ["hCXP"] = false, ["hCL"] = false, ["hSR"] = false,
-				["aL"] = req.GetInt("aL"), ["aA"] = (string)me.Part("st")["aId"] ?? "", ["hD"] = req.GetJson("hD"),
+				["aL"] = req.GetInt("aL"), ["aA"] = AllianceOf(me), ["hD"] = req.GetJson("hD"),
 				["uU"] = req.GetJson("uU")?["uU"] ?? new JArray(), ["tU"] = req.GetJson("tU")?["tU"] ?? new JArray(),
 				["tK"] = req.GetJson("tK")?["tK"] ?? new JArray(), ["iU"] = req.GetJson("iU")?["iU"] ?? new JArray()
 			};
