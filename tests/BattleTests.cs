@@ -67,28 +67,66 @@ public class BattleTests {
 		}
 	}
 
+	// Bob and the potion go into the fight; the loot finds the inventory full (thirty slots), the potion left is sold to make room.
 	[Fact]
 	public void ALocationIsWonWithATroopAndAPotionAndItsLootReachesThePlayer() {
-		using (var server = Warrior(",{in:1,it:650,a:2}"))
+		using (var server = Warrior(",{in:1,it:650,a:2}" + string.Concat(Enumerable.Range(2, 28).Select(i => ",{in:" + i + ",it:401,a:1}"))))
 		using (var run = ToLoadout(server)) {
 			run.WaitFor("window LoadoutMenu");
 			string output = run.Finish("tap itemSlots/Container/itemPrefab(Clone)/inputElement#1", "wait 1", "tap itemListPanel/itemContainer/itemPrefab(Clone)/inputElement#1", "wait 1",
 				"tap unitSlots/Container/itemPrefab(Clone)/inputElement#1", "wait 1", "tap itemContainer/itemPrefab(Clone)/assignButton#1", "wait 1", "show",
 				"tap okButton", "wait 8", "tap button1", "tap unitIcon1/inputElement", "wait 2",
 				"tap ForestArcher", "wait 15", "tap ForestTower", "wait 10", "tap itemIcon1/inputElement", "wait 15", "tap GoldMine", "wait 45", "show",
-				"tap closeButton", "wait 6", "tap button1", "wait 4", "show");
-			Assert.Contains("unitSlots/Container/itemPrefab(Clone)/levelLabel: 1", Show(output, 3));
-			string won = Show(output, 2);
+				"tap closeButton", "wait 1", "show", "tap button1", "wait 1", "tap inventoryPanel/itemContainer/itemPrefab(Clone)/inputElement", "tap sellButton",
+				"tap closeButton", "tap closeButton", "wait 6", "tap button1", "wait 4", "show");
+			Assert.Contains("unitSlots/Container/itemPrefab(Clone)/levelLabel: 1", Show(output, 4));
+			string won = Show(output, 3);
 			Assert.Contains("window LocationCompleteAttackMenu", won);
 			Assert.Contains("completeLabel: The bandits are gone.", won);
 			Assert.Contains("troopSlots/Container/itemPrefab(Clone)/nameLabel: BOB", won);
+			Assert.Contains("titleLabel: HOLD UP", Show(output, 2));
 			Assert.Contains("scene: Map", Show(output));
 			var user = server.users["warrior"];
-			Assert.Equal(110, user.gold);
+			Assert.Equal(115, user.gold);
 			Assert.Equal(6, user.crystal);
 			var inventory = (JArray)user.parts["in"]["i"];
-			Assert.Equal(1, (int)inventory.Single(i => (int)i["it"] == 650)["a"]);
+			Assert.DoesNotContain(inventory, i => (int)i["it"] == 650);
 			Assert.Contains(inventory, i => (int)i["it"] == 600);
+			Assert.DoesNotContain("! Exception", output);
+		}
+	}
+
+	// The hero waits out the attack time with Bob called; whoever the defeat screen marks lost has left the camp.
+	[Fact]
+	public void ALocationIsLostOnTheTimerAndItsLostTroopsLeaveTheCamp() {
+		using (var server = Warrior(""))
+		using (var run = ToLoadout(server)) {
+			run.WaitFor("window LoadoutMenu");
+			string output = run.Finish("tap unitSlots/Container/itemPrefab(Clone)/inputElement#1", "wait 1", "tap itemContainer/itemPrefab(Clone)/assignButton#1", "wait 1",
+				"tap okButton", "wait 8", "tap button1", "tap unitIcon1/inputElement", "wait 2", "tap timerIconButton", "wait 5", "show", "tap continueButton",
+				"wait 120", "show", "tap mapButton", "wait 6", "tap button1", "wait 4");
+			Assert.Contains("window GamePauseMenu", Show(output, 2));
+			string lost = Show(output);
+			Assert.Contains("window LocationFailAttackMenu", lost);
+			Assert.Contains("troopSlots/Container/itemPrefab(Clone)/nameLabel: BOB", lost);
+			var camp = server.users["warrior"].parts["vi"]["b"].Single(b => (int)b["id"] == 3);
+			bool bobLost = lost.Contains("troopSlots/Container/itemPrefab(Clone)/levelLabel: X");
+			Assert.Equal(!bobLost, camp["heldIndTroops"].Any(t => (int)t["id"] == 1));
+			Assert.Contains(camp["heldIndTroops"], t => (int)t["id"] == 2);
+			Assert.DoesNotContain("! Exception", output);
+		}
+	}
+
+	// No barracks: the loadout says so and offers items only; the fight is paused and quit back to the Map.
+	[Fact]
+	public void WithoutABarracksTheLoadoutSaysSoAndAPausedFightIsQuitToTheMap() {
+		using (var server = Warrior(",{in:1,it:650,a:1}", camp: false))
+		using (var run = ToLoadout(server)) {
+			run.WaitFor("window LoadoutMenu");
+			string output = run.Finish("tap okButton", "wait 8", "tap timerIconButton", "wait 1", "show", "tap quitButton", "wait 6", "show");
+			Assert.Contains("troopsLabel: You need to build a Village Barracks first!", Show(output, 3));
+			Assert.Contains("window GamePauseMenu", Show(output, 2));
+			Assert.Contains("scene: Map", Show(output));
 			Assert.DoesNotContain("! Exception", output);
 		}
 	}
