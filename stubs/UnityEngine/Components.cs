@@ -457,6 +457,7 @@ namespace UnityEngine {
 		public System.Collections.IEnumerator GetEnumerator() { return new AnimationState[0].GetEnumerator(); }
 	}
 
+	[RequireComponent(typeof(ParticleSystemRenderer))]
 	public class ParticleSystem : Component {
 		public float startSize { get; set; } = 1f;
 		public float startSpeed { get; set; } = 1f;

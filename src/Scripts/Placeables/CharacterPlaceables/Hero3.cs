@@ -1429,6 +1429,10 @@ public class Hero3 : Character
 	public void RemoveHelper(Character unit)
 	{
 		helperUnits.Remove(unit);
+		foreach(HeroFollowLocation hfl in followLocations)
+		{
+			if(hfl.occupier == unit) hfl.SetOccupier(null);
+		}
 	}
 	
 	protected void AssignFollowLocation(Character character)
