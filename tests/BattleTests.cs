@@ -130,4 +130,80 @@ public class BattleTests {
 			Assert.DoesNotContain("! Exception", output);
 		}
 	}
+
+	// An attacker that shows whom it fights (the test's window on Attacker's target choice).
+	class Watcher : Attacker {
+		public Attackable Target { get { return currentTarget; } }
+		public void Arm() { health = gameObject.AddComponent<Health>(); health.Init(100, 0, 0, 0, 0); }
+	}
+
+	static Hex HexAt(int x, int z) {
+		var hex = new Hex { pos = new HexVector(x, -x - z, z, 1, 1) };
+		hex.UpdateOwnership(0);
+		return hex;
+	}
+
+	[Fact]
+	public void PathsGoAroundATakenHexAndNoneCrossesAWall() {
+		var grid = new SuperHexGrid();
+		var hexes = Enumerable.Range(-3, 7).SelectMany(x => Enumerable.Range(-3, 7).Select(z => HexAt(x, z))).ToList();
+		grid.AddHexes(hexes);
+		HexVector start = new HexVector(-2, 2, 0), goal = new HexVector(2, -2, 0), middle = new HexVector(0, 0, 0);
+		Assert.Equal(5, Pathfinder.FindPath(start, goal, grid).Count);
+		grid.GetHexAtHexVector(middle).UpdateOwnership(7);
+		var around = Pathfinder.FindPath(start, goal, grid);
+		Assert.Equal(6, around.Count);
+		Assert.DoesNotContain(around, v => v.IsSameState(middle));
+		Assert.True(around.Skip(1).All(v => grid.GetHexAtHexVector(v).accessible == 1));
+		foreach (var hex in hexes.Where(h => h.pos.x == 0)) hex.UpdateOwnership(7);
+		Assert.Empty(Pathfinder.FindPath(start, goal, grid));
+	}
+
+	[Fact]
+	public void TheNearestFoeIsFoughtFirstAndArmourTakesAtMostHalfAHit() {
+		var watcher = new UnityEngine.GameObject("watcher").AddComponent<Watcher>();
+		watcher.Arm();
+		var near = new UnityEngine.GameObject("near").AddComponent<Attackable>();
+		var far = new UnityEngine.GameObject("far").AddComponent<Attackable>();
+		near.transform.position = new UnityEngine.Vector3(0, 0, 2);
+		far.transform.position = new UnityEngine.Vector3(0, 0, 5);
+		watcher.AddTarget(null, far, AddAttackType.PROXIMITY);
+		Assert.Same(far, watcher.Target);
+		watcher.AddTarget(null, near, AddAttackType.PROXIMITY);
+		Assert.Same(far, watcher.Target);
+		watcher.RemoveTarget(null, far, RemoveAttackTargetType.DEATH);
+		Assert.Same(near, watcher.Target);
+
+		var health = new UnityEngine.GameObject("health").AddComponent<Health>();
+		health.Init(30, 2, 0, 0, 0);
+		int lost = 0;
+		health.OnHealthLost += (go, info) => lost++;
+		health.Deplete(new HealthUpdateInfo { amount = 12 });
+		Assert.Equal(19, health.GetAmount());
+		health.Deplete(new HealthUpdateInfo { amount = 2 });
+		Assert.Equal(18, health.GetAmount());
+		health.Deplete(new HealthUpdateInfo { amount = 5, sourceType = HealthDamageSource.POISON });
+		Assert.Equal(13, health.GetAmount());
+		health.SetShielded(true);
+		health.Deplete(new HealthUpdateInfo { amount = 50 });
+		Assert.Equal(13, health.GetAmount());
+		health.SetShielded(false);
+		health.Deplete(new HealthUpdateInfo { amount = 50 });
+		Assert.False(health.isAlive);
+		Assert.Equal(1, lost);
+	}
+
+	[Fact]
+	public void AMineIsWonByItsFallAndADefeatRequirementOnlyByItsOwnKind() {
+		var lootMine = new Client.Data.Codex.LocationCompleteRequirement();
+		var mineFalls = new Client.Data.Codex.LocationCompleteRequirement();
+		var soldierFalls = new Client.Data.Codex.LocationCompleteRequirement { type = Client.Data.Codex.LocationCompleteRequirement.Type.DefeatPlaceable, targetType = "Soldier" };
+		var archerFalls = new Client.Data.Codex.LocationCompleteRequirement { type = Client.Data.Codex.LocationCompleteRequirement.Type.DefeatPlaceable, targetType = "Archer" };
+		var defeatSoldiers = new Client.Data.Codex.LocationCompleteRequirement();
+		defeatSoldiers.PopulateFromJSON(new JSONWrapper("{\"t\":\"DefeatPlaceable\",\"tt\":\"Soldier\"}"));
+		Assert.True(Client.Data.Codex.LocationCompleteRequirement.CheckAgainst(lootMine, mineFalls));
+		Assert.False(Client.Data.Codex.LocationCompleteRequirement.CheckAgainst(lootMine, soldierFalls));
+		Assert.True(Client.Data.Codex.LocationCompleteRequirement.CheckAgainst(defeatSoldiers, soldierFalls));
+		Assert.False(Client.Data.Codex.LocationCompleteRequirement.CheckAgainst(defeatSoldiers, archerFalls));
+	}
 }
