@@ -114,13 +114,16 @@ namespace ServerStandIn {
 			return new JObject { ["reportId"] = id, ["def"] = defence };
 		}
 
+		public const int NoSuchAttack = 604;
+
 		// The end of a PvP attack (the client sends game.completeAttack only for PvP): the report, built from
-		// what the attacker sent, goes to the defender; a loot marks the mine looted. Null for no such attack.
+		// what the attacker sent, goes to the defender; a loot marks the mine looted. An attack no longer held
+		// is refused.
 		[Command("game.completeAttack")]
 		public JObject CompletePvPAttack(Request req) {
 			var me = LoggedIn(req);
 			JObject attack;
-			if (!attacks.TryGetValue(req.Get("rId"), out attack) || (string)attack["at"] != me.username) return null;
+			if (!attacks.TryGetValue(req.Get("rId"), out attack) || (string)attack["at"] != me.username) throw new Refusal(NoSuchAttack, "This attack is over");
 			attacks.Remove(req.Get("rId"));
 			var owner = Player((string)attack["de"]);
 			string region = (string)attack["r"];
