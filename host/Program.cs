@@ -28,7 +28,7 @@ static class Host {
 			listener.Start();
 			int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
 			listener.Stop();
-			new ServerStandIn.GameServer(port).Start();
+			new ServerStandIn.GameServer(port).LoadCreators().Start();
 			Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
 		}
 		Engine.LoadSceneNow(scene, false);

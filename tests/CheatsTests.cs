@@ -10,15 +10,16 @@ using Xunit;
 
 // J31 (cheat menus) and J32 (village editor, section and hex grid editor).
 public class CheatsTests {
+	// A server as the start runs it: with the creators its data marks.
 	static GameServer NewServer() {
 		var probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
-		return new GameServer(port).Start();
+		return new GameServer(port).LoadCreators().Start();
 	}
 
-	// The creator the server's own data marks (Data/creators.json): name and password "maker".
+	// A player logs in through Options and Login (the creator "maker" with the password "maker"), then closes what pops up.
 	static GameRun LogIn(GameServer server, string name, params string[] closing) {
 		var run = new GameRun(server: "http://127.0.0.1:" + server.port);
 		run.Do("wait 3", "tap button1", "tap settingsButton", "tap loginButton", "type usernameText " + name, "type passwordText " + server.users[name].password, "tap confirmButton", "wait 5");
@@ -29,8 +30,11 @@ public class CheatsTests {
 		return run.Do("tap merchantsButton", "tap giftCodeTab/inputElement", "type nameText " + code, "tap redeemButton", "wait 3");
 	}
 
+	// What the last such command printed, up to the next command.
 	static string Last(string output, string command) {
-		return output.Substring(output.LastIndexOf("> " + command));
+		string from = output.Substring(output.LastIndexOf("> " + command));
+		int end = from.IndexOf("\n> ");
+		return end < 0 ? from : from.Substring(0, end);
 	}
 
 	// A command as the user's client sends it, with the extra form fields given.
@@ -44,7 +48,7 @@ public class CheatsTests {
 			var maker = server.users["maker"];
 			server.users["rival"] = new User { username = "rival", password = "x" };
 			server.users["rival"].defences["b"] = new JObject { ["sId"] = 1, ["r"] = "b", ["l"] = 2, ["d"] = new JObject { ["p"] = new JArray(), ["s"] = new JArray() } };
-			using (var run = LogIn(server, "maker", "tap button2", "tap okButton")) {
+			using (var run = LogIn(server, "maker", "tap button2")) {
 				Redeem(run, "money").Do("show money", "tap goldButton", "tap crystalButton", "tap xpButton", "tap closeButton");
 				Redeem(run, "stuff").Do("tap weaponRightButton", "tap weaponInfoButton", "tap armourLeftButton", "tap armourInfoButton", "show stuff", "tap closeButton");
 				Redeem(run, "quickfindb").Do("type usernameText rival", "tap searchButton", "wait 3", "show found", "tap attackButton", "wait 3", "show loadout",
@@ -77,7 +81,7 @@ public class CheatsTests {
 			var plain = new User { username = "plain", password = "secret" };
 			GameServer.TakeFullData(plain, (JObject)creator["data"]);
 			server.users["plain"] = plain;
-			using (var run = LogIn(server, "plain", "tap button2", "tap okButton")) {
+			using (var run = LogIn(server, "plain", "tap button2")) {
 				string output = Redeem(run, "money").Finish("show");
 				Assert.Contains("window MarketMenu\n  giftCodePanel/messageLabel: THAT CODE IS NOT VALID", Last(output, "show"));
 				Assert.DoesNotContain("CheatMenu", output);
@@ -97,7 +101,7 @@ public class CheatsTests {
 	[Fact]
 	public void TheVillageEditorTurnsAndZoomsTheViewAndSelectsMovesAndRotatesABuilding() {
 		using (var server = NewServer())
-		using (var run = LogIn(server, "maker", "tap button2", "tap okButton")) {
+		using (var run = LogIn(server, "maker", "tap button2")) {
 			string output = run.Finish("tap myVillageMapIcon/editButton", "wait 3", "show start", "tap itemRotateRightButton/inputElement", "show unselected",
 				"tap viewRotateLeftButton", "tap zoomInButton", "show view", "tap headquarters", "tap itemRotateRightButton/inputElement", "tap headquarters 1,-1,0",
 				"show moved", "tap itemRotateLeftButton/inputElement", "tap itemRotateLeftButton/inputElement", "show end");
@@ -108,6 +112,31 @@ public class CheatsTests {
 			// Turned back twice, it wraps round to 300.
 			Assert.Contains("headquarters at hex 1,-1,0 turned 300", Last(output, "show end"));
 			Assert.DoesNotContain("! ", output);
+		}
+	}
+
+	// J32 defence editor: the creator's mine, a Forest Tower on it; what the editor leaves reaches the server.
+	[Fact]
+	public void TheDefenceEditorSelectsRotatesDuplicatesAndDeletesATower() {
+		using (var server = NewServer()) {
+			using (var run = LogIn(server, "maker", "tap button2")) {
+				string output = run.Finish("tap regionA/mineLocation/myDefenceIconPrefab(Clone)/editButton", "wait 5", "show start", "tap ForestTower",
+					"tap rotateRightButton", "tap duplicateButton", "wait 1", "show two", "tap deleteButton", "show ask", "tap button1", "show kept",
+					"tap deleteButton", "tap button2", "wait 1", "show deleted", "tap viewRotateLeftButton", "tap zoomInButton", "show view", "tap closeButton", "wait 5", "show map", "wait 35");
+				Assert.DoesNotContain("placeableInfo/rotateRightButton", Last(output, "show start"));
+				Assert.Contains("placeables: ForestTower(Clone)/ForestTower at hex -3,2,1 turned 0", Last(output, "show start"));
+				Assert.Contains("placeableInfo/rotateRightButton", Last(output, "show two"));
+				Assert.Contains("placeables: ForestTower(Clone)/ForestTower at hex -1,-2,3 turned 0, ForestTower(Clone)/ForestTower at hex -3,2,1 turned 60", Last(output, "show two"));
+				Assert.Contains("window AlertMenu\n  bodyLabel: Delete Forest Tower?\n  button1Label: NO\n  button2Label: YES", Last(output, "show ask"));
+				Assert.Contains("hex -1,-2,3 turned 0, ", Last(output, "show kept"));
+				Assert.Contains("placeables: ForestTower(Clone)/ForestTower at hex -3,2,1 turned 60", Last(output, "show deleted"));
+				Assert.DoesNotContain("hex -1,-2,3", Last(output, "show deleted"));
+				Assert.DoesNotContain("view: at 0.0,15.5,-17.0", Last(output, "show view"));
+				Assert.Contains("scene: Map", Last(output, "show map"));
+				Assert.DoesNotContain("! ", output);
+			}
+			var placed = (JArray)server.users["maker"].defences["a"]["d"]["p"];
+			Assert.Equal(60, (int)placed.Single()["r"]);
 		}
 	}
 

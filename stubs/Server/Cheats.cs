@@ -9,12 +9,14 @@ namespace ServerStandIn {
 	public partial class GameServer {
 		public const int NotCreator = 401;
 
-		void LoadCreators() {
+		// The creators' accounts, as the server that the start runs keeps them (a test's server has its own players).
+		public GameServer LoadCreators() {
 			foreach (JObject c in JArray.Parse(File.ReadAllText(DataFile("creators.json")))) {
 				var user = new User { username = (string)c["username"], password = (string)c["password"], creatorPrivilege = (int)c["cP"], dateAdded = Now, lastUpdate = Now };
 				TakeFullData(user, c["data"] as JObject);
 				users[user.username] = user;
 			}
+			return this;
 		}
 
 		// For each xp level, the dearest sword and armour piece of each kind the hero may use at that level.

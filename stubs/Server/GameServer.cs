@@ -75,7 +75,6 @@ namespace ServerStandIn {
 				}
 			}
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-			LoadCreators();
 		}
 
 		public static string DataFile(string name) {
@@ -202,7 +201,7 @@ namespace ServerStandIn {
 
 		public static void Main(string[] args) {
 			int port = args.Length > 0 ? int.Parse(args[0]) : 5757;
-			using (new GameServer(port).Start()) {
+			using (new GameServer(port).LoadCreators().Start()) {
 				Console.WriteLine("server stand-in on http://127.0.0.1:" + port + "/ (Ctrl+C ends it)");
 				Thread.Sleep(Timeout.Infinite);
 			}
