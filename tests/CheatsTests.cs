@@ -102,15 +102,17 @@ public class CheatsTests {
 	public void TheVillageEditorTurnsAndZoomsTheViewAndSelectsMovesAndRotatesABuilding() {
 		using (var server = NewServer())
 		using (var run = LogIn(server, "maker", "tap button2")) {
-			string output = run.Finish("tap myVillageMapIcon/editButton", "wait 3", "show start", "tap itemRotateRightButton/inputElement", "show unselected",
-				"tap viewRotateLeftButton", "tap zoomInButton", "show view", "tap headquarters", "tap itemRotateRightButton/inputElement", "tap headquarters 1,-1,0",
-				"show moved", "tap itemRotateLeftButton/inputElement", "tap itemRotateLeftButton/inputElement", "show end");
+			string output = run.Finish("tap myVillageMapIcon/editButton", "wait 3", "show start", "tap viewRotateLeftButton", "tap zoomInButton", "show view",
+				"tap headquarters", "show selected", "tap itemRotateRightButton/inputElement", "tap headquarters 1,-1,0", "show moved",
+				"tap itemRotateLeftButton/inputElement", "tap itemRotateLeftButton/inputElement", "show end", "tap buildingSpecialButton/inputElement", "show special");
 			Assert.Contains("view: at 0.0,22.0,-16.0 facing 0.0,-0.8,0.6\n  placeables: VillageSceneManager/headquarters at hex 0,0,0 turned 0", Last(output, "show start"));
-			Assert.Contains("headquarters at hex 0,0,0 turned 0", Last(output, "show unselected"));
+			Assert.DoesNotContain("itemRotateRightButton", Last(output, "show start"));
 			Assert.DoesNotContain("view: at 0.0,22.0,-16.0", Last(output, "show view"));
+			Assert.Contains("buildingInfo/buildingButtonsHolder/itemRotateRightButton/inputElement", Last(output, "show selected"));
 			Assert.Contains("headquarters at hex 1,-1,0 turned 60", Last(output, "show moved"));
 			// Turned back twice, it wraps round to 300.
 			Assert.Contains("headquarters at hex 1,-1,0 turned 300", Last(output, "show end"));
+			Assert.Contains("window VillageHeadquartersMenu", Last(output, "show special"));
 			Assert.DoesNotContain("! ", output);
 		}
 	}

@@ -325,11 +325,11 @@ public class VillageEditorUI : MonoBehaviour
 		{
 			case 0:
 				WindowManager2.GetInstance(WindowManagerType.CORE)
-					.OpenWindow<VillageHeadquartersMenu>();
+					.OpenWindow<VillageHeadquartersMenu>(new VillageHeadquartersMenuParams());
 				break;
 			case 6:
 				WindowManager2.GetInstance(WindowManagerType.CORE)
-					.OpenWindow<VillageArmouryMenu>();
+					.OpenWindow<VillageArmouryMenu>(new VillageArmouryMenuParams());
 				break;
 		}
 		
