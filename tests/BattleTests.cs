@@ -67,29 +67,143 @@ public class BattleTests {
 		}
 	}
 
+	// Bob and the potion go into the fight; the loot finds the inventory full (thirty slots), the potion left is sold to make room.
 	[Fact]
 	public void ALocationIsWonWithATroopAndAPotionAndItsLootReachesThePlayer() {
-		using (var server = Warrior(",{in:1,it:650,a:2}"))
+		using (var server = Warrior(",{in:1,it:650,a:2}" + string.Concat(Enumerable.Range(2, 28).Select(i => ",{in:" + i + ",it:401,a:1}"))))
 		using (var run = ToLoadout(server)) {
 			run.WaitFor("window LoadoutMenu");
 			string output = run.Finish("tap itemSlots/Container/itemPrefab(Clone)/inputElement#1", "wait 1", "tap itemListPanel/itemContainer/itemPrefab(Clone)/inputElement#1", "wait 1",
 				"tap unitSlots/Container/itemPrefab(Clone)/inputElement#1", "wait 1", "tap itemContainer/itemPrefab(Clone)/assignButton#1", "wait 1", "show",
 				"tap okButton", "wait 8", "tap button1", "tap unitIcon1/inputElement", "wait 2",
 				"tap ForestArcher", "wait 15", "tap ForestTower", "wait 10", "tap itemIcon1/inputElement", "wait 15", "tap GoldMine", "wait 45", "show",
-				"tap closeButton", "wait 6", "tap button1", "wait 4", "show");
-			Assert.Contains("unitSlots/Container/itemPrefab(Clone)/levelLabel: 1", Show(output, 3));
-			string won = Show(output, 2);
+				"tap closeButton", "wait 1", "show", "tap button1", "wait 1", "tap inventoryPanel/itemContainer/itemPrefab(Clone)/inputElement", "tap sellButton",
+				"tap closeButton", "tap closeButton", "wait 6", "tap button1", "wait 4", "show");
+			Assert.Contains("unitSlots/Container/itemPrefab(Clone)/levelLabel: 1", Show(output, 4));
+			string won = Show(output, 3);
 			Assert.Contains("window LocationCompleteAttackMenu", won);
 			Assert.Contains("completeLabel: The bandits are gone.", won);
 			Assert.Contains("troopSlots/Container/itemPrefab(Clone)/nameLabel: BOB", won);
+			Assert.Contains("titleLabel: HOLD UP", Show(output, 2));
 			Assert.Contains("scene: Map", Show(output));
 			var user = server.users["warrior"];
-			Assert.Equal(110, user.gold);
+			Assert.Equal(115, user.gold);
 			Assert.Equal(6, user.crystal);
 			var inventory = (JArray)user.parts["in"]["i"];
-			Assert.Equal(1, (int)inventory.Single(i => (int)i["it"] == 650)["a"]);
+			Assert.DoesNotContain(inventory, i => (int)i["it"] == 650);
 			Assert.Contains(inventory, i => (int)i["it"] == 600);
 			Assert.DoesNotContain("! Exception", output);
 		}
+	}
+
+	// The hero waits out the attack time with Bob called; whoever the defeat screen marks lost has left the camp.
+	[Fact]
+	public void ALocationIsLostOnTheTimerAndItsLostTroopsLeaveTheCamp() {
+		using (var server = Warrior(""))
+		using (var run = ToLoadout(server)) {
+			run.WaitFor("window LoadoutMenu");
+			string output = run.Finish("tap unitSlots/Container/itemPrefab(Clone)/inputElement#1", "wait 1", "tap itemContainer/itemPrefab(Clone)/assignButton#1", "wait 1",
+				"tap okButton", "wait 8", "tap button1", "tap unitIcon1/inputElement", "wait 2", "tap timerIconButton", "wait 5", "show", "tap continueButton",
+				"wait 120", "show", "tap mapButton", "wait 6", "tap button1", "wait 4");
+			Assert.Contains("window GamePauseMenu", Show(output, 2));
+			string lost = Show(output);
+			Assert.Contains("window LocationFailAttackMenu", lost);
+			Assert.Contains("troopSlots/Container/itemPrefab(Clone)/nameLabel: BOB", lost);
+			var camp = server.users["warrior"].parts["vi"]["b"].Single(b => (int)b["id"] == 3);
+			bool bobLost = lost.Contains("troopSlots/Container/itemPrefab(Clone)/levelLabel: X");
+			Assert.Equal(!bobLost, camp["heldIndTroops"].Any(t => (int)t["id"] == 1));
+			Assert.Contains(camp["heldIndTroops"], t => (int)t["id"] == 2);
+			Assert.DoesNotContain("! Exception", output);
+		}
+	}
+
+	// No barracks: the loadout says so and offers items only; the fight is paused and quit back to the Map.
+	[Fact]
+	public void WithoutABarracksTheLoadoutSaysSoAndAPausedFightIsQuitToTheMap() {
+		using (var server = Warrior(",{in:1,it:650,a:1}", camp: false))
+		using (var run = ToLoadout(server)) {
+			run.WaitFor("window LoadoutMenu");
+			string output = run.Finish("tap okButton", "wait 8", "tap timerIconButton", "wait 1", "show", "tap quitButton", "wait 6", "show");
+			Assert.Contains("troopsLabel: You need to build a Village Barracks first!", Show(output, 3));
+			Assert.Contains("window GamePauseMenu", Show(output, 2));
+			Assert.Contains("scene: Map", Show(output));
+			Assert.DoesNotContain("! Exception", output);
+		}
+	}
+
+	// An attacker that shows whom it fights (the test's window on Attacker's target choice).
+	class Watcher : Attacker {
+		public Attackable Target { get { return currentTarget; } }
+		public void Arm() { health = gameObject.AddComponent<Health>(); health.Init(100, 0, 0, 0, 0); }
+	}
+
+	static Hex HexAt(int x, int z) {
+		var hex = new Hex { pos = new HexVector(x, -x - z, z, 1, 1) };
+		hex.UpdateOwnership(0);
+		return hex;
+	}
+
+	[Fact]
+	public void PathsGoAroundATakenHexAndNoneCrossesAWall() {
+		var grid = new SuperHexGrid();
+		var hexes = Enumerable.Range(-3, 7).SelectMany(x => Enumerable.Range(-3, 7).Select(z => HexAt(x, z))).ToList();
+		grid.AddHexes(hexes);
+		HexVector start = new HexVector(-2, 2, 0), goal = new HexVector(2, -2, 0), middle = new HexVector(0, 0, 0);
+		Assert.Equal(5, Pathfinder.FindPath(start, goal, grid).Count);
+		grid.GetHexAtHexVector(middle).UpdateOwnership(7);
+		var around = Pathfinder.FindPath(start, goal, grid);
+		Assert.Equal(6, around.Count);
+		Assert.DoesNotContain(around, v => v.IsSameState(middle));
+		Assert.True(around.Skip(1).All(v => grid.GetHexAtHexVector(v).accessible == 1));
+		foreach (var hex in hexes.Where(h => h.pos.x == 0)) hex.UpdateOwnership(7);
+		Assert.Empty(Pathfinder.FindPath(start, goal, grid));
+	}
+
+	[Fact]
+	public void TheNearestFoeIsFoughtFirstAndArmourTakesAtMostHalfAHit() {
+		var watcher = new UnityEngine.GameObject("watcher").AddComponent<Watcher>();
+		watcher.Arm();
+		var near = new UnityEngine.GameObject("near").AddComponent<Attackable>();
+		var far = new UnityEngine.GameObject("far").AddComponent<Attackable>();
+		near.transform.position = new UnityEngine.Vector3(0, 0, 2);
+		far.transform.position = new UnityEngine.Vector3(0, 0, 5);
+		watcher.AddTarget(null, far, AddAttackType.PROXIMITY);
+		Assert.Same(far, watcher.Target);
+		watcher.AddTarget(null, near, AddAttackType.PROXIMITY);
+		Assert.Same(far, watcher.Target);
+		watcher.RemoveTarget(null, far, RemoveAttackTargetType.DEATH);
+		Assert.Same(near, watcher.Target);
+
+		var health = new UnityEngine.GameObject("health").AddComponent<Health>();
+		health.Init(30, 2, 0, 0, 0);
+		int lost = 0;
+		health.OnHealthLost += (go, info) => lost++;
+		health.Deplete(new HealthUpdateInfo { amount = 12 });
+		Assert.Equal(19, health.GetAmount());
+		health.Deplete(new HealthUpdateInfo { amount = 2 });
+		Assert.Equal(18, health.GetAmount());
+		health.Deplete(new HealthUpdateInfo { amount = 5, sourceType = HealthDamageSource.POISON });
+		Assert.Equal(13, health.GetAmount());
+		health.SetShielded(true);
+		health.Deplete(new HealthUpdateInfo { amount = 50 });
+		Assert.Equal(13, health.GetAmount());
+		health.SetShielded(false);
+		health.Deplete(new HealthUpdateInfo { amount = 50 });
+		Assert.False(health.isAlive);
+		Assert.Equal(1, lost);
+	}
+
+	[Fact]
+	public void AMineIsWonByItsFallAndADefeatRequirementOnlyByItsOwnKind() {
+		var lootMine = new Client.Data.Codex.LocationCompleteRequirement();
+		var mineFalls = new Client.Data.Codex.LocationCompleteRequirement();
+		var soldierFalls = new Client.Data.Codex.LocationCompleteRequirement { type = Client.Data.Codex.LocationCompleteRequirement.Type.DefeatPlaceable, targetType = "Soldier" };
+		var archerFalls = new Client.Data.Codex.LocationCompleteRequirement { type = Client.Data.Codex.LocationCompleteRequirement.Type.DefeatPlaceable, targetType = "Archer" };
+		var defeatSoldiers = new Client.Data.Codex.LocationCompleteRequirement();
+		defeatSoldiers.PopulateFromJSON(new JSONWrapper("{\"t\":\"DefeatPlaceable\",\"tt\":\"Soldier\"}"));
+		Assert.True(Client.Data.Codex.LocationCompleteRequirement.CheckAgainst(lootMine, mineFalls));
+		Assert.False(Client.Data.Codex.LocationCompleteRequirement.CheckAgainst(lootMine, soldierFalls));
+		Assert.True(Client.Data.Codex.LocationCompleteRequirement.CheckAgainst(defeatSoldiers, soldierFalls));
+		Assert.False(Client.Data.Codex.LocationCompleteRequirement.CheckAgainst(defeatSoldiers, archerFalls));
 	}
 }

@@ -90,7 +90,7 @@ namespace ServerStandIn {
 			if (found.Count == 0) throw new Refusal(NothingToScout, "No other players were found. Try again soon");
 			return new JObject {
 				["users"] = new JArray(found.Select(u => u.username)),
-				["alliances"] = new JArray(found.Select(u => (string)u.Part("st")["aId"] ?? "")),
+				["alliances"] = new JArray(found.Select(u => AllianceOf(u))),
 				["defences"] = new JArray(found.Select(u => DefenceToAttack(u, region, req.now)))
 			};
 		}
@@ -114,13 +114,16 @@ namespace ServerStandIn {
 			return new JObject { ["reportId"] = id, ["def"] = defence };
 		}
 
+		public const int NoSuchAttack = 604;
+
 		// The end of a PvP attack (the client sends game.completeAttack only for PvP): the report, built from
-		// what the attacker sent, goes to the defender; a loot marks the mine looted. Null for no such attack.
+		// what the attacker sent, goes to the defender; a loot marks the mine looted. An attack no longer held
+		// is refused.
 		[Command("game.completeAttack")]
 		public JObject CompletePvPAttack(Request req) {
 			var me = LoggedIn(req);
 			JObject attack;
-			if (!attacks.TryGetValue(req.Get("rId"), out attack) || (string)attack["at"] != me.username) return null;
+			if (!attacks.TryGetValue(req.Get("rId"), out attack) || (string)attack["at"] != me.username) throw new Refusal(NoSuchAttack, "This attack is over");
 			attacks.Remove(req.Get("rId"));
 			var owner = Player((string)attack["de"]);
 			string region = (string)attack["r"];
@@ -149,7 +152,7 @@ namespace ServerStandIn {
 				["dR"] = new JObject { ["u"] = owner.username, ["r"] = req.GetJson("rD"), ["xp"] = 0, ["rC"] = 0, ["tC"] = -trophies, ["i"] = req.GetJson("dI")?["dI"] ?? new JArray() },
 				["aR"] = new JObject { ["u"] = me.username, ["r"] = req.GetJson("rA"), ["xp"] = 0, ["rC"] = 0, ["tC"] = trophies, ["i"] = req.GetJson("aI")?["aI"] ?? new JArray() },
 				["rC"] = 0, ["sId"] = owner.defensiveReportSequence, ["hCXP"] = false, ["hCL"] = false, ["hSR"] = false,
-				["aL"] = req.GetInt("aL"), ["aA"] = (string)me.Part("st")["aId"] ?? "", ["hD"] = req.GetJson("hD"),
+				["aL"] = req.GetInt("aL"), ["aA"] = AllianceOf(me), ["hD"] = req.GetJson("hD"),
 				["uU"] = req.GetJson("uU")?["uU"] ?? new JArray(), ["tU"] = req.GetJson("tU")?["tU"] ?? new JArray(),
 				["tK"] = req.GetJson("tK")?["tK"] ?? new JArray(), ["iU"] = req.GetJson("iU")?["iU"] ?? new JArray()
 			};
