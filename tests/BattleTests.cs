@@ -15,7 +15,6 @@ public class BattleTests {
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
 		var server = new GameServer(port).Start();
-		server.settings["pingInterval"] = 3600;
 		var user = new User { username = "warrior", password = "secret", gold = 100, crystal = 5, xp = 300 };
 		var village = new JArray();
 		foreach (var b in camp ? new[] { "VillageBuildingDef:0", "BarracksDef:2", "TrainingCampDef:3" } : new[] { "VillageBuildingDef:0" }) {
@@ -78,7 +77,7 @@ public class BattleTests {
 				"tap okButton", "wait 8", "tap button1", "tap unitIcon1/inputElement", "wait 2",
 				"tap ForestArcher", "wait 15", "tap ForestTower", "wait 10", "tap itemIcon1/inputElement", "wait 15", "tap GoldMine", "wait 45", "show",
 				"tap closeButton", "wait 1", "show", "tap button1", "wait 1", "tap inventoryPanel/itemContainer/itemPrefab(Clone)/inputElement", "tap sellButton",
-				"tap closeButton", "tap closeButton", "wait 6", "tap button1", "wait 4", "show");
+				"tap closeButton", "tap closeButton", "wait 40", "show");
 			Assert.Contains("unitSlots/Container/itemPrefab(Clone)/levelLabel: 1", Show(output, 4));
 			string won = Show(output, 3);
 			Assert.Contains("window LocationCompleteAttackMenu", won);
@@ -104,7 +103,7 @@ public class BattleTests {
 			run.WaitFor("window LoadoutMenu");
 			string output = run.Finish("tap unitSlots/Container/itemPrefab(Clone)/inputElement#1", "wait 1", "tap itemContainer/itemPrefab(Clone)/assignButton#1", "wait 1",
 				"tap okButton", "wait 8", "tap button1", "tap unitIcon1/inputElement", "wait 2", "tap timerIconButton", "wait 5", "show", "tap continueButton",
-				"wait 120", "show", "tap mapButton", "wait 6", "tap button1", "wait 4");
+				"wait 120", "show", "tap mapButton", "wait 40");
 			Assert.Contains("window GamePauseMenu", Show(output, 2));
 			string lost = Show(output);
 			Assert.Contains("window LocationFailAttackMenu", lost);
