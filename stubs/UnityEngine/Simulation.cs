@@ -70,7 +70,7 @@ namespace UnityEngine {
 		// One physics step: finds the overlaps of the live colliders and sends what changed.
 		internal static void Step() {
 			if (!settingsRead) ReadSettings();
-			var all = Engine.FindObjectsOfType(typeof(Collider), false).Cast<Collider>().Where(c => !(c is CharacterController)).ToArray();
+			var all = Engine.FindObjectsOfType(typeof(Collider), false).Cast<Collider>().Where(c => c.enabled && !(c is CharacterController)).ToArray();
 			var bodies = all.Select(BodyOf).ToArray();
 			var nowTriggers = new Dictionary<long, KeyValuePair<Collider, Collider>>();
 			var nowContacts = new Dictionary<long, KeyValuePair<Collider, Collider>>();
