@@ -9,7 +9,7 @@ using Xunit;
 // J17 battle: the intro mine a new guest wins from the Map, the location fights, and the rules they rest on.
 public class BattleTests {
 	// A returning level-3 player who owns mine "a", with a barracks and camp holding two troops, and items.
-	static GameServer Warrior(string items, bool camp = true) {
+	static GameServer Warrior(string items, bool camp = true, int notifiedLevel = 3) {
 		var probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -19,11 +19,11 @@ public class BattleTests {
 		var village = new JArray();
 		foreach (var b in camp ? new[] { "VillageBuildingDef:0", "BarracksDef:2", "TrainingCampDef:3" } : new[] { "VillageBuildingDef:0" }) {
 			int id = int.Parse(b.Split(':')[1]), level = id == 0 ? 1 : 0;
-			village.Add(JObject.Parse("{__type:'Freezer\\\\data\\\\village\\\\" + b.Split(':')[0] + "',id:" + id + ",l:" + level + ",lNL:" + level + ",status:{type:'Idle'}," +
-				"heldIndTroops:[{uT:'Soldier',id:1,n:'Bob',l:0},{uT:'Archer',id:2,n:'Ann',l:0}]}"));
+			village.Add(JObject.Parse("{__type:'Freezer\\\\data\\\\village\\\\" + b.Split(':')[0] + "',id:" + id + ",l:" + level + ",lNL:" + level + ",status:{type:'Idle'}" +
+				(id == 3 ? ",heldIndTroops:[{uT:'Soldier',id:1,n:'Bob',l:0},{uT:'Archer',id:2,n:'Ann',l:0}]}" : "}")));
 		}
 		user.parts["vi"] = new JObject { ["b"] = village };
-		user.parts["pr"] = JObject.Parse("{h:{helmetId:-1,torsoId:-1,armsId:-1,handsId:-1,legsId:-1,weaponId:0},lXP:3,lHQ:1,tES:1,lRN:99}");
+		user.parts["pr"] = JObject.Parse("{h:{helmetId:-1,torsoId:-1,armsId:-1,handsId:-1,legsId:-1,weaponId:0},lXP:" + notifiedLevel + ",lHQ:1,tES:1,lRN:99}");
 		user.parts["in"] = JObject.Parse("{i:[{in:0,it:401,a:1}" + items + "]}");
 		user.parts["mi"] = JObject.Parse("{mC:[2]}");
 		user.defences["a"] = JObject.Parse("{sId:1,r:'a',l:0,d:{p:[],s:[{_id:'Start',s:1},{_id:'End_RA',s:2}]}}");
@@ -33,10 +33,10 @@ public class BattleTests {
 
 	// Logs in, opens the Bandit Camp from region A (past the region's scouting alert) and fills the loadout:
 	// the first item of the list and the first troop.
-	static GameRun ToLoadout(GameServer server) {
+	static GameRun ToLoadout(GameServer server, params string[] onTheMap) {
 		return new GameRun(server: "http://127.0.0.1:" + server.port).Do("wait 3", "tap button1", "tap settingsButton", "tap loginButton",
-			"type usernameText warrior", "type passwordText secret", "tap confirmButton", "wait 5", "tap button2", "wait 1",
-			"tap regionA/inputElement", "wait 2", "tap button1", "tap button1", "wait 1", "tap locationIconPrefab(Clone)/inputElement", "wait 1",
+			"type usernameText warrior", "type passwordText secret", "tap confirmButton", "wait 5", "tap button2", "wait 1")
+			.Do(onTheMap).Do("tap regionA/inputElement", "wait 2", "tap button1", "tap button1", "wait 1", "tap locationIconPrefab(Clone)/inputElement", "wait 1",
 			"tap attackButton", "wait 2", "show");
 	}
 
@@ -116,13 +116,17 @@ public class BattleTests {
 		}
 	}
 
-	// No barracks: the loadout says so and offers items only; the fight is paused and quit back to the Map.
+	// A player told of level 2 only: the level-3 screen hands its bonus items over. No barracks: the loadout says so
+	// and offers items only; the fight is paused and quit back to the Map.
 	[Fact]
-	public void WithoutABarracksTheLoadoutSaysSoAndAPausedFightIsQuitToTheMap() {
-		using (var server = Warrior(",{in:1,it:650,a:1}", camp: false))
-		using (var run = ToLoadout(server)) {
+	public void ALevelUpPaysItsBonusAndWithoutABarracksTheLoadoutSaysSoAndAPausedFightIsQuitToTheMap() {
+		using (var server = Warrior(",{in:1,it:650,a:1}", camp: false, notifiedLevel: 2))
+		using (var run = ToLoadout(server, "tap button1", "show", "tap closeButton", "wait 1", "show")) {
 			run.WaitFor("window LoadoutMenu");
 			string output = run.Finish("tap okButton", "wait 8", "tap timerIconButton", "wait 1", "show", "tap quitButton", "wait 6", "show");
+			Assert.Contains("window LevelUpMenu\n  subLabel: HERO LEVEL 3!", Show(output, 5));
+			Assert.Contains("notice: ACQUIRED FIRE STRIKE!", Show(output, 4));
+			Assert.DoesNotContain("window LevelUpMenu", Show(output, 4));
 			Assert.Contains("troopsLabel: You need to build a Village Barracks first!", Show(output, 3));
 			Assert.Contains("window GamePauseMenu", Show(output, 2));
 			Assert.Contains("scene: Map", Show(output));
