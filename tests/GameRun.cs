@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -59,15 +60,17 @@ public sealed class GameRun : IDisposable {
 	}
 
 	// A returning player logs in through Options and Login, then closes what pops up on the Map
-	// (news, dialogues, a level-up), as a player would before doing anything else.
+	// (news, dialogues, a level-up, an alert: "later"), front first, as a player would before doing anything else.
 	public GameRun LogIn(string name, string password) {
-		Do("wait 3", "tap button1", "tap settingsButton", "tap loginButton", "type usernameText " + name, "type passwordText " + password, "tap confirmButton", "wait 5");
+		Do("wait 3", "tap button1", "tap settingsButton", "tap loginButton", "type usernameText " + name, "type passwordText " + password, "tap confirmButton", "wait 8");
+		var closers = new Dictionary<string, string> { { "NewsItemMenu", "okButton" }, { "DialogueMenu", "button1" }, { "LevelUpMenu", "closeButton" }, { "AlertMenu", "button2" } };
 		for (int i = 0; i < 8; i++) {
 			string shown = Show();
-			if (shown.Contains("window NewsItemMenu")) Do("tap okButton");
-			else if (shown.Contains("window DialogueMenu")) Do("tap button1");
-			else if (shown.Contains("window LevelUpMenu")) Do("tap closeButton");
-			else break;
+			int front = shown.LastIndexOf("window ");
+			if (front < 0) break;
+			string window = shown.Substring(front + 7).Split('\n')[0].Trim();
+			if (!closers.ContainsKey(window)) break;
+			Do("tap " + closers[window]);
 		}
 		return this;
 	}

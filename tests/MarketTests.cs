@@ -146,7 +146,7 @@ public class MarketTests {
 		}
 	}
 
-	[Fact(Skip = "the cooldown shows the crystal reward again since the areas met in main: being mended")]
+	[Fact]
 	public void APlayerCollectsTheDailyCrystalsAndCrateThenWaitsForTheCooldownAndReadsThePromotion() {
 		User user;
 		using (var server = Server(out user, 100, 3, 300))

@@ -118,8 +118,8 @@ public class VillageTests {
 		using (var server = new GameServer(port).Start())
 		using (var run = new GameRun(server: "http://127.0.0.1:" + port)) {
 			server.users["vera"] = user;
-			string output = run.Finish(new[] { "tap button1", "wait 1", "tap settingsButton", "tap loginButton", "type usernameText vera",
-				"type passwordText secret", "tap confirmButton", "wait 5" }.Concat(steps).ToArray());
+			string output = run.LogIn("vera", "secret").Finish(steps);
+			output = output.Substring(output.LastIndexOf("> wait 0"));
 			Assert.DoesNotContain("nothing named", output);
 			return output;
 		}
