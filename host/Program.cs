@@ -5,6 +5,7 @@
 //                     where leaf names repeat, e.g. barracks/inputElement; rows of one name: NAME#k);
 //                     an object of the world with none is touched where the main camera shows it
 //   type NAME TEXT    text into the text input on NAME
+//   text NAME         the text of the text mesh NAME on screen (a label outside the windows, e.g. a bar's)
 //   wait SECONDS      run frames
 //   quit
 // Unless GAME_SERVER names a server, or --no-server is given, the server stand-in runs beside the game
@@ -43,7 +44,8 @@ static class Host {
 					case "wait": Engine.RunFor(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)); break;
 					case "tap": Tap(Find(parts[1])); Engine.RunFor(Settle); break;
 					case "type": Type(Find(parts[1]), parts.Length > 2 ? parts[2] : ""); Engine.RunFor(Settle); break;
-					default: Console.WriteLine("commands: show | tap NAME | type NAME TEXT | wait SECONDS | quit"); break;
+					case "text": Console.WriteLine(parts[1] + ": " + Find(parts[1]).GetComponent<tk2dTextMesh>().text); break;
+					default: Console.WriteLine("commands: show | tap NAME | type NAME TEXT | text NAME | wait SECONDS | quit"); break;
 				}
 			}
 			catch (Exception e) {

@@ -15,7 +15,7 @@ public class DefenceInfoBoostsPanel : MonoBehaviour
 		int boostSlots = placeableLevel.GetBoostSlots();
 		if(boostSlots > 0)
 		{
-			boostIconSlots.Init(placeableDef, placeableDef.boosts, boostSlots, GameSceneManager.instance.IsLocationEditor() ? BoostIcon.Mode.EDIT : BoostIcon.Mode.INFO);
+			boostIconSlots.Init(placeableDef, placeableDef.boosts, boostSlots, GameSceneManager.instance.IsLocationEditor() ? BoostIcon.Mode.LOCATION_EDIT : BoostIcon.Mode.EDIT);
 			foreach(Transform child in boostIconSlots.gameObject.GetComponentsInChildren<Transform>(true))
 			{
 				child.gameObject.layer = gameObject.layer;

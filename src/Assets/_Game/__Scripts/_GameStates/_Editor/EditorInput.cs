@@ -341,10 +341,20 @@ public class EditorInput : MonoBehaviour
         GameSceneManager.instance.RemovePlaceable(placeable);
     }
 
+    // The selected placeable's info: to change its level, units and boosts in a full edit, else to read.
     public void OpenInfoWindow()
     {
         if (selected == null)
         {
+            return;
+        }
+
+        if (isFullEdit)
+        {
+            WindowManager2.GetInstance().OpenWindow<DefenceInfoMenu>(new DefenceInfoMenuParams()
+            {
+                placeable = selected
+            });
             return;
         }
 
