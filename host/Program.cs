@@ -6,6 +6,7 @@
 //                     an object of the world with none is touched where the main camera shows it
 //   type NAME TEXT    text into the text input on NAME
 //   text NAME         the text of the text mesh NAME on screen (a label outside the windows, e.g. a bar's)
+//   drag NAME DX DY   a touch on NAME that moves DX, DY screen pixels over a few frames before it lifts
 //   wait SECONDS      run frames
 //   quit
 // Unless GAME_SERVER names a server, or --no-server is given, the server stand-in runs beside the game
@@ -44,8 +45,9 @@ static class Host {
 					case "wait": Engine.RunFor(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)); break;
 					case "tap": Tap(Find(parts[1])); Engine.RunFor(Settle); break;
 					case "type": Type(Find(parts[1]), parts.Length > 2 ? parts[2] : ""); Engine.RunFor(Settle); break;
+					case "drag": string[] by = parts[2].Split(' '); Tap(Find(parts[1]), float.Parse(by[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(by[1], System.Globalization.CultureInfo.InvariantCulture)); Engine.RunFor(Settle); break;
 					case "text": Console.WriteLine(parts[1] + ": " + Find(parts[1]).GetComponent<tk2dTextMesh>().text); break;
-					default: Console.WriteLine("commands: show | tap NAME | type NAME TEXT | text NAME | wait SECONDS | quit"); break;
+					default: Console.WriteLine("commands: show | tap NAME | drag NAME DX DY | type NAME TEXT | text NAME | wait SECONDS | quit"); break;
 				}
 			}
 			catch (Exception e) {
@@ -127,7 +129,7 @@ static class Host {
 	// A touch as CameraInputHandler delivers it after its ray cast: down, then up on the same element.
 	// An object of the world with no InputElement of its own is touched where the main camera shows it
 	// (Input.mousePosition), and the camera's own InputElement takes the touch.
-	static void Tap(GameObject go) {
+	static void Tap(GameObject go, float dx = 0f, float dy = 0f) {
 		var element = go.GetComponents<MonoBehaviour>().FirstOrDefault(m => Is(m, "InputElement"));
 		if (element == null && Camera.main != null) {
 			var collider = go.GetComponents<Collider>().FirstOrDefault();
@@ -141,6 +143,13 @@ static class Host {
 		object input = Activator.CreateInstance(inputType, 0, null);
 		element.GetType().GetMethod("OnNewInput").Invoke(element, new[] { input });
 		Engine.Frame();
+		// A drag: the touch moves in steps before it lifts.
+		Vector3 from = Input.mousePosition;
+		for (int i = 1; i <= 10 && (dx != 0f || dy != 0f); i++) {
+			Input.mousePosition = from + new Vector3(dx * i / 10f, dy * i / 10f, 0f);
+			element.GetType().GetMethod("OnInputMove").Invoke(element, new[] { input });
+			Engine.Frame();
+		}
 		element.GetType().GetMethod("OnInputUp").Invoke(element, new[] { input });
 	}
 
