@@ -126,7 +126,7 @@ public class LocationLoadMenu : Window2
         GameSceneSettings.mode = GameMode.EDIT;
         GameSceneSettings.editInfoMode = EditInfoMode.LOCATION;
 
-        DefenceDef newDefence = new DefenceDef();
+        DefenceDef newDefence = new UserDefenceDef();
         newDefence.regionId = "a";
         newDefence.factionType = FactionType.CORRUPTED;
         newDefence.data.PopulateFromJSON(new JSONWrapper(PlayerPrefs.GetString("EditorSlot" + id)));
