@@ -151,4 +151,27 @@ public class MapDefTests {
 			Assert.Empty(user.Part("mi")["aE"]);
 		}
 	}
+
+	// J14 upgraded: a Mini Quest of region b brings a gate upgrade (dUC), which upgrades the b mine's
+	// Gate Device and shows DefenceUpgradedMenu; the upgraded mine reaches the server.
+	[Fact]
+	public void ARegionBQuestUpgradesTheMinesGateDevice() {
+		using (var server = NewServer()) {
+			var user = Player(server, "gatekeeper");
+			user.Part("vi")["b"][0]["l"] = 1;
+			user.Part("vi")["b"][0]["lNL"] = 1;
+			user.defences["b"] = JObject.Parse(@"{""sId"":1,""r"":""b"",""l"":0,""_s"":""Active"",""_lC"":{""sec"":0,""usec"":0},
+				""d"":{""p"":[{""__type"":""Freezer\\data\\defence\\PlaceableDef"",""t"":""GateDevice"",""l"":0}],""s"":[{""id"":""Start"",""seed"":1}]}}");
+			using (var run = LogIn(server, "gatekeeper")) {
+				string output = run.Finish("tap regionB/inputElement", "wait 2", "tap button1", "tap expeditionIconPrefab(Clone)/inputElement",
+					"tap unitSlots/Container/itemPrefab(Clone)/inputElement", "tap assignButton",
+					"tap itemSlots/Container/itemPrefab(Clone)/inputElement", "tap itemListPanel/itemContainer/itemPrefab(Clone)/inputElement",
+					"tap startButton", "tap startButton", "tap button2", "wait 2", "tap expeditionIconPrefab(Clone)/inputElement", "show upgraded",
+					"tap okButton", "tap okButton", "tap okButton", "wait 31");
+				Assert.Contains("window DefenceUpgradedMenu\n  titleLabel: GATE DEVICES UPGRADED!", Last(output, "show upgraded"));
+				Assert.DoesNotContain("! Exception", output);
+			}
+			Assert.Equal(1, (int)user.defences["b"]["d"]["p"][0]["l"]);
+		}
+	}
 }
