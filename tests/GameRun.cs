@@ -76,6 +76,7 @@ public sealed class GameRun : IDisposable {
 	public string Finish(params string[] commands) {
 		Do(commands);
 		Do("quit");
+		// The timed wait does not wait for the output still in the pipes; the untimed one does.
 		if (process.WaitForExit(300000)) process.WaitForExit();
 		return Output;
 	}

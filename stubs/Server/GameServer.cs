@@ -75,6 +75,7 @@ namespace ServerStandIn {
 				}
 			}
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			LoadCreators();
 		}
 
 		public static string DataFile(string name) {
@@ -172,6 +173,7 @@ namespace ServerStandIn {
 				var extra = command(req);
 				if (extra != null) foreach (var p in extra.Properties()) req.answer[p.Name] = p.Value;
 				GiveUserData(req);
+				GiveAlliance(req);
 				GiveCodex(req);
 				GiveMarket(req);
 			}
