@@ -174,4 +174,119 @@ public class MapDefTests {
 			Assert.Equal(1, (int)user.defences["b"]["d"]["p"][0]["l"]);
 		}
 	}
+
+	// J14/J15 as a new player: the intro mine won and repaired becomes mine "a"; registered, the player
+	// repairs it and goes through the editor's lessons (place a wall from its info, drag, duplicate,
+	// turn, delete), then builds a tower with the credits left; the mine reaches the server.
+	[Fact]
+	public void ANewPlayerOwnsTheIntroMineAndLearnsTheDefenceEditor() {
+		using (var server = NewServer())
+		using (var run = new GameRun(server: "http://127.0.0.1:" + server.port)) {
+			run.Do("wait 3", "tap button1", "tap regionA/inputElement", "wait 2", "tap IntroMineMapIcon(Clone)/inputElement", "wait 1",
+				"tap attackButton", "wait 6", "tap tapButton", "wait 8", "tap GoldMine/guardLocation", "wait 25", "tap GoldMine", "wait 50", "show");
+			run.WaitFor("VICTORY!");
+			string output = run.Finish("tap button1", "wait 20", "show mine", "tap button1",
+				"tap settingsButton", "tap loginButton", "tap registerButton", "type usernameText newbie", "tap registerButton", "wait 3", "tap button1", "tap button1",
+				"tap myDefenceIconPrefab(Clone)/inputElement", "tap repairButton", "tap editButton", "wait 5", "tap button1",
+				"tap addButton", "tap walls/inputElement", "tap infoButton", "tap button1", "tap placeButton", "wait 1", "show placed",
+				"tap button1", "tap LogWall(Clone)/LogWall -2,-1,3", "show dragged", "tap button1", "tap duplicateButton", "tap rotateLeftButton", "tap rotateRightButton",
+				"tap deleteButton", "tap button2", "wait 1", "tap button1", "tap button1", "text creditsAmountLabel",
+				"tap addButton", "tap towers/inputElement", "tap placeButton#1", "wait 1", "text creditsAmountLabel", "tap closeButton", "wait 6", "wait 31");
+			Assert.Contains("regionA/mineLocation/myDefenceIconPrefab(Clone)/inputElement", Last(output, "show mine"));
+			Assert.Contains("bodyLabel: Drag the defence to move it.", Last(output, "show placed"));
+			Assert.Contains("bodyLabel: Good. Place some more.", Last(output, "show dragged"));
+			Assert.Contains("creditsAmountLabel: 19/20", output);
+			Assert.Contains("creditsAmountLabel: 15/20", output);
+			Assert.DoesNotContain("! Exception", output);
+			Assert.Equal(new[] { "ForestTower", "LogWall" }, server.users["newbie"].defences["a"]["d"]["p"].Select(p => (string)p["t"]).OrderBy(t => t));
+		}
+	}
+
+	// J14: in the mine's editor a tower and a wall are built from their categories, the tower gets a unit
+	// and a boost in its info; the credits bar follows, and the mine goes to the server on leaving.
+	[Fact]
+	public void TheDefenceEditorBuildsATowerWithAUnitAndABoostAndAWall() {
+		using (var server = NewServer()) {
+			var user = Player(server, "builder");
+			user.defences["a"]["l"] = 1;
+			using (var run = LogIn(server, "builder")) {
+				string output = run.Finish("tap myDefenceIconPrefab(Clone)/inputElement", "tap editButton", "wait 5", "text creditsAmountLabel",
+					"tap addButton", "show categories", "tap towers/inputElement", "show towers", "tap placeButton#1", "wait 1", "text creditsAmountLabel",
+					"tap infoButton", "show info", "tap unitsTab/inputElement", "tap iconPrefab(Clone)/inputElement#1", "show units",
+					"tap iconPrefab(Clone)/inputElement#2", "show unit-added", "tap boostsTab/inputElement", "tap boostIconSlots/iconPrefab(Clone)/inputElement",
+					"show boosts", "tap iconCentreLocation/iconPrefab(Clone)/inputElement#1", "show boost-added", "tap closeButton", "wait 2", "text creditsAmountLabel",
+					"tap addButton", "tap walls/inputElement", "tap placeButton", "wait 1", "text creditsAmountLabel", "tap closeButton", "wait 6", "wait 31");
+				Assert.Contains("creditsAmountLabel: 29/30", output);
+				Assert.Contains("towers/countLabel: 0/3\n  walls/label: WALLS\n  walls/countLabel: 1/6", Last(output, "show categories"));
+				Assert.Contains("nameLabel: FOREST TOWER", Last(output, "show towers"));
+				Assert.Contains("creditsAmountLabel: 25/30", output);
+				Assert.Contains("window DefenceInfoMenu\n  titleLabel: FOREST TOWER\n  levelLabel: LEVEL 1", Last(output, "show info"));
+				Assert.Contains("window DefenceEditUnitsMenu", Last(output, "show units"));
+				Assert.Contains("titleLabel: ARCHER", Last(output, "show units"));
+				Assert.Contains("unitsPanel/slotsPrefab(Clone)/iconPrefab(Clone)/levelLabel: 1", Last(output, "show unit-added"));
+				Assert.Contains("window DefenceSelectBoostMenu\n  iconCentreLocation/iconPrefab(Clone)/titleLabel: SHARP SHOTS", Last(output, "show boosts"));
+				Assert.Contains("boostsPanel/boostIconSlots/iconPrefab(Clone)/levelLabel: 1", Last(output, "show boost-added"));
+				Assert.Contains("creditsAmountLabel: 22/30", output);
+				Assert.Contains("creditsAmountLabel: 21/30", output);
+				Assert.DoesNotContain("! Exception", output);
+			}
+			var placeables = user.defences["a"]["d"]["p"];
+			Assert.Equal(new[] { "LogWall", "ForestTower", "LogWall" }, placeables.Select(p => (string)p["t"]));
+			Assert.Equal("Archer", (string)placeables[1]["_iU"][0]["t"]);
+			Assert.Equal(1, (int)placeables[1]["b"][0]["boostId"]);
+		}
+	}
+
+	// J14 checks: a full category refuses another defence; a placement beyond the mine's credits is refused.
+	[Fact]
+	public void TheEditorRefusesPastTheCategoryLimitAndTheCredits() {
+		using (var server = NewServer()) {
+			var user = Player(server, "crowded");
+			var mine = user.defences["a"];
+			mine["l"] = 1;
+			var placed = (JArray)mine["d"]["p"];
+			foreach (var t in new[] { "ForestTower", "ForestTower", "ForestTower", "Soldier", "Soldier", "Soldier", "Soldier", "RootTrap", "RootTrap" }) {
+				placed.Add(new JObject { ["__type"] = "Freezer\\data\\defence\\" + (t == "ForestTower" ? "ForestTowerPlaceableDef" : "PlaceableDef"), ["t"] = t, ["l"] = t == "Soldier" ? 1 : 0 });
+			}
+			using (var run = LogIn(server, "crowded")) {
+				string output = run.Finish("tap myDefenceIconPrefab(Clone)/inputElement", "tap editButton", "wait 5", "text creditsAmountLabel",
+					"tap addButton", "tap towers/inputElement", "tap placeButton#1", "show limit", "tap button1", "tap closeButton", "wait 1",
+					"tap addButton", "tap walls/inputElement", "tap placeButton", "wait 1", "text creditsAmountLabel",
+					"tap addButton", "tap walls/inputElement", "tap placeButton", "show credits");
+				Assert.Contains("creditsAmountLabel: 1/30", output);
+				Assert.Contains("You have reached the limit of", Last(output, "show limit"));
+				Assert.Contains("creditsAmountLabel: 0/30", output);
+				Assert.Contains("You don't have enough credits left to place a Level 2 Log Wall", Last(output, "show credits"));
+				Assert.DoesNotContain("! Exception", output);
+			}
+		}
+	}
+
+	// J15 location editor, for a player with creator privilege: a location loads from the codex
+	// (guest.getLocationFull), a section is added, the location goes to the server (guest.sendLocation)
+	// and into a slot, from which it loads again.
+	[Fact]
+	public void TheLocationEditorLoadsEditsSendsAndKeepsALocation() {
+		using (var server = NewServer()) {
+			Player(server, "maker").creatorPrivilege = 1;
+			using (var run = LogIn(server, "maker")) {
+				string output = run.Finish("tap locationEditorButton", "show load", "tap locationRightButton", "show bandits", "tap locationInfoButton", "wait 6",
+					"tap editButton", "show edit", "tap scrollNewRightButton", "tap addButton", "show added", "tap confirmButton", "wait 3",
+					"tap editButton", "tap exportButton", "type nameText Bandit Camp Two", "tap registerButton", "wait 2", "show sent",
+					"tap exportButton", "tap slot1Button", "tap closeButton", "tap closeButton", "wait 6",
+					"tap locationEditorButton", "tap slot1Button", "wait 6", "tap editButton", "show slot");
+				Assert.Contains("window LocationLoadMenu\n  locationInfoLabel: CORRUPTED MINE", Last(output, "show load"));
+				Assert.Contains("locationInfoLabel: BANDIT CAMP", Last(output, "show bandits"));
+				Assert.Contains("existingSectionLabel: [Start],A,G,End_RA", Last(output, "show edit"));
+				Assert.Contains("existingSectionLabel: [G],Start,A,G,End_RA", Last(output, "show added"));
+				Assert.DoesNotContain("window SendLocationMenu", Last(output, "show sent"));
+				Assert.Contains("existingSectionLabel: [G],Start,A,G,End_RA", Last(output, "show slot"));
+				Assert.DoesNotContain("! Exception", output);
+			}
+			var sent = server.sentLocations.Single();
+			Assert.Equal("Bandit Camp Two", (string)sent["name"]);
+			Assert.Equal("maker", (string)sent["username"]);
+			Assert.Equal(new[] { "G", "Start", "A", "G", "End_RA" }, sent["data"]["s"].Select(s => (string)s["_id"]));
+		}
+	}
 }
