@@ -29,7 +29,7 @@ public class MapDefTests {
 			""missions"":{""sId"":1,""mC"":[2,3],""aM"":[],""aE"":[],""eC"":0},
 			""inventory"":{""sId"":1,""i"":[{""in"":5,""it"":650,""a"":2,""d"":0,""e"":[]}]},
 			""resources"":{""g"":100,""c"":5,""xp"":0},
-			""defences"":{""d"":{""a"":{""sId"":1,""r"":""a"",""l"":0,""_s"":""Active"",""_lC"":{""sec"":0,""usec"":0},""d"":{""p"":[{""__type"":""Freezer\\data\\defence\\PlaceableDef"",""t"":""LogWall"",""l"":0}],""s"":[{""id"":""Start"",""seed"":1}]}}}}}"));
+			""defences"":{""d"":{""a"":{""sId"":1,""r"":""a"",""l"":0,""_s"":""Active"",""_lC"":{""sec"":0,""usec"":0},""d"":{""p"":[{""__type"":""Freezer\\data\\defence\\PlaceableDef"",""t"":""LogWall"",""l"":0}],""s"":[{""_id"":""Start"",""s"":1},{""_id"":""A"",""s"":2},{""_id"":""End_RA"",""s"":3}]}}}}}"));
 		server.users[name] = user;
 		return user;
 	}
@@ -161,7 +161,7 @@ public class MapDefTests {
 			user.Part("vi")["b"][0]["l"] = 1;
 			user.Part("vi")["b"][0]["lNL"] = 1;
 			user.defences["b"] = JObject.Parse(@"{""sId"":1,""r"":""b"",""l"":0,""_s"":""Active"",""_lC"":{""sec"":0,""usec"":0},
-				""d"":{""p"":[{""__type"":""Freezer\\data\\defence\\PlaceableDef"",""t"":""GateDevice"",""l"":0}],""s"":[{""id"":""Start"",""seed"":1}]}}");
+				""d"":{""p"":[{""__type"":""Freezer\\data\\defence\\PlaceableDef"",""t"":""GateDevice"",""l"":0}],""s"":[{""_id"":""Start"",""s"":1},{""_id"":""End_RB"",""s"":2}]}}");
 			using (var run = LogIn(server, "gatekeeper")) {
 				string output = run.Finish("tap regionB/inputElement", "wait 2", "tap button1", "tap expeditionIconPrefab(Clone)/inputElement",
 					"tap unitSlots/Container/itemPrefab(Clone)/inputElement", "tap assignButton",
