@@ -107,6 +107,7 @@ public class BattleTests {
 			Assert.Contains("window GamePauseMenu", Show(output, 2));
 			string lost = Show(output);
 			Assert.Contains("window LocationFailAttackMenu", lost);
+			Assert.Contains("tipLabel: TIP: ", lost);
 			Assert.Contains("troopSlots/Container/itemPrefab(Clone)/nameLabel: BOB", lost);
 			var camp = server.users["warrior"].parts["vi"]["b"].Single(b => (int)b["id"] == 3);
 			bool bobLost = lost.Contains("troopSlots/Container/itemPrefab(Clone)/levelLabel: X");
