@@ -52,7 +52,10 @@ static class Host {
 				}
 			}
 			catch (Exception e) {
-				Console.WriteLine("! " + e.Message);
+				while (e.InnerException != null) e = e.InnerException;
+				bool hosts = e.GetType() == typeof(Exception);
+				Console.WriteLine("! " + (hosts ? "" : "Exception " + e.GetType().Name + ": ") + e.Message);
+				if (!hosts) Console.Error.WriteLine(e.StackTrace);
 			}
 		}
 		Engine.Quit();

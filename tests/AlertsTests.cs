@@ -33,7 +33,8 @@ public class AlertsTests {
 			gift["buttons"][0]["actions"] = JArray.Parse("[{type:'background',payload:'http://offers.example/claim'}]");
 			using (var run = new GameRun(server: Url(server))) {
 				run.Do("wait 3", "show");
-				string shown = run.WaitFor("window AlertMenu");
+				run.WaitFor("window AlertMenu");
+				string shown = run.Show();
 				Assert.Contains("titleLabel: A GIFT FROM THE ELDERS", shown);
 				Assert.Contains("button1Label: TAKE", shown);
 				Assert.Contains("button2Label: LATER", shown);

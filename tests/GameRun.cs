@@ -44,7 +44,11 @@ public sealed class GameRun : IDisposable {
 		while (DateTime.Now < until) {
 			var o = Output;
 			int i = o.IndexOf(text, Math.Min(from, o.Length), StringComparison.Ordinal);
-			if (i >= 0) return o.Substring(i);
+			if (i >= 0) {
+				// What follows the text comes in lines of its own: wait until the output is still.
+				do Thread.Sleep(200); while (o.Length != (o = Output).Length);
+				return o.Substring(i);
+			}
 			if (process.HasExited) break;
 			Thread.Sleep(50);
 		}

@@ -55,7 +55,10 @@ public class ProductionTests {
 	public void BarracksRecruitsTwoKindsIntoTheCampAndAnUpgradedUnitComesOutUpgraded() {
 		using (var server = Keeper())
 		using (var run = Open(server, "barracks")) {
-			string output = run.Finish("tap recruitTab/inputElement", "tap recruitButton/inputElement#1", "tap recruitButton/inputElement#2", "show",
+			run.Do("tap recruitTab/inputElement", "tap recruitButton/inputElement#1").Show();
+			// The recruit's local notification is scheduled for when it is done.
+			Assert.Contains("\tTroops recruited!", System.IO.File.ReadAllText(System.IO.Path.Combine(run.prefs, "notifications.txt")));
+			string output = run.Finish("tap recruitButton/inputElement#2", "show",
 				"wait 12", "tap campButton", "wait 1", "show",
 				"tap barracksButton", "tap upgradeTab/inputElement", "tap upgradeUnitButton/inputElement#1", "show", "wait 21",
 				"tap recruitTab/inputElement", "tap campButton", "wait 1", "show");

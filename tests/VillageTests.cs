@@ -17,7 +17,7 @@ public class VillageTests {
 	// A headquarters built (its 5 s run out), then back on the Map with the village icon open.
 	static readonly string[] Headquarters = Enter.Concat(new[] {
 		"tap button1", "tap addButton", "tap buildingsButton", "tap placeButton", "show", "tap buyButton", "wait 2",
-		"tap button1", "wait 5", "tap closeButton", "wait 3", "tap button1", "tap regionA/inputElement", "tap myVillageMapIcon/inputElement" }).ToArray();
+		"tap button1", "wait 5", "tap closeButton", "wait 3", "tap button1", "tap myVillageMapIcon/inputElement" }).ToArray();
 	// The headquarters upgraded to level 2 from the Map's building list, then back in the village.
 	static readonly string[] Level2 = Headquarters.Concat(new[] {
 		"tap buildingsButton", "tap inputElement#1", "tap upgradeButton", "tap confirmUpgradeButton/inputElement", "tap buyButton", "wait 1",
@@ -25,7 +25,7 @@ public class VillageTests {
 	// With the armoury the tutorial asks for (the k-th building offered), back to the Map's building list.
 	static string[] ToList(int armoury = 6) {
 		return new[] { "tap addButton", "tap buildingsButton", "tap placeButton#" + armoury, "tap buyButton", "wait 2", "tap closeButton", "wait 3",
-			"tap button1", "tap regionA/inputElement", "tap myVillageMapIcon/inputElement", "tap buildingsButton" };
+			"tap button1", "tap myVillageMapIcon/inputElement", "tap buildingsButton" };
 	}
 
 	static List<string> Shows(string output) {
@@ -94,7 +94,7 @@ public class VillageTests {
 	public void APlantIsPlacedKeepsTheBuilderAndGrowsReadyToHarvest() {
 		var shows = Run(Level2, new[] { "tap addButton", "tap plantsButton", "show", "tap placeButton#1", "show", "tap buyButton", "wait 2", "tap button1",
 			"tap addButton", "tap buildingsButton", "tap placeButton#6", "show", "tap finishButton", "tap buyButton", "wait 2", "tap closeButton", "wait 3",
-			"tap button1", "tap regionA/inputElement", "tap myVillageMapIcon/inputElement", "tap buildingsButton", "show" });
+			"tap button1", "tap myVillageMapIcon/inputElement", "tap buildingsButton", "show" });
 		Assert.Contains("nameLabel: GLOWBERRY BUSH", shows[1]);
 		Assert.Contains("You can use Skylithium Crystal to build a Glowberry Bush", shows[2]);
 		// The growing plant keeps the one builder: the armoury waits, or the plant is finished now.
@@ -143,6 +143,15 @@ public class VillageTests {
 		Assert.Equal(20, user.gold);
 		Assert.Equal(4, user.crystal);
 		Assert.Equal(1, (int)user.parts["vi"]["b"][0]["l"]);
+	}
+
+	[Fact]
+	public void BuildingWithTooLittleGoldAsksForGold() {
+		var user = new User { gold = 10 };
+		var shows = Shows(LoggedIn(user, 1, "", "tap myVillageMapIcon/inputElement", "tap editButton", "wait 3",
+			"tap addButton", "tap buildingsButton", "tap placeButton#6", "wait 1", "show"));
+		Assert.Contains("window NotEnoughGoldMenu", shows[0]);
+		Assert.Equal(10, user.gold);
 	}
 
 	[Fact]
