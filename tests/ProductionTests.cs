@@ -159,6 +159,17 @@ public class ProductionTests {
 	}
 
 	[Fact]
+	public void ARecruitWithoutTheGoldAsksForIt() {
+		using (var server = Keeper(gold: 0))
+		using (var run = Open(server, "barracks")) {
+			string output = run.Finish("tap recruitTab/inputElement", "tap recruitButton/inputElement#1", "wait 1", "show");
+			Assert.Contains("window NotEnoughGoldMenu", Show(output));
+			Assert.DoesNotContain("RECRUITING", Show(output));
+			Clean(output);
+		}
+	}
+
+	[Fact]
 	public void RecruitsQueueOneAfterAnotherUpToTheCampsCapacity() {
 		using (var server = Keeper())
 		using (var run = Open(server, "barracks")) {
