@@ -121,7 +121,7 @@ public class AlertsTests {
 	public void AnErrorTheGameMeetsIsSentToTheServer() {
 		using (var server = NewServer()) {
 			server.codex["cGe"]["xpLevels"] = new JArray();
-			using (var run = new GameRun(server: Url(server))) run.Finish("wait 3");
+			using (var run = new GameRun(server: Url(server))) run.Do("wait 3").Show();
 			var error = server.loggedErrors.First();
 			Assert.Equal("1.3.2", error["version"]);
 			Assert.StartsWith("ArgumentOutOfRangeException", error["error"]);

@@ -85,6 +85,8 @@ public sealed class GameRun : IDisposable {
 		Do("quit");
 		// The timed wait does not wait for the output still in the pipes; the untimed one does.
 		if (process.WaitForExit(300000)) process.WaitForExit();
+		// No run may throw: an exception the game meets fails the test that met it.
+		Xunit.Assert.DoesNotContain("! Exception", Output);
 		return Output;
 	}
 
