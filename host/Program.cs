@@ -2,12 +2,13 @@
 // typed commands in place of the screen and touch:
 //   show              the open windows, with the text of their text meshes and the names to tap
 //   tap NAME          a touch (down then up) on the InputElement of the object NAME (a path of names
-//                     where leaf names repeat, e.g. barracks/inputElement; rows of one name: NAME#k)
+//                     where leaf names repeat, e.g. barracks/inputElement; rows of one name: NAME#k);
+//                     an object of the world with none is touched where the main camera shows it
 //   type NAME TEXT    text into the text input on NAME
 //   wait SECONDS      run frames
 //   quit
 // Unless GAME_SERVER names a server, or --no-server is given, the server stand-in runs beside the game
-// on a free port, on the game's clock.
+// on a free port.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,8 +25,7 @@ static class Host {
 			listener.Start();
 			int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
 			listener.Stop();
-			var start = DateTime.UtcNow;
-			new ServerStandIn.GameServer(port, () => start.AddSeconds(Time.realtimeSinceStartup)).Start();
+			new ServerStandIn.GameServer(port).Start();
 			Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
 		}
 		Engine.LoadSceneNow(scene, false);
@@ -123,8 +123,17 @@ static class Host {
 	}
 
 	// A touch as CameraInputHandler delivers it after its ray cast: down, then up on the same element.
+	// An object of the world with no InputElement of its own is touched where the main camera shows it
+	// (Input.mousePosition), and the camera's own InputElement takes the touch.
 	static void Tap(GameObject go) {
 		var element = go.GetComponents<MonoBehaviour>().FirstOrDefault(m => Is(m, "InputElement"));
+		if (element == null && Camera.main != null) {
+			var collider = go.GetComponents<Collider>().FirstOrDefault();
+			Vector3 point = Camera.main.WorldToScreenPoint(collider != null ? collider.bounds.center : go.transform.position);
+			element = Camera.main.GetComponents<MonoBehaviour>().FirstOrDefault(m => Is(m, "InputElement"));
+			if (element != null && point.z <= 0f) throw new Exception(go.name + " is not in view");
+			Input.mousePosition = point;
+		}
 		if (element == null) throw new Exception(go.name + " has no InputElement");
 		var inputType = Prefabs.FindType("MouseInput");
 		object input = Activator.CreateInstance(inputType, 0, null);

@@ -26,6 +26,7 @@ namespace UnityEngine {
 		static readonly List<PendingDestroy> pendingDestroys = new List<PendingDestroy>();
 		static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
 		static readonly List<Action> pendingLoads = new List<Action>();
+		static readonly List<Action> pendingMessages = new List<Action>();
 
 		// Seconds of game time per frame.
 		public static float FrameStep = 1f / 30f;
@@ -286,13 +287,36 @@ namespace UnityEngine {
 
 		// --- the frame ---
 
+		// A message from outside the player loop (a plug-in's answer), delivered at the start of the next frame.
+		internal static void Later(Action message) {
+			pendingMessages.Add(message);
+		}
+
+		static float fixedTimeLeft;
+
 		public static void Frame() {
 			Time.Advance(FrameStep);
+			foreach (var m in pendingMessages.ToArray()) {
+				pendingMessages.Remove(m);
+				try { m(); } catch (Exception e) { Report(e); }
+			}
 			var list = behaviours.ToArray();
 			foreach (var b in list) {
 				if (Object.IsNull(b) || b.started || !b.isActiveAndEnabled) continue;
 				b.started = true;
 				CallMessage(b, "Start");
+			}
+			// The fixed steps due in this frame's game time: FixedUpdate, then the physics step.
+			fixedTimeLeft += Time.deltaTime;
+			while (Time.fixedDeltaTime > 0f && fixedTimeLeft >= Time.fixedDeltaTime) {
+				fixedTimeLeft -= Time.fixedDeltaTime;
+				Time.inFixedStep = true;
+				foreach (var b in behaviours.ToArray()) {
+					if (!Object.IsNull(b) && b.started && b.isActiveAndEnabled) CallMessage(b, "FixedUpdate");
+				}
+				Time.inFixedStep = false;
+				Animator.FixedStepAll(Time.fixedDeltaTime);
+				Simulation.Step();
 			}
 			foreach (var b in list) {
 				if (!Object.IsNull(b) && b.started && b.isActiveAndEnabled) CallMessage(b, "Update");
@@ -309,6 +333,7 @@ namespace UnityEngine {
 			foreach (var c in coroutines.ToArray()) {
 				if (Ready(c)) Step(c);
 			}
+			Animator.StepAll(Time.deltaTime);
 			foreach (var b in list) {
 				if (!Object.IsNull(b) && b.started && b.isActiveAndEnabled) CallMessage(b, "LateUpdate");
 			}
