@@ -58,6 +58,20 @@ public class VillageTests {
 		Assert.Contains("GOLD CAPACITY: 1000", shows[6]);
 	}
 
+	// The way a new player comes: the intro mine won (as BattleTests shows), its gold collected, the
+	// dialogues' arrow on the Map's village button, and the headquarters built with that gold.
+	[Fact]
+	public void ANewPlayerTakesTheMinesGoldToTheVillage() {
+		var shows = Run(new[] { "wait 3", "tap button1", "tap regionA/inputElement", "wait 2", "tap IntroMineMapIcon(Clone)/inputElement", "wait 1",
+			"tap attackButton", "wait 6", "tap tapButton", "wait 8", "tap GoldMine/guardLocation", "wait 25", "tap GoldMine", "wait 50", "tap button1", "wait 20",
+			"tap button1", "wait 60", "tap myDefenceIconPrefab(Clone)/inputElement", "tap collectButton", "wait 3", "tap button1", "wait 1", "show",
+			"tap button1", "tap myVillageButton", "tap button1", "wait 4", "show", "tap button1", "tap addButton", "tap buildingsButton", "tap placeButton", "wait 1", "show" });
+		Assert.Contains("bodyLabel: Your gold needs a home. Go to your village and build a Headquarters.", shows[0]);
+		Assert.Contains("scene: Village", shows[1]);
+		Assert.Contains("Tap + to build your Headquarters.", shows[1]);
+		Assert.Contains("bodyLabel: Well done! Now build more buildings.", shows[2]);
+	}
+
 	[Fact]
 	public void AnUpgradeWaitsForItsRequirement() {
 		var shows = Run(Level2, ToList(), new[] { "tap inputElement#1", "tap upgradeButton", "show", "tap confirmUpgradeButton/inputElement", "show" });
