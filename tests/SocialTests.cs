@@ -165,12 +165,15 @@ public class SocialTests {
 			// B sees the world message; after joining A's alliance, B sees its room too.
 			output = Play(server, "Birch", Steps(openChat, "show world", "tap closeButton", "wait 1", "tap guildButton", "wait 2",
 				"tap findTab/inputElement", "type inputText Oak", "tap searchButton", "wait 3", "tap allianceItemPrefab(Clone)/inputElement", "wait 3",
-				"tap joinButton", "wait 4", "tap chatTab/inputElement", "wait 3", "show guild"));
+				"tap joinButton", "wait 4", "tap chatTab/inputElement", "wait 3", "show guild", "tap closeButton", "wait 1",
+				openChat, "type messageText Hi all", "tap sendButton", "wait 2", "tap tabManager/tab1/inputElement", "wait 3", "show room"));
 			Assert.Contains("itemContainer/chatItemPrefab(Clone)/nameLabel: Ash", Seen(output, "world"));
 			Assert.Contains("itemContainer/chatItemPrefab(Clone)/bodyLabel: Hello world", Seen(output, "world"));
 			Assert.DoesNotContain("Hi guild", Seen(output, "world"));
 			Assert.DoesNotContain("tab1", Seen(output, "world"));
 			Assert.Contains("chatPanel/itemContainer/chatItemPrefab(Clone)/bodyLabel: Hi guild", Seen(output, "guild"));
+			// The chat's guild room lists its messages older than the world room's newest.
+			Assert.Contains("itemContainer/chatItemPrefab(Clone)/bodyLabel: Hi guild", Seen(output, "room"));
 			// C has no full account: chat asks C to complete it first.
 			output = Play(server, "Cedar", Steps(openChat, "show cedar"));
 			Assert.Contains("window RegisterFullMenu", Seen(output, "cedar"));

@@ -64,6 +64,7 @@ public class ChatMenu : Window2
 	private void SwitchChat(ChatRoomType chatRoomType)
 	{
 		currentChatRoomType = chatRoomType;
+		lastDateHint = 0;
 
 		ClearItems();
 
