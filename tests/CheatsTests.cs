@@ -139,6 +139,8 @@ public class CheatsTests {
 			}
 			var placed = (JArray)server.users["maker"].defences["a"]["d"]["p"];
 			Assert.Equal(60, (int)placed.Single()["r"]);
+			// Its sections as the client reads them: a start and the region's end (the gold mine others attack).
+			Assert.Equal(new[] { "Start", "End_RA" }, server.users["maker"].defences["a"]["d"]["s"].Select(s => (string)s["_id"]));
 		}
 	}
 
