@@ -83,7 +83,9 @@ namespace ServerStandIn {
 
 		// The server's clock, never behind the game's: a game runs its time faster than the wall clock and
 		// sends it with each request (X-Game-Clock), so its timers and the server's agree.
+		// A game that starts behind the server's clock (another ran ahead) keeps that lag, and goes on from it.
 		DateTime gameClock = DateTime.MinValue;
+		readonly Dictionary<string, TimeSpan> lags = new Dictionary<string, TimeSpan>();
 		public DateTime Now { get { var c = clock(); return c > gameClock ? c : gameClock; } }
 
 		public static int Sec(DateTime t) {
@@ -117,7 +119,13 @@ namespace ServerStandIn {
 			JObject answer;
 			long sent;
 			lock (gate) {
-				if (long.TryParse(ctx.Request.Headers["X-Game-Clock"], out sent) && new DateTime(1970, 1, 1).AddSeconds(sent) > gameClock) gameClock = new DateTime(1970, 1, 1).AddSeconds(sent);
+				if (long.TryParse(ctx.Request.Headers["X-Game-Clock"], out sent)) {
+					var sentClock = new DateTime(1970, 1, 1).AddSeconds(sent);
+					TimeSpan lag;
+					string run = ctx.Request.Headers["X-Game-Run"] ?? "";
+					if (!lags.TryGetValue(run, out lag)) lags[run] = lag = gameClock > sentClock ? gameClock - sentClock : TimeSpan.Zero;
+					if (sentClock + lag > gameClock) gameClock = sentClock + lag;
+				}
 				answer = Route(path[0], path.Skip(1).ToArray(), form);
 			}
 			var bytes = Encoding.UTF8.GetBytes(answer.ToString(Newtonsoft.Json.Formatting.None));

@@ -75,6 +75,7 @@ namespace UnityEngine {
 					if (headers != null && headers.TryGetValue("Content-Type", out type)) req.Content.Headers.TryAddWithoutValidation("Content-Type", type);
 				}
 				req.Headers.TryAddWithoutValidation("X-Game-Clock", ((long)(Time.clockUtc - new DateTime(1970, 1, 1)).TotalSeconds).ToString());
+				req.Headers.TryAddWithoutValidation("X-Game-Run", Time.startedUtc.Ticks.ToString());
 				if (headers != null) {
 					foreach (var h in headers) if (h.Key != "Content-Type") req.Headers.TryAddWithoutValidation(h.Key, h.Value);
 				}
