@@ -25,10 +25,7 @@ static class Host {
 		string scene = args.FirstOrDefault(a => !a.StartsWith("--")) ?? "InitLoad";
 		System.Reflection.Assembly.Load("Game");
 		if (Environment.GetEnvironmentVariable("GAME_SERVER") == null && !args.Contains("--no-server")) {
-			var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
+			int port = ServerStandIn.GameServer.FreePort();
 			new ServerStandIn.GameServer(port).LoadCreators().Start();
 			Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
 		}

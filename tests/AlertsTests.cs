@@ -1,7 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using Xunit;
@@ -10,10 +8,7 @@ using Xunit;
 // the game against its own server stand-in, whose settings it may change, and looks at what that server got.
 public class AlertsTests {
 	static GameServer NewServer() {
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
+		int port = GameServer.FreePort();
 		return new GameServer(port).Start();
 	}
 

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using Xunit;
@@ -10,10 +8,7 @@ using Xunit;
 public class BattleTests {
 	// A returning level-3 player who owns mine "a", with a barracks and camp holding two troops, and items.
 	static GameServer Warrior(string items, bool camp = true, int notifiedLevel = 3) {
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
+		int port = GameServer.FreePort();
 		var server = new GameServer(port).Start();
 		var user = new User { username = "warrior", password = "secret", gold = 100, crystal = 5, xp = 300 };
 		var village = new JArray();

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using UnityEngine;
@@ -12,10 +10,7 @@ using Xunit;
 public class CheatsTests {
 	// A server as the start runs it: with the creators its data marks.
 	static GameServer NewServer() {
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
+		int port = GameServer.FreePort();
 		return new GameServer(port).LoadCreators().Start();
 	}
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using Xunit;
@@ -11,10 +9,7 @@ using Xunit;
 // player who logs in; the server stand-in runs in the test, so the test can see what it keeps.
 public class MarketTests {
 	static GameServer Server(out User user, int gold, int crystal, int xp = 0, int caps = 0) {
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
+		int port = GameServer.FreePort();
 		var server = new GameServer(port).Start();
 		user = new User { username = "merchant", password = "pw", email = "m@example.com" };
 		GameServer.TakeFullData(user, JObject.Parse(@"{'profile':{'sId':1},'inventory':{'sId':1,'i':[" + string.Join(",", System.Linq.Enumerable.Range(0, caps).Select(i => "{'in':" + i + ",'it':300,'a':1}")) + @"]},'missions':{'sId':1,'mC':[2,3],'aM':[]},

@@ -1,6 +1,4 @@
 using System;
-using System.Net;
-using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using Xunit;
@@ -13,10 +11,7 @@ public class ProductionTests {
 
 	// A level-1 headquarters with the six production buildings at level 1, a rusty sword and what items are given.
 	static GameServer Keeper(int gold = 300, int crystal = 8, string items = "{it:600}") {
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
+		int port = GameServer.FreePort();
 		var server = new GameServer(port).Start();
 		server.settings["pingInterval"] = 3600;
 		var user = new User { username = "keeper", password = "secret", gold = gold, crystal = crystal };

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using Xunit;
@@ -10,10 +8,7 @@ using Xunit;
 // J18 (PvP: scouting, attacks, village raids) and J19 (defensive and camp raid reports).
 public class PvPTests {
 	static GameServer NewServer() {
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
+		int port = GameServer.FreePort();
 		// Only the test's own players: no creator accounts to scout.
 		var server = new GameServer(port).Start();
 		server.users.Clear();

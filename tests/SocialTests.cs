@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using Xunit;
@@ -9,10 +7,7 @@ using Xunit;
 // J20 (alliance), J28 (chat), J21 (mail), J22 (leaderboards) and J26 (profiles): several players, one server.
 public class SocialTests {
 	static GameServer NewServer() {
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
+		int port = GameServer.FreePort();
 		return new GameServer(port).Start();
 	}
 

@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
 using Xunit;
 
 // J1 (start) and the no-internet screen.
@@ -16,10 +14,7 @@ public class StartTests {
 
 	[Fact]
 	public void WithoutTheServerTheGameSaysSoAndRetriesWhenItIsBack() {
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
+		int port = ServerStandIn.GameServer.FreePort();
 		using (var run = new GameRun(server: "http://127.0.0.1:" + port)) {
 			run.Do("wait 3", "show");
 			run.WaitFor("tap: tryAgainButton");

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using Xunit;
@@ -121,10 +119,7 @@ public class VillageTests {
 	// A registered player with a headquarters at the given level and one mission done (so the Map
 	// asks for no quest), and what the test adds; the client logs in, then runs the steps.
 	static string LoggedIn(User user, int hqLevel, string moreBuildings, params string[] steps) {
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
+		int port = GameServer.FreePort();
 		user.username = "vera";
 		user.password = "secret";
 		user.parts["vi"] = JObject.Parse(@"{""sId"":1,""b"":[" + Building("VillageBuildingDef", 0, hqLevel) + moreBuildings + "]}");

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -75,6 +76,15 @@ namespace ServerStandIn {
 				}
 			}
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+		}
+
+		// A port no one listens on now, for a server of its own.
+		public static int FreePort() {
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
 		}
 
 		public static string DataFile(string name) {
