@@ -79,6 +79,23 @@ public class PvPTests {
 		}
 	}
 
+	// The defender's wall and tower stand at the mine's entry, where the defence editor drops them: the hero meets them in its entry walk.
+	[Fact]
+	public void AnAttackOnADefenceAtTheEntryIsFoughtAndWon() {
+		using (var server = NewServer()) {
+			Player(server, "alice");
+			var bob = Player(server, "bob");
+			bob.defences["a"]["d"]["p"] = JArray.Parse(@"[{""__type"":""Freezer\\data\\defence\\PlaceableDef"",""t"":""LogWall"",""l"":0,""p"":{""x"":-2,""y"":-1,""z"":3}},
+				{""__type"":""Freezer\\data\\defence\\ForestTowerPlaceableDef"",""t"":""ForestTower"",""l"":0,""p"":{""x"":-1,""y"":-2,""z"":3}}]");
+			using (var run = LogIn(server, "alice")) {
+				string output = run.Finish("tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap button1",
+					"tap playerDefenceIconPrefab(Clone)/inputElement", "wait 1", "tap attackButton", "wait 15", "tap GoldMine", "wait 120", "show");
+				Assert.Contains("window GameCompleteAttackMenu\n  titleLabel: BOB'S\n MINE LOOTED!", Last(output, "show"));
+			}
+			Assert.Equal(1, (int)server.defensiveReports["bob"].Single()["wL"]);
+		}
+	}
+
 	[Fact]
 	public void WithNobodyToScoutTheGameSaysSoAndWithoutTheGoldItAsksForIt() {
 		using (var server = NewServer()) {

@@ -1,6 +1,6 @@
 using Xunit;
 
-// J1 (start) and the no-internet screen.
+// J1 (start), the no-internet and out-of-date screens.
 public class StartTests {
 	[Fact]
 	public void TheGameStartsAndReachesTheMap() {
@@ -22,6 +22,17 @@ public class StartTests {
 			using (new ServerStandIn.GameServer(port).Start()) {
 				string output = run.Finish("tap tryAgainButton", "wait 5", "show");
 				Assert.Contains("scene: Map", output.Substring(output.LastIndexOf("> show")));
+			}
+		}
+	}
+
+	[Fact]
+	public void WhenTheServerSaysTheGameIsOutOfDateTheStartSaysSo() {
+		int port = ServerStandIn.GameServer.FreePort();
+		using (var server = new ServerStandIn.GameServer(port).Start()) {
+			server.settings["lowestBundleVersion"] = 999;
+			using (var run = new GameRun(server: "http://127.0.0.1:" + port)) {
+				Assert.Contains("window OutOfDateMenu", run.Finish("wait 3", "show"));
 			}
 		}
 	}

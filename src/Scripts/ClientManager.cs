@@ -58,6 +58,7 @@ namespace Client
 
 		static void HandleServerOnline ()
 		{
+			hasLostConnection = false;
 			if (!isOffline) {
 				return;
 			}

@@ -52,8 +52,8 @@ namespace ServerStandIn {
 	}
 
 	public partial class GameServer : IDisposable {
-		// Codes the client acts on (DravaRel.GameClient): 996 = no such user (it logs out).
-		public const int NoSuchUser = 996;
+		// Codes the client acts on (DravaRel.GameClient): 996 = no such user (it logs out), 997 = out of date, 999 = offline.
+		public const int NoSuchUser = 996, OutOfDate = 997, Offline = 999;
 
 		readonly HttpListener listener = new HttpListener();
 		readonly Func<DateTime> clock;
@@ -176,6 +176,9 @@ namespace ServerStandIn {
 			req.answer["cmdId"] = req.GetInt("cmdId");
 			req.answer["serverTime"] = new JObject { ["sec"] = Sec(req.now), ["usec"] = 0 };
 			try {
+				// The server's own settings: an offline message closes the API; a build below the lowest version is out of date.
+				if (!string.IsNullOrEmpty((string)settings["offlineMessage"])) throw new Refusal(Offline, (string)settings["offlineMessage"]);
+				if (req.GetInt("bV", int.MaxValue) < ((int?)settings["lowestBundleVersion"] ?? 0)) throw new Refusal(OutOfDate, "Please update the game");
 				string username = req.Get("username");
 				if (req.form.ContainsKey("userKey")) {
 					User user;

@@ -1,14 +1,12 @@
-// Stand-in for Unity's UnityEngine.Random (math only; no engine). Xorshift128 as Unity's, seeded with a fixed seed so runs repeat.
+// Stand-in for Unity's UnityEngine.Random (math only; no engine). Xorshift128 as Unity's, seeded from the clock at start, as Unity seeds it differently on each start.
 using System;
 
 namespace UnityEngine {
 	public static class Random {
-		const int DefaultSeed = 0;
-
 		static int s_Seed;
 		static uint s_X, s_Y, s_Z, s_W;
 
-		static Random() { seed = DefaultSeed; }
+		static Random() { seed = (int)DateTime.UtcNow.Ticks; }
 
 		public static int seed {
 			get { return s_Seed; }

@@ -1411,6 +1411,7 @@ public class Map : MonoBehaviour
 	}
 	
 	public void PromptPostRegister() {
+		if(ClientManager.client.userData.defences.GetDefenceByRegion("a") == null) return;
 		isPromptPostRegister = true;
 		ClientManager.client.userData.defences.GetDefenceByRegion("a").FakeLoot();
 	}

@@ -968,7 +968,7 @@ public class Hero3 : Character
 				break;
 			case CharacterState.INTRO:
 				
-				if(distanceToDestination < 1f)
+				if(distanceToDestination < 1f || currentTarget != null)
 				{
 					state = CharacterState.ACTIVE;
 				}

@@ -185,7 +185,7 @@ public class UserProfileMenu : Window2
                     }
                 });
         }
-        else if (Client.ClientManager.client.userData.village.GetTrainingCamp().GetTroops().Count >= CodexVillage.instance.GetRaidCampLimit()) {
+        else if (Client.ClientManager.client.userData.village.GetTrainingCamp() != null && Client.ClientManager.client.userData.village.GetTrainingCamp().GetTroops().Count >= CodexVillage.instance.GetRaidCampLimit()) {
             List<FreezerRequest> requests = new List<FreezerRequest>();
             requests.Add(new Client.FetchUserVillageRequest(param.userProfile.username));
             HideHero();
@@ -224,7 +224,7 @@ public class UserProfileMenu : Window2
                 MongoDate raidLockUntil = new MongoDate();
                 json.Get<MongoDate>("raidLockUntil", ref raidLockUntil);
                 if (raidStatus == "open" || Client.ClientManager.client.serverAdjustedUTC.sec - raidLockUntil.sec > 60) {
-                    if (village.GetTrainingCamp().GetTroops().Count >= CodexVillage.instance.GetRaidCampLimit()) {
+                    if (village.GetTrainingCamp() != null && village.GetTrainingCamp().GetTroops().Count >= CodexVillage.instance.GetRaidCampLimit()) {
                         int gold = json.GetInt("gold", -1);
                         param.closeFunc = () => { 
                             WindowManager2.GetInstance().OpenWindowOverlay<UserRaidCampMenu>(new UserRaidCampMenuParams { username = param.userProfile.username, village = village, gold = gold }); 
