@@ -154,6 +154,17 @@ public class VillageTests {
 		Assert.Equal(1, (int)user.parts["vi"]["b"][0]["l"]);
 	}
 
+	// J32: the headquarters dragged to another hex and turned in the editor goes to the server, so the next login finds it there.
+	[Fact]
+	public void AMovedAndTurnedBuildingIsKept() {
+		var user = new User();
+		var shows = Shows(LoggedIn(user, 1, "", "tap myVillageMapIcon/inputElement", "tap editButton", "wait 3", "tap headquarters",
+			"tap headquarters 2,-1,-1", "tap itemRotateRightButton/inputElement", "wait 1", "show", "tap closeButton", "wait 35"));
+		Assert.Contains("headquarters at hex 2,-1,-1 turned 60", shows[0]);
+		var hq = user.parts["vi"]["b"][0];
+		Assert.Equal(new[] { 2, -1, -1, 60 }, new[] { (int)hq["p"]["x"], (int)hq["p"]["y"], (int)hq["p"]["z"], (int)hq["r"] });
+	}
+
 	[Fact]
 	public void BuildingWithTooLittleGoldAsksForGold() {
 		var user = new User { gold = 10 };

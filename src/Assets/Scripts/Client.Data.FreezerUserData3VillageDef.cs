@@ -76,6 +76,7 @@ namespace Client.Data
 			buildings.ForEach(delegate(VillageBuildingDef building)
 			{
 				building.onUpdated -= HandleOnBuildingUpdated;
+				building.onMoved -= HandleOnBuildingUpdated;
 			});
 			buildings.Clear();
 			buildings = json.GetList<VillageBuildingDef>("b", factorys);
@@ -90,6 +91,7 @@ namespace Client.Data
 			buildings.ForEach(delegate(VillageBuildingDef building)
 			{
 				building.onUpdated += HandleOnBuildingUpdated;
+				building.onMoved += HandleOnBuildingUpdated;
 			});
 			CheckBuildingLimits();
 			buildingsDiscovered.Clear();
@@ -202,6 +204,7 @@ namespace Client.Data
 			buildings.Add(villageBuildingDef);
 			Client.Data.Codex.Cost.SpendCosts(ClientManager.client.userData, villageBuildingDef.GetInfo().levels[0].costs, "Building " + villageBuildingInfo.name);
 			villageBuildingDef.OnStatusChange += HandleOnStatusChange;
+			villageBuildingDef.onMoved += HandleOnBuildingUpdated;
 			OnVillageUpdated();
 			return villageBuildingDef;
 		}
