@@ -79,6 +79,26 @@ public class PvPTests {
 		}
 	}
 
+	// Each placeable of a defence drops an Arclite Shard (the wall stands past the hero's way in); those won go to the attacker's alliance.
+	[Fact]
+	public void AWonAttackOnADefenceBringsTheAttackersAllianceItsShards() {
+		using (var server = NewServer()) {
+			var alice = Player(server, "alice");
+			var bob = Player(server, "bob");
+			server.guilds["Oak Guard"] = new Guild { name = "Oak Guard", owner = "alice", memberLimit = 20 };
+			server.guilds["Oak Guard"].ranks["alice"] = 3;
+			alice.Part("st")["aId"] = "Oak Guard";
+			((JArray)bob.defences["a"]["d"]["p"]).Add(JObject.Parse(@"{""__type"":""Freezer\\data\\defence\\PlaceableDef"",""t"":""LogWall"",""l"":0,""p"":{""x"":-2,""y"":-4,""z"":6}}"));
+			using (var run = LogIn(server, "alice")) {
+				string won = Last(run.Finish("tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap button1",
+					"tap playerDefenceIconPrefab(Clone)/inputElement", "wait 1", "tap attackButton", "wait 15", "tap LogWall", "wait 30", "tap GoldMine", "wait 60", "show"), "show");
+				Assert.Contains("MINE LOOTED!", won);
+				Assert.Contains("itemSlots/Container/itemPrefab(Clone)/resourceAmountLabel: 1", won);
+			}
+			Assert.Equal(1, server.guilds["Oak Guard"].shards);
+		}
+	}
+
 	[Fact]
 	public void WithNobodyToScoutTheGameSaysSoAndWithoutTheGoldItAsksForIt() {
 		using (var server = NewServer()) {

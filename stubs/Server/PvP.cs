@@ -104,6 +104,8 @@ namespace ServerStandIn {
 			if (owner == me || !owner.defences.ContainsKey(region)) throw new Refusal(NoSuchLocation, "That player has no mine there");
 			if (!Attackable(owner, region, me, req.now)) throw new Refusal(NoSuchLocation, "This mine can't be attacked right now");
 			var defence = DefenceToAttack(owner, region, req.now);
+			// Each placeable of the defence drops an Arclite Shard (item 107) for the attacker's alliance.
+			foreach (var placeable in defence["d"]?["p"] as JArray ?? new JArray()) placeable["dI"] = new JArray(new JObject { ["it"] = 107, ["a"] = 1 });
 			var level = Region(region)["l"][(int?)defence["l"] ?? 0];
 			var stats = MineStats(owner, region);
 			stats["l"] = new JObject { ["owner"] = me.username, ["until"] = Date(req.now.AddSeconds((int?)level["lD"] ?? 60)) };
@@ -144,6 +146,8 @@ namespace ServerStandIn {
 			else rank["s"] = 0;
 			AddTrophies(me, trophies);
 			AddTrophies(owner, -trophies);
+			// The Arclite Shards among the attacker's won items go to their alliance.
+			AddAllianceShards(me, (req.GetJson("aI")?["aI"] as JArray ?? new JArray()).Where(i => (int?)i["it"] == 107).Sum(i => (int?)i["a"] ?? 0));
 			owner.defensiveReportSequence++;
 			var report = new JObject {
 				["_id"] = req.Get("rId"), ["d"] = Date(req.now), ["r"] = region, ["pD"] = req.GetInt("p"),
