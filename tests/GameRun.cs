@@ -22,6 +22,7 @@ public sealed class GameRun : IDisposable {
 		};
 		info.Environment["UNITY_PREFS_DIR"] = prefs;
 		info.Environment["UNITY_QUIET"] = "1";
+		info.Environment["UNITY_RANDOM_SEED"] = "0";
 		if (server != null) info.Environment["GAME_SERVER"] = server;
 		process = Process.Start(info);
 		process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };

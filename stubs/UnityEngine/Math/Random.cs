@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Random (math only; no engine). Xorshift128 as Unity's, seeded from the clock at start, as Unity seeds it differently on each start.
+// Stand-in for Unity's UnityEngine.Random (math only; no engine). Xorshift128 as Unity's, seeded from the clock at start, as Unity seeds it differently on each start (UNITY_RANDOM_SEED fixes the seed, so runs repeat).
 using System;
 
 namespace UnityEngine {
@@ -6,7 +6,10 @@ namespace UnityEngine {
 		static int s_Seed;
 		static uint s_X, s_Y, s_Z, s_W;
 
-		static Random() { seed = (int)DateTime.UtcNow.Ticks; }
+		static Random() {
+			int fixedSeed;
+			seed = int.TryParse(Environment.GetEnvironmentVariable("UNITY_RANDOM_SEED"), out fixedSeed) ? fixedSeed : (int)DateTime.UtcNow.Ticks;
+		}
 
 		public static int seed {
 			get { return s_Seed; }
