@@ -165,6 +165,17 @@ public class VillageTests {
 		Assert.Equal(new[] { 2, -1, -1, 60 }, new[] { (int)hq["p"]["x"], (int)hq["p"]["y"], (int)hq["p"]["z"], (int)hq["r"] });
 	}
 
+	// Issue 25: a building other than the headquarters (the armoury) can be picked, moved and turned in the editor too.
+	[Fact]
+	public void AnotherBuildingIsMovedAndTurnedToo() {
+		var user = new User();
+		var shows = Shows(LoggedIn(user, 1, "," + Building("ArmouryDef", 6, 1), "tap myVillageMapIcon/inputElement", "tap editButton", "wait 3", "tap headquarters",
+			"tap headquarters 1,-1,0", "wait 1", "tap armoury", "tap armoury 2,-2,0", "tap itemRotateRightButton/inputElement", "wait 1", "show", "tap closeButton", "wait 35"));
+		Assert.Contains("armoury at hex 2,-2,0 turned 60", shows[0]);
+		var armoury = user.parts["vi"]["b"][1];
+		Assert.Equal(new[] { 2, -2, 0, 60 }, new[] { (int)armoury["p"]["x"], (int)armoury["p"]["y"], (int)armoury["p"]["z"], (int)armoury["r"] });
+	}
+
 	[Fact]
 	public void BuildingWithTooLittleGoldAsksForGold() {
 		var user = new User { gold = 10 };
