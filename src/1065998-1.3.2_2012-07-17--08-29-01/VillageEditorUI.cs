@@ -331,6 +331,8 @@ public class VillageEditorUI : MonoBehaviour
 				WindowManager2.GetInstance(WindowManagerType.CORE)
 					.OpenWindow<VillageArmouryMenu>(new VillageArmouryMenuParams());
 				break;
+			default:
+				return;
 		}
 		
 		OnOpenVillageWindow();
