@@ -67,7 +67,7 @@ public class JSONMapper
                 target.Add (fieldName, items);
             }
         }
-        else if (fieldType.IsClass) {
+        else if (fieldType.IsClass && fieldType != typeof(string)) {
             target.Add (fieldName, ToJSON (fieldValue));
         }
         else {
@@ -124,7 +124,7 @@ public class JSONMapper
                         propInfo.SetValue (item, list, null);
                     }
                 }
-                else if (propInfo.PropertyType.IsClass) {
+                else if (propInfo.PropertyType.IsClass && propInfo.PropertyType != typeof(string)) {
                     object new_item = Activator.CreateInstance (propInfo.PropertyType);
                     FromJSON (json[propInfo.Name] as IDictionary, new_item);
                     propInfo.SetValue (item, new_item, null);
@@ -177,7 +177,7 @@ public class JSONMapper
                         fieldInfo.SetValue (item, list);
                     }
                 }
-                else if (fieldInfo.FieldType.IsClass) {
+                else if (fieldInfo.FieldType.IsClass && fieldInfo.FieldType != typeof(string)) {
                     object new_item = Activator.CreateInstance (fieldInfo.FieldType);
                     FromJSON (json[fieldInfo.Name] as IDictionary, new_item);
                     fieldInfo.SetValue (item, new_item);
