@@ -68,7 +68,7 @@ public class MenagerieMenu : Window2 {
 	private void ScrollPets (int change) {
 		scrollIndex += change;
 		if (scrollIndex < 0) {
-			scrollIndex = pets.Count - 1;
+			scrollIndex = Mathf.Max(pets.Count - 1, 0);
 		} else if (scrollIndex >= pets.Count) {
 			scrollIndex = 0;
 		}
