@@ -271,7 +271,7 @@ public class LeaderboardsMenu : Window2
 		{
 			pvpOrMineEntries.Clear();
 			res.json.Get("leaderboard", ref pvpOrMineEntries);
-			DrawEntries();
+			if (currentType == LeaderboardsTabItem.Type.PVP || currentType == LeaderboardsTabItem.Type.MINE) DrawEntries();
 		}
 	}
 
@@ -286,7 +286,7 @@ public class LeaderboardsMenu : Window2
 			List<LeaderboardEntry> list = new List<LeaderboardEntry>();
 			res.json.Get("leaderboard", ref list);
 			CacheManager.SaveTrophyLeaderboardPage(list, req.page);
-			DrawEntries();
+			if (req.page == curPage && currentType == LeaderboardsTabItem.Type.PLAYERS && currentSubType == SubType.Trophy) DrawEntries();
 		}
 	}
 
@@ -301,7 +301,7 @@ public class LeaderboardsMenu : Window2
 			List<LeaderboardEntry> list = new List<LeaderboardEntry>();
 			res.json.Get("leaderboard", ref list);
 			CacheManager.SaveArmyRatingLeaderboardPage(list, req.page);
-			DrawEntries();
+			if (req.page == curPage && currentType == LeaderboardsTabItem.Type.PLAYERS && currentSubType == SubType.ArmyRating) DrawEntries();
 		}
 	}
 
@@ -316,7 +316,7 @@ public class LeaderboardsMenu : Window2
 			List<AllianceLeaderboardEntry> list = new List<AllianceLeaderboardEntry>();
 			res.json.Get("leaderboard", ref list);
 			CacheManager.SaveAllianceLeaderboardPage(list, req.page);
-			DrawEntries();
+			if (req.page == curPage && currentType == LeaderboardsTabItem.Type.GUILD && currentSubType == SubType.Trophy) DrawEntries();
 		}
 	}
 
@@ -332,7 +332,7 @@ public class LeaderboardsMenu : Window2
 			List<AllianceLeaderboardEntry> list = new List<AllianceLeaderboardEntry>();
 			res.json.Get("leaderboard", ref list);
 			CacheManager.SaveAllianceArmyRatingLeaderboardPage(list, req.page);
-			DrawEntries();
+			if (req.page == curPage && currentType == LeaderboardsTabItem.Type.GUILD && currentSubType == SubType.ArmyRating) DrawEntries();
 		}
 	}
 
