@@ -116,7 +116,7 @@ namespace Client.Data
         
         public void ProgressOnRequirementEvent(Requirement.Type type, string targetType = "", int targetId = -1, int amount = 1)
         {
-            foreach (MissionDef mission in activeMissions)
+            foreach (MissionDef mission in new List<MissionDef>(activeMissions))
             {
                 if (mission.ProgressOnRequirementEvent(type, targetType, targetId, amount))
                 {
