@@ -449,6 +449,7 @@ namespace Client.Data
                         }
                         else
                         {
+                            ClientManager.client.userData.inventory.AddItem(item, isNotify);
                             WindowManager2.GetInstance().OpenWindowOverlay<AlertMenu>(new AlertMenuParams()
                             {
                                 title = "OOPS",
@@ -466,6 +467,7 @@ namespace Client.Data
                         }
                         else
                         {
+                            ClientManager.client.userData.inventory.AddItem(item, isNotify);
                             WindowManager2.GetInstance().OpenWindowOverlay<AlertMenu>(new AlertMenuParams()
                             {
                                 title = "OOPS",
@@ -483,6 +485,7 @@ namespace Client.Data
                         }
                         else
                         {
+                            ClientManager.client.userData.inventory.AddItem(item, isNotify);
                             WindowManager2.GetInstance().OpenWindowOverlay<AlertMenu>(new AlertMenuParams()
                             {
                                 title = "OOPS",
@@ -500,6 +503,7 @@ namespace Client.Data
                         }
                         else
                         {
+                            ClientManager.client.userData.inventory.AddItem(item, isNotify);
                             WindowManager2.GetInstance().OpenWindowOverlay<AlertMenu>(new AlertMenuParams()
                             {
                                 title = "OOPS",
