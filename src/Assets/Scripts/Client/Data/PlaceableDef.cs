@@ -51,7 +51,6 @@ public class PlaceableDef : HexEntityDef
         this.baseJson.Put("t", this.type.ToString());
         this.baseJson.Put("iD", (!this.isDestroyed ? 0 : 1));
         this.baseJson.Put<BoostDef>("b", this.boosts);
-        this.dropItems.Clear();
         this.baseJson.Put<ItemDef>("dI", this.dropItems);
         this.baseJson.Put("pI", this.positionInfoDef);
         this.baseJson.Put("li", this.lives);
