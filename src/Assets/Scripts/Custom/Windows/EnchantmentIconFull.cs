@@ -94,6 +94,7 @@ public class EnchantmentIconFull : MonoBehaviour
 		EnchantmentLevel currLevelInfo = enchantmentDef.GetLevelInfo();
 		Cost goldCostData = currLevelInfo.enchantCosts.Find(obj => obj.type == Cost.Type.Gold);
 		if (goldCostData != null) {
+			goldCost.gameObject.SetActive(true);
 			goldCost.UpdateValue(goldCostData.amount);
 		} else {
 			goldCost.gameObject.SetActive(false);
