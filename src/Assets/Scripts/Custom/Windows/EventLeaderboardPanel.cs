@@ -141,6 +141,7 @@ public class EventLeaderboardPanel : TabPanel
 		int count = 0;
 		
 		cacheList = CacheManager.GetEventLeaderboardPage(curPage);
+		if (cacheList == null) return;
 		count = cacheList.Count;
 		
 		float ySpacing = (float)9;
