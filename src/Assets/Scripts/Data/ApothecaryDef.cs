@@ -233,8 +233,8 @@ namespace Client.Data
                         }
                         else
                         {
-                            ItemInfo itemInfo = CodexItems.instance.GetItem((queue[0] as ApothecaryQueueItemCreateItemDef).itemId);
-                            status.end = status.end.AddSeconds(itemInfo.time);
+                            ItemInfo itemInfo = CodexItems.instance.GetItem(queue[0] is ApothecaryQueueItemCreateItemDef ? (queue[0] as ApothecaryQueueItemCreateItemDef).itemId : queue[0].craftItemId);
+                            status.end = status.end.AddSeconds(GetProcessTime(itemInfo.time));
                             status.initCosts = new List<Cost>(itemInfo.costs);
                         }
 
@@ -265,6 +265,13 @@ namespace Client.Data
                     VillageBuildingStatusDef.Type oldStatus = status.type;
                     status.type = VillageBuildingStatusDef.Type.Idle;
                     queue.RemoveAt(0);
+                    if (queue.Count > 0)
+                    {
+                        status.type = VillageBuildingStatusDef.Type.Processing;
+                        ItemInfo nextInfo = CodexItems.instance.GetItem(queue[0] is ApothecaryQueueItemCreateItemDef ? (queue[0] as ApothecaryQueueItemCreateItemDef).itemId : queue[0].craftItemId);
+                        status.end = ClientManager.client.serverAdjustedUTC.AddSeconds(GetProcessTime(nextInfo.time));
+                        status.initCosts = new List<Cost>(nextInfo.costs);
+                    }
 
                     if (craftQueueItem is ApothecaryQueueItemCreateItemDef)
                     {
