@@ -553,6 +553,12 @@ public class GameSceneManager : MonoBehaviour
 
         windowManager.OnAllWindowsClosed -= HandleOnAllWindowsClosed;
 
+        if (hero != null && hero.health != null)
+        {
+            hero.health.OnHealthLost -= HandleOnHeroHealthLost;
+            hero.health.OnHealthUpdated -= HandleOnHeroHealthUpdated;
+        }
+
         hero = null;
     }
 
@@ -3078,6 +3084,20 @@ public class GameSceneManager : MonoBehaviour
 
             attackReport = new Client.Data.Codex.AttackReport();
             res.json.Get<Client.Data.Codex.AttackReport>("aR", attackReport);
+        }
+        else if (attackReport == null)
+        {
+            WindowManager2.GetInstance().OpenWindow<AlertMenu>(new AlertMenuParams()
+            {
+                title = "OOPS",
+                message = res.error.desc,
+                but1Text = "OK",
+                closeFunc = delegate()
+                {
+                    Exit();
+                }
+            });
+            return;
         }
 
         isCompleteAttackBack = true;

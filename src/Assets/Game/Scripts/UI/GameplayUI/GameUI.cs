@@ -385,6 +385,15 @@ public class GameUI : MonoBehaviour
 		ResetThumbstick();
 	}
 
+	void OnDestroy()
+	{
+		if (hero != null && hero.health != null)
+		{
+			hero.health.OnHealthUpdated -= HandleOnHealthUpdated;
+			hero.health.OnHealthLost -= HandleOnHealthLost;
+		}
+	}
+
 	void HandleOnHealthUpdated(int health, float percent, HealthUpdateInfo info)
 	{
 		gameHeroIcon.UpdateHealth(percent);
