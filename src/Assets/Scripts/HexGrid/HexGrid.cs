@@ -126,7 +126,11 @@ public class HexGrid : MonoBehaviour {
 				HexVector coords = GetHexCoordinates(pos); //there should only be null or one found
 				coords.visibility = isVisible ? 1 : 0;
 				coords.walkable = isWalkable ? 1 : 0;
-				UpdateHexColour(hex, GetHexColour(coords));
+				if(hex.vertIndex < 0){
+					DrawAllHexes(new HexVector(0,0,0,1,1), 0f);
+				} else {
+					UpdateHexColour(hex, GetHexColour(coords));
+				}
 			}
 		} else if(hex != null && mode == UpdateMode.REMOVE){
 			RemoveHex(hex);
