@@ -85,7 +85,7 @@ public class LocationFailAttackMenu : Window2
         bool hasRoom = ClientManager.client.userData.inventory.CheckRoomForItems(items);
         if (hasRoom)
         {
-            param.attackerResult.items.ForEach(obj => ClientManager.client.userData.inventory.AddItem(obj));
+            items.ForEach(obj => ClientManager.client.userData.inventory.AddItem(obj));
 
             if (GameSceneSettings.gameInfoMode == GameInfoMode.PVP)
             {
