@@ -82,21 +82,21 @@ public struct Version
         {
             return true;
         }
-        else if (a.major <= b.major && a.major < b.minor)
+        else if (a.major == b.major && a.minor < b.minor)
         {
             return true;
         }
-        else if (a.major <= b.major && a.major <= b.minor && a.revision < b.revision)
+        else if (a.major == b.major && a.minor == b.minor && a.revision < b.revision)
         {
-            return false;
+            return true;
         }
 
-        return true;
+        return false;
     }
 
     public static bool operator >(Version a, Version b)
     {
-        return (a.revision >= b.revision);
+        return (b < a);
     }
 
     public static bool operator !=(Version a, Version b)
