@@ -253,7 +253,7 @@ public class WindowManager2 : MonoBehaviour
 
 					yield return StartCoroutine(currentAction.window.Close());
 
-					previousWindow = currentWindow;
+					previousWindow = currentAction.window;
 					if (previousWindow.uiScrollingCamera != null || previousWindow.auxiliaryCameras.Count > 0)
 					{
 						currentLayerId--;
@@ -279,6 +279,7 @@ public class WindowManager2 : MonoBehaviour
 					}
 
 					previousWindow.FinaliseDestroy();
+					previousWindow = null;
 
 					if (actionQueue.Count == 0 && currentWindows.Count == 0 && OnAllWindowsClosed != null)
 					{
