@@ -14,7 +14,7 @@ public class VillageArchitectBoostsPanel : VillageBuildingPanel
 	
 	private List<VillageArchitectBoostsListItem>			displayItemList = new List<VillageArchitectBoostsListItem>();
 	
-	private bool 								hasDrawn = true;
+	private bool 								hasDrawn = false;
 
 	void OnEnable()
 	{
