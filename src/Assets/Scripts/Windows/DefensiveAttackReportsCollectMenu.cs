@@ -60,7 +60,7 @@ public class DefensiveAttackReportsCollectMenu : Window2
 		bool canFit = true;
 		foreach(ItemDef itemDef in param.attackReport.defenderResult.items)
 		{
-			if(ClientManager.client.userData.inventory.CanAddItem(itemDef) == false)
+			if(items.Contains(itemDef) && ClientManager.client.userData.inventory.CanAddItem(itemDef) == false)
 			{
 				canFit = false;
 				break;
@@ -71,7 +71,10 @@ public class DefensiveAttackReportsCollectMenu : Window2
 		{
 			param.attackReport.defenderResult.items.ForEach(delegate (ItemDef obj)
 			{
-				ClientManager.client.userData.inventory.AddItem(obj);
+				if(items.Contains(obj))
+				{
+					ClientManager.client.userData.inventory.AddItem(obj);
+				}
 			});
 
 			param.attackReport.hasCollectedLoot = true;
