@@ -71,6 +71,8 @@ public class Notifications : StaticScript
 			return;
 		}
 
+        deviceToken.current = token;
+
         if (OnNewToken != null)
         {
             OnNewToken(token);
