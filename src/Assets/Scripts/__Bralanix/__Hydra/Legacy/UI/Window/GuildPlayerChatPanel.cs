@@ -59,6 +59,7 @@ public class GuildPlayerChatPanel : TabPanel
 	{
 		base.Open ();
 		MakeRequest();
+		StopCoroutine("GetChat");
 		StartCoroutine("GetChat");
 	}
 
