@@ -138,7 +138,7 @@ public class MailItemMenu : Window2 {
 
 	private void OnTroopDealtWith(UnitIndDefSmallMenu.Action action, UnitIndDef unitDef) {
 		Debug.Log("MailItemMenu.OnTroopDealtWith - itemDef.info:" + unitDef.name);
-		this.param.mailItem.troopDecisions.Add(0);
+		this.param.mailItem.troopDecisions.Add(this.param.mailItem.troops.IndexOf(unitDef));
 		CacheManager.SaveMail(this.param.mailItem);
 		ClientManager.client.Send( new UpdateMailRequest(this.param.mailItem) );
 		this.Refresh();
