@@ -89,6 +89,9 @@ public class MailSendMenu : Window2 {
 			if(itemDef.GetInfo().stack <= 1 || ClientManager.client.userData.inventory.GetAmountOfItem(itemDef.itemId) <= 1) {
 				this.attachButton.gameObject.SetActive(false);
 				this.itemSlots.Init(new List<ItemDef>(){itemDef}, ItemDefMenu.Mode.DETACH, this.OnUpdateItem);
+			}else {
+				this.attachButton.gameObject.SetActive(false);
+				this.itemSlots.Init(new List<ItemDef>(){itemDef}, ItemDefMenu.Mode.DETACH, this.OnUpdateItem);
 			}
 		}
 	}
