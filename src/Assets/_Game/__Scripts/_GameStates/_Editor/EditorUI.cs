@@ -137,7 +137,10 @@ public class EditorUI : MonoBehaviour
         
         windowManager = WindowManager2.GetInstance(WindowManagerType.CORE);
   
-        GameSceneManager.instance.credits.onUpdateAmount += HandleonUpdateAmount;
+        if (GameSceneManager.instance.credits != null)
+        {
+            GameSceneManager.instance.credits.onUpdateAmount += HandleonUpdateAmount;
+        }
         
         if (GameSceneManager.instance.credits != null)
         {
@@ -175,7 +178,7 @@ public class EditorUI : MonoBehaviour
         windowManager.OnWindowOpen -= HandleOnWindowOpen;
         windowManager.OnAllWindowsClosed -= HandleOnAllWindowsClosed;
         
-        GameSceneManager.instance.credits.onUpdateAmount -= HandleonUpdateAmount;
+        if (GameSceneManager.instance.credits != null) GameSceneManager.instance.credits.onUpdateAmount -= HandleonUpdateAmount;
 
     }
 
