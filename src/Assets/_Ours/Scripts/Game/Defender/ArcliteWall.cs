@@ -6,6 +6,7 @@ public class ArcliteWall : Attackable {
 
 	public override void SetHexEntity(HexEntity hexEntity)
 	{
+		base.SetHexEntity(hexEntity);
 		mainMaterial.SetTexture("_MainTex", Resources.Load("BluestoneWall" + (team.faction == FactionType.CORRUPTED ? "_Corrupted" : string.Empty)) as Texture2D);
 	}
 
