@@ -72,6 +72,7 @@ public class CampRaidReportsMenu : Window2
 			if (report != null && report.sequenceId > -1)
 			{
 				GameObject instance = Instantiate(lootedItemPrefab) as GameObject;
+				campRaidReportItemList.Add(instance);
 				instance.transform.parent = this.itemContainer.transform;
 				
 				instance.transform.localPosition = new Vector3(x, y, 0);
