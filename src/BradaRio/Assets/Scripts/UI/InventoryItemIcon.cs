@@ -139,15 +139,15 @@ public class InventoryItemIcon : MonoBehaviour
 	}
 
 	public void Init (Mode mode, ItemDef itemDef, ItemDefMenu.Mode itemDefMode, System.Action<ItemDefMenu.Action, ItemDef> onDo, System.Action onClose, bool isShowCurrentAmount) {
-		Init(mode, itemDef, itemDefMode, onDo, null, isShowCurrentAmount, null);
+		Init(mode, itemDef, itemDefMode, onDo, onClose, isShowCurrentAmount, null);
 	}
 	
 	public void Init (Mode mode, ItemDef itemDef, ItemDefMenu.Mode itemDefMode, System.Action<ItemDefMenu.Action, ItemDef> onDo, System.Action onClose, bool isShowCurrentAmount, System.Action<List<ItemDef>> onAddItems) {
-		Init(mode, itemDef, itemDefMode, onDo, null, isShowCurrentAmount, onAddItems, ClickMode.INFO, 1f);
+		Init(mode, itemDef, itemDefMode, onDo, onClose, isShowCurrentAmount, onAddItems, ClickMode.INFO, 1f);
 	}
 
 	public void Init (Mode mode, ItemDef itemDef, ItemDefMenu.Mode itemDefMode, System.Action<ItemDefMenu.Action, ItemDef> onDo, System.Action onClose, bool isShowCurrentAmount, System.Action<List<ItemDef>> onAddItems, ClickMode clickMode) {
-		Init(mode, itemDef, itemDefMode, onDo, null, isShowCurrentAmount, onAddItems, clickMode, 1f);
+		Init(mode, itemDef, itemDefMode, onDo, onClose, isShowCurrentAmount, onAddItems, clickMode, 1f);
 	}
 	
 	public void Init (Mode mode, ItemDef itemDef, ItemDefMenu.Mode itemDefMode, System.Action<ItemDefMenu.Action, ItemDef> onDo, System.Action onClose, bool isShowCurrentAmount, System.Action<List<ItemDef>> onAddItems, ClickMode clickMode, float scale) {
