@@ -90,7 +90,7 @@ namespace Client.Data.Codex
 		
 		public int GetDefendingTroopsPercentKilled()
 		{
-			return Mathf.RoundToInt((float)defTroopsKilled.Count / (float)defTroops.Count * 100.0f);
+			return defTroops.Count == 0 ? 0 : Mathf.RoundToInt((float)defTroopsKilled.Count / (float)defTroops.Count * 100.0f);
 		}
 	}
 }
