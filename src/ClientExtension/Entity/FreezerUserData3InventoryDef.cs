@@ -108,7 +108,7 @@ namespace Client.Data
                 bool isAddComplete = false;
                 foreach (ItemDef item in itemsFound)
                 {
-                    if ((maxCount - item.amount) >= itemDef.amount)
+                    if ((maxCount - item.amount) >= Math.Max(1, itemDef.amount))
                     {
                         isAddComplete = true;
                         break;
@@ -523,7 +523,7 @@ namespace Client.Data
                             this.RemoveItem(item);
                         }
                     }
-                    if (item.amount < stackAmount)
+                    if (item.amount > 0 && item.amount < stackAmount)
                     {
 
                         newItems.Add(item);

@@ -64,7 +64,7 @@ public class InventoryDef : IJSONEncodable, IJSONEntity {
             List<ItemDef> list = itemList.FindAll(obj=>obj.itemId == itemDef.itemId);
             bool canAdd=false;
             foreach(ItemDef def in list) {
-                if ((stack - def.amount)>=itemDef.amount) {
+                if ((stack - def.amount)>=Math.Max(1, itemDef.amount)) {
                     canAdd=true;
                     break;
                 }
@@ -162,10 +162,11 @@ public class InventoryDef : IJSONEncodable, IJSONEntity {
             ShowSoldNotification( info, amount, gold );
         }
         if( amount >= itemDef.amount ) {
+            itemDef.amount = 1;
             RemoveItem(itemDef);
             return true;
         }
-        itemDef.amount--;
+        itemDef.amount -= amount;
         OnInventoryUpdated();
         return false;
     }
@@ -295,8 +296,8 @@ public class InventoryDef : IJSONEncodable, IJSONEntity {
     public void RemoveAmountOfItem( int itemId, int amount ) {
         foreach (ItemDef itemDef in items) {
             if( itemDef.itemId == itemId ) {
-                if (itemDef.amount > 1) {
-                    itemDef.amount --;
+                if (itemDef.amount > amount) {
+                    itemDef.amount -= amount;
                 } else {
                     items.Remove (itemDef);
                 }
@@ -325,7 +326,7 @@ public class InventoryDef : IJSONEncodable, IJSONEntity {
                         RemoveItem (item);
                     }
                 }
-                if (item.amount < stack) {
+                if (item.amount > 0 && item.amount < stack) {
                     stackable.Add(item);
                 }
             }
