@@ -63,5 +63,6 @@ public class GameNotificationManager : StaticScript
 	{
 		isActive = false;
 		StopCoroutine("ProcessNotifications");
+		isProcessing = false;
 	}
 }
