@@ -6,7 +6,7 @@ public class HelpPositionTrigger : MonoBehaviour
 
     void OnTriggerEnter(Collider col)
     {
-        if (col.gameObject.name == "main male model 03")
+        if (col.gameObject.name == "main male model 03" || col.gameObject.name == "main male model 03(Clone)")
         {
             GameSceneManager.instance.SetCurrentHelpLocation(location);
         }
