@@ -285,6 +285,13 @@ namespace Client.Data
                             }
                         }
                     }
+                    else
+                    {
+                        foreach(ExpeditionDef pending in expeditions)
+                        {
+                            pending.result.isGettingResult = false;
+                        }
+                    }
                 });
             }
 
