@@ -224,12 +224,13 @@ namespace Client.Data
             ClientManager.client.userData.missions.ProgressOnRequirementEvent(Requirement.Type.SellInventoryItem, string.Empty, itemDef.itemId, amount);
             if (amount >= itemDef.amount)
             {
+                itemDef.amount = 1;
                 RemoveItem(itemDef);
                 return true;
             }
             else
             {
-                itemDef.amount--;
+                itemDef.amount -= amount;
                 OnInventoryUpdated();
             }
             return false;
@@ -445,11 +446,11 @@ namespace Client.Data
             if (ClientManager.client.userData.profile.hero.GetTorso() != null && ClientManager.client.userData.profile.hero.GetTorso().inventoryId == inventoryId)
                 return true;
             if (ClientManager.client.userData.profile.hero.GetArms() != null && ClientManager.client.userData.profile.hero.GetArms().inventoryId == inventoryId)
-                return false;
+                return true;
             if (ClientManager.client.userData.profile.hero.GetHands() != null && ClientManager.client.userData.profile.hero.GetHands().inventoryId == inventoryId)
-                return false;
+                return true;
             if (ClientManager.client.userData.profile.hero.GetLegs() != null && ClientManager.client.userData.profile.hero.GetLegs().inventoryId == inventoryId)
-                return false;
+                return true;
             return false;
         }
 
