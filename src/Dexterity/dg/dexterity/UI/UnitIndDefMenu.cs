@@ -210,7 +210,7 @@ public class UnitIndDefMenu : Window2
 	{
 		StopCoroutine("UpdatePos");
 		
-		attackable.DeactivateForEditor();
+		if (attackable != null) attackable.DeactivateForEditor();
 		
 		if (attackable != null)
 		{

@@ -272,7 +272,7 @@ public class UnitStateDefMenu : Window2{
     protected override IEnumerator ProcessClose()
     {
         StopCoroutine("UpdatePos");
-        attackable.DeactivateForEditor();
+        if (attackable != null) attackable.DeactivateForEditor();
 
 
         if (attackable != null)
