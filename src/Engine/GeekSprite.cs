@@ -87,7 +87,7 @@ public class GeekSprite : MonoBehaviour {
 	}
 
 	public void SwapSprite (GeekSpriteReference newSprite, SpriteConfigData newConfig) {
-		if(sprite == null || !newSprite.IsValid())
+		if(newSprite == null || !newSprite.IsValid())
 			return;
 		this.config = newConfig;
 		this.sprite = newSprite;
