@@ -107,6 +107,10 @@ public class ExpeditionResultMenu : Window2
     private void CollectItemsandClose(bool isResend)
     {
         bool canAddTroops = ClientManager.client.userData.village.GetTrainingCamp().CanAddTroops(param.expedition.result.indTroopsReturned.Count);
+        if (isResend && ClientManager.client.userData.missions.GetActiveExpeditionById(param.expedition.id) != null)
+        {
+            isResend = false;
+        }
 
         if ( isResend == false &&  canAddTroops == false)
         {
@@ -276,7 +280,8 @@ public class ExpeditionResultMenu : Window2
         titleLabel.Commit();
 		foreach(ItemDef item in bonusItemList)
 		{
-			WindowManager2.GetInstance().OpenWindowOverlay<ExpeditionBonusItemMenu>(new ExpeditionBonusItemMenuParams() { itemDef = item, onSell = OnSellBonusItem});
+			ItemDef bonusItem = item;
+			WindowManager2.GetInstance().OpenWindowOverlay<ExpeditionBonusItemMenu>(new ExpeditionBonusItemMenuParams() { itemDef = item, onSell = () => { if (bonusItem.amount <= 1) bonusItemList.Remove(bonusItem); RefreshItems(); } });
 		}
 
 		if(bonusItemList.Count == 0)
