@@ -54,22 +54,22 @@ namespace Client.Data.Codex
 
 		public int GetSecondsToFill()
 		{
-			int speedMod = 1;
+			float speedMod = 1;
 
 			FreezerUserData3 userData = ClientManager.client.userData;
 
-			userData.stats.GetMineSpeedMultiplier();
+			speedMod = (float)userData.stats.GetMineSpeedMultiplier();
 						
 			return Mathf.FloorToInt(goldCapacity / (goldPerMinute * speedMod) * 60);
 		}
 
 		public int GetSecondsToGoldAmount(int goldAmount)
 		{
-			int speedMod = 1;
+			float speedMod = 1;
 
 			FreezerUserData3 userData = ClientManager.client.userData;
 
-			userData.stats.GetMineSpeedMultiplier();
+			speedMod = (float)userData.stats.GetMineSpeedMultiplier();
 
 			return Mathf.FloorToInt(goldAmount / (goldPerMinute * speedMod) * 60);
 		}
