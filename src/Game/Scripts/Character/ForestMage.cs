@@ -320,7 +320,10 @@ public class ForestMage : Character
 	{
 		base.DisableAttack();
 	
-		closeAttackTrigger.gameObject.SetActive( false );
+		if( closeAttackTrigger != null )
+		{
+			closeAttackTrigger.gameObject.SetActive( false );
+		}
 	}
 
 	protected void GenerateWeapon()
