@@ -168,13 +168,17 @@ public class Health : MonoBehaviour
 		}
 
 		info.amount = scaledAttack;
+		float previousAmount = amount;
 		amount -= scaledAttack;
 	
 		if( amount <= 0 )
 		{
 			amount = 0;
 			
-			Die( info );
+			if( previousAmount > 0 )
+			{
+				Die( info );
+			}
 		}
 	
 		healthUpdated( info );
