@@ -193,7 +193,7 @@ public class CameraInputHandler : InputElement {
             if (!hitElements.Contains(node.Value) && node.Value.removeOnOut) {
                 node.Value.OnInputMoveOut(input);
                 elements.Remove(node.Value);
-            } else {
+            } else if (!hitElements.Contains(node.Value)) {
                 node.Value.OnInputMove(input);
             }
             node = next;
