@@ -70,7 +70,7 @@ public class MenuSelector : MonoBehaviour {
         // HACK get out of before unpause in case of Dallenex (Custom Match)
         if (this.name.Contains("Dallenex")) return;
 
-        for (int i = currentMenus.Count - 1; i > 0; i--)
+        for (int i = currentMenus.Count - 1; i >= 0; i--)
         {
             if (!currentMenus[i].name.Contains("Dallenex"))
             {
@@ -118,6 +118,14 @@ public class MenuSelector : MonoBehaviour {
                 if (currentPoint.type == MenuSelectorPointType.LEFT || currentPoint.type == MenuSelectorPointType.ASAP)
                 {
                     leftPointerArrow.layer = activeLayer;
+                }
+            }
+
+            if (rightPointerArrow != null)
+            {
+                if (currentPoint.type == MenuSelectorPointType.RIGHT || currentPoint.type == MenuSelectorPointType.ASAP)
+                {
+                    rightPointerArrow.layer = activeLayer;
                 }
             }
         }
@@ -210,7 +218,7 @@ public class MenuSelector : MonoBehaviour {
 
             if (currentPoint.type == MenuSelectorPointType.LEFT || currentPoint.type == MenuSelectorPointType.ASAP)
             {
-                leftPointerArrow.layer = activeLayer;
+                if (leftPointerArrow != null) leftPointerArrow.layer = activeLayer;
 				Vector3 leftPointerPos = leftPointer.transform.position;
 				leftPointerPos.x = currentPoint.leftPos.position.x;
 				leftPointerPos.y = currentPoint.leftPos.position.y;
@@ -219,7 +227,7 @@ public class MenuSelector : MonoBehaviour {
 
             if (currentPoint.type == MenuSelectorPointType.RIGHT || currentPoint.type == MenuSelectorPointType.ASAP)
             {
-				rightPointerArrow.layer = activeLayer;
+				if (rightPointerArrow != null) rightPointerArrow.layer = activeLayer;
 				Vector3 rightPointerPos = rightPointer.transform.position;
 				rightPointerPos.x = currentPoint.rightPos.position.x;
 				rightPointerPos.y = currentPoint.rightPos.position.y;
