@@ -49,6 +49,7 @@ public class VillageHeadquartersInventoryPanel : VillageBuildingPanel {
 	public void Redraw (ItemInfo.Type itemType) {
 		hasDrawn = true;
 		currentItemType = itemType;
+		storageLabel.text = "TOTAL STORAGE: " + ClientManager.client.userData.inventory.GetTotalItems() + "/" + ClientManager.client.userData.inventory.GetCapacity() + " ITEMS";
 
 		List<ItemDef> itemList = ClientManager.client.userData.inventory.FindItemsByCategory(itemType);
 

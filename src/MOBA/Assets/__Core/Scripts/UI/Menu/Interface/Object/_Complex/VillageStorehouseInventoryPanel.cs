@@ -62,6 +62,7 @@ public class VillageStorehouseInventoryPanel : VillageBuildingPanel {
 		
 		hasDrawn = true;
 		currentItemType = itemType;
+		storageLabel.text = "TOTAL STORAGE: " + ClientManager.client.userData.inventory.GetTotalItems() + "/" + ClientManager.client.userData.inventory.GetCapacity() + " ITEMS";
 		List<ItemDef> itemList = ClientManager.client.userData.inventory.FindItemsByCategory(itemType);
 		
 		if(itemType == Client.Data.Codex.ItemInfo.Type.Item) {
