@@ -69,7 +69,9 @@ public class MyProfileMenu : Window2 {
     }
 
     private void HandleOnHeroUpdated(bool isDoRender) {
-        hero.RefreshAsPlayer(isDoRender);
+        if (hero != null) {
+            hero.RefreshAsPlayer(isDoRender);
+        }
 
         // first failed mission, prompt to build armoury
         if (ClientManager.client.userData.missions.missionsCompleted.Count == 1) {

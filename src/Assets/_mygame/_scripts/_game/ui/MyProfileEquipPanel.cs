@@ -180,7 +180,7 @@ public class MyProfileEquipPanel : TabPanel
 
     void UpdateStats()
     {
-        heroSlots.Init(hero, HeroStatIcon.Mode.VIEW);
+        if (hero != null) heroSlots.Init(hero, HeroStatIcon.Mode.VIEW);
     }
 
     public void InitHint(HintArrow.Type hintType)
