@@ -95,6 +95,7 @@ namespace Client.Data
         public void RemoveDragon(PlaceableDef dragonDef)
         {
             this.data.placeables.RemoveAll(obj => obj.type == Client.Data.Codex.PlaceableInfo.Type.Dragon || obj.type == Client.Data.Codex.PlaceableInfo.Type.RareDragon);
+            this.IncSyncId();
         }
 
         public PlaceableDef GetDragon()
