@@ -46,7 +46,10 @@ public class GameManager : StaticScript
 		{
 			if(Application.platform == RuntimePlatform.Android)
 			{
-				pluginClass.CallStatic("GetInventory");
+				if(pluginClass != null)
+				{
+					pluginClass.CallStatic("GetInventory");
+				}
 			}
 		}
 	}
