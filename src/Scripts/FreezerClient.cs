@@ -26,6 +26,7 @@ namespace Client
 
 		public FreezerClient (string serverHost, ServerMode mode) : base(serverHost, mode) {
 			lastReadBetaFeedId = PlayerPrefs.GetString ("lastReadBetaFeedId", string.Empty);
+			lastReadAllianceFeedId = PlayerPrefs.GetString ("lastReadAllianceFeedId", string.Empty);
 
 			string prevServer = PlayerPrefs.GetString ("server", string.Empty);
 			string currServer = mode.ToString ();
