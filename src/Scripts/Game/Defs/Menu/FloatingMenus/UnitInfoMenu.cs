@@ -300,7 +300,7 @@ public class UnitInfoMenu : Window2{
     protected override IEnumerator ProcessClose()
     {
         StopCoroutine("UpdatePos");
-        attackable.DeactivateForEditor();
+        if (attackable != null) attackable.DeactivateForEditor();
 
         if (attackable != null)
         {
