@@ -128,7 +128,7 @@ public class GeekSpriteWorldSizing : MonoBehaviour
 			float s1 = worldSizeX / (sprite.originalQuadData.meshWidth * sprite.config.scale);
 			sprite.config.tilesX = Mathf.Max(1, Mathf.CeilToInt(s1));
 			s1 = worldSizeY / (sprite.originalQuadData.meshHeight * sprite.config.scale);
-			sprite.config.tilesY = Mathf.Max(1, Mathf.CeilToInt(-s1));
+			sprite.config.tilesY = Mathf.Max(1, Mathf.CeilToInt(s1));
 			sprite.RegenerateMesh();
 			if (mode == ScaleMode.TileAndStretch)
 				ApplyStretch(mesh);
