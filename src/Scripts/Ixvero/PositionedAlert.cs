@@ -28,7 +28,9 @@ public class PositionedAlert : MonoBehaviour {
 	}
 	
 	void Start() {
-		OnSettingsUpdated();
+		if ( useJSON ) {
+			OnSettingsUpdated();
+		}
 	}
 	
 	void Update() {
