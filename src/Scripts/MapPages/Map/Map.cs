@@ -581,7 +581,7 @@ public class Map : MonoBehaviour
 		questsButton.gameObject.SetActive(!ClientManager.client.userData.village.IsEmpty());
 		troopsButton.gameObject.SetActive(ClientManager.client.userData.village.GetBarracks() != null);
 		armyRatingInfo.gameObject.SetActive(ClientManager.client.userData.village.GetTrainingCamp() != null);
-		guildButton.gameObject.SetActive(ClientManager.client.userData.resources.xpStatus.currentLevel.id >= CodexGeneral.instance.minGuildLevel);
+		guildButton.gameObject.SetActive(ClientManager.client.isLoggedIn && !ClientManager.client.userData.village.IsEmpty() && ClientManager.client.userData.resources.xpStatus.currentLevel.id >= CodexGeneral.instance.minGuildLevel);
 		merchantsButton.gameObject.SetActive(ClientManager.client.isLoggedIn && !ClientManager.client.userData.village.IsEmpty());
 		leaderboardButton.gameObject.SetActive(ClientManager.client.isLoggedIn && !ClientManager.client.userData.village.IsEmpty());
 		eventButton.gameObject.SetActive(CodexGeneral.instance.GetActiveEvent() != null && CodexGeneral.instance.GetActiveEvent().IsRunning());
