@@ -232,6 +232,10 @@ public class Hero3 : Character
 		this.heroDef = heroDef;
 		
 		armourItems.Clear();
+		torsoDef = null;
+		armsDef = null;
+		handsDef = null;
+		legsDef = null;
 		
 		helmetDef = ClientManager.client.userData.inventory.FindItemByInventoryId(heroDef.helmetId);
 		armourItems.Add(helmetDef);
