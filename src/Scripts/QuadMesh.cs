@@ -125,8 +125,9 @@ public partial class QuadData
 	
 	static public Rect Bounds (Mesh fromMesh)
 	{
-		var rect = new Rect();
-		foreach (Vector3 v in fromMesh.vertices)
+		Vector3[] verts = fromMesh.vertices;
+		var rect = verts.Length > 0 ? new Rect (verts [0].x, verts [0].y, 0f, 0f) : new Rect();
+		foreach (Vector3 v in verts)
 		{
 			rect.yMin = Mathf.Min (rect.yMin, v.y);
 			rect.xMin = Mathf.Min (rect.xMin, v.x);
