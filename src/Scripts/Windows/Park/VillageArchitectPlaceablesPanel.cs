@@ -13,7 +13,7 @@ public class VillageArchitectPlaceablesPanel : VillageBuildingPanel
     private Client.Data.Codex.PlaceableInfo.Category currentCategory;
     private PlaceableDef placeableDef;
     private List<VillageArchitectPlaceablesListItem> displayItemList = new List<VillageArchitectPlaceablesListItem>();
-	private bool hasDrawn = true;
+	private bool hasDrawn = false;
 
     private void OnEnable()
 	{
