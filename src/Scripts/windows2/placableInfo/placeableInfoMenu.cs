@@ -222,6 +222,10 @@ public class PlaceableInfoMenu : Window2
 				attackable.SetMode(true);
 				attackable.ActivateForEditor();
 			}
+			else
+			{
+				return;
+			}
 			teamInfo = attackable.team.teamInfo;
 		}
 		else if (param.mode == Mode.VIEW || param.mode == Mode.INFO)
@@ -448,11 +452,10 @@ public class PlaceableInfoMenu : Window2
 
 	protected override IEnumerator ProcessClose()
 	{
-		attackable.DeactivateForEditor();
-
 		if (attackable != null)
 		{
-			if (param.mode == Mode.VIEW)
+			attackable.DeactivateForEditor();
+			if (param.mode == Mode.VIEW || param.mode == Mode.INFO)
 			{
 				attackable.ClearUp(true);
 				GameObject.Destroy(attackable.gameObject);
