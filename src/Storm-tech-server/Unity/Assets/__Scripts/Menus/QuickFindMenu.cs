@@ -80,6 +80,7 @@ public class QuickFindMenu : Window2 {
 			});
 		}
 		else{
+			searchButton.gameObject.SetActive(true);
 			WindowManager2.GetInstance().OpenWindowOverlay<AlertMenu>(new AlertMenuParams{
 				title = "OOPS",
 				message = message,

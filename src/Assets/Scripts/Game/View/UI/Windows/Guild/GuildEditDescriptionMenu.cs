@@ -73,6 +73,7 @@ public class GuildEditDescriptionMenu : Window2
 		}
 		else
 		{
+			searchButton.gameObject.SetActive(true);
 			WindowManager2.GetInstance().OpenWindowOverlay<AlertMenu>( new AlertMenuParams()
 		    {
 				title = "OOPS",
