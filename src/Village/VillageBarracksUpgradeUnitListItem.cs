@@ -133,14 +133,14 @@ public class VillageBarracksUpgradeUnitListItem : MonoBehaviour
 			reqLabel.gameObject.SetActive(false);
 			recruitButtonLabel.gameObject.SetActive(true);
 			
-			int goldCost = unitStateDef.GetLevelInfo().costs.Find(delegate(Cost obj){ return obj.type == Cost.Type.Gold; }).amount;
+			int goldCost = (unitStateDef.HasNextLevel() ? unitStateDef.GetNextLevelInfo() : unitStateDef.GetLevelInfo()).costs.Find(delegate(Cost obj){ return obj.type == Cost.Type.Gold; }).amount;
 
 			costLabel.text = goldCost + " G";
 			costLabel.color = ClientManager.client.userData.resources.gold.CanSpend(goldCost) ? Color.white : Color.gray;
 			costLabel.Commit();
 			costLabel.gameObject.SetActive(true);
 			
-			timeLabel.text = unitStateDef.GetLevelInfo().time.FormatTimeLeft().ToUpper();
+			timeLabel.text = (unitStateDef.HasNextLevel() ? unitStateDef.GetNextLevelInfo() : unitStateDef.GetLevelInfo()).time.FormatTimeLeft().ToUpper();
 			timeLabel.Commit();
 			timeLabel.gameObject.SetActive(true);
 			
