@@ -146,7 +146,7 @@ public class MyProfileEquipListItem : MonoBehaviour {
 
     if(info.type==ItemInfo.Type.Weapon) {
       float xtraDmg=itemDef.GetExtraDamage();
-      infoLabel.text=(info as SwordInfo).damage+(xtraDmg>0.1f ? "(+"+xtraDmg+")" : string.Empty)+" Dmg";
+      infoLabel.text=(info is SwordInfo ? (info as SwordInfo).damage.ToString() : string.Empty)+(xtraDmg>0.1f ? "(+"+xtraDmg+")" : string.Empty)+" Dmg";
       infoIcon.material.mainTexture=Resources.Load("stats/icon_attackdamage") as Texture2D;
     }
     else if(info.type==ItemInfo.Type.Armour) {

@@ -118,7 +118,8 @@ public class VillageApothecaryCreateListItem : MonoBehaviour
 		
 		if(itemInfo.type == ItemInfo.Type.Weapon)
 		{
-			infoLabel.text = (itemInfo as SwordInfo).damage + " DAMAGE";
+			SwordInfo swordInfo = itemInfo as SwordInfo;
+			infoLabel.text = swordInfo != null ? swordInfo.damage + " DAMAGE" : string.Empty;
 		}
 		else if(itemInfo.type == ItemInfo.Type.Armour)
 		{			
