@@ -74,11 +74,16 @@ namespace Client.Data
 			json.Get ("id", ref missionId);
         }
 
+        protected override void CreateJSON()
+        {
+            base.CreateJSON();
+            this.baseJson.Put("__type", "Freezer\\data\\subcommands\\missions\\ActivateMissionCommand");
+            this.baseJson.Put("id", this.missionId);
+        }
+
         public virtual string ConvertToJSON()
 		{
-			JSONWrapper json = new JSONWrapper ();
-			json.Put ("id", missionId);
-			return json.ConvertToJSON();
+			return base.ConvertToJSON();
         }
 
         public override bool Process(FreezerUserData3 userData3) 
@@ -136,11 +141,16 @@ namespace Client.Data
 			json.Get ("m", ref this.missionDef);
         }
 
+        protected override void CreateJSON()
+        {
+            base.CreateJSON();
+            this.baseJson.Put("__type", "Freezer\\data\\subcommands\\missions\\UpdateMissionCommand");
+            this.baseJson.Put("m", this.missionDef);
+        }
+
         public virtual string ConvertToJSON()
 		{
-			JSONWrapper json = new JSONWrapper ();
-			json.Put ("m", this.missionDef);
-			return json.ConvertToJSON();
+			return base.ConvertToJSON();
         }
     }
 
@@ -309,9 +319,10 @@ namespace Client.Data
         {
         }
 
-        public void PopulateFromJSON(JSONWrapper json)
+        public override void PopulateFromJSON(JSONWrapper json)
         {
-            json.Get("i", ref this.itemId);
+            base.PopulateFromJSON(json);
+            json.Get("id", ref this.itemId);
         }
 
         protected override void CreateJSON()
@@ -330,8 +341,9 @@ namespace Client.Data
         {
         }
 
-        public void PopulateFromJSON(JSONWrapper json)
+        public override void PopulateFromJSON(JSONWrapper json)
         {
+            base.PopulateFromJSON(json);
             json.Get("id", ref this.itemId);
         }
 
@@ -377,8 +389,9 @@ namespace Client.Data
         {
         }
 
-        public void PopulateFromJSON(JSONWrapper json)
+        public override void PopulateFromJSON(JSONWrapper json)
         {
+            base.PopulateFromJSON(json);
             json.Get("b", ref this.buildingId);
         }
 
@@ -399,8 +412,9 @@ namespace Client.Data
 		{
 		}
 	
-		public void PopulateFromJSON(JSONWrapper json)
+		public override void PopulateFromJSON(JSONWrapper json)
 		{
+			base.PopulateFromJSON(json);
 			json.Get ("b", ref buildingId);
 			this.costs.Clear ();
 			json.Get<Cost> ("c", ref this.costs);
