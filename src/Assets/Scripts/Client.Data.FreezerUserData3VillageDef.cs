@@ -18,7 +18,8 @@ namespace Client.Data
 			{ "Freezer\\data\\village\\ArmouryDef", () => new ArmouryDef() },
 			{ "Freezer\\data\\village\\MageTowerDef", () => new MageTowerDef() },
 			{ "Freezer\\data\\village\\ArchitectDef", () => new ArchitectDef() },
-			{ "Freezer\\data\\village\\ApothecaryDef", () => new ApothecaryDef() }
+			{ "Freezer\\data\\village\\ApothecaryDef", () => new ApothecaryDef() },
+			{ "Freezer\\data\\village\\AllianceTowerDef", () => new AllianceTowerDef() }
 		};
 
 		private int armyRating = 0;

@@ -325,6 +325,7 @@ namespace Client.Data
             {"Freezer\\data\\village\\MageTowerDef", () => new MageTowerDef() },
             {"Freezer\\data\\village\\ArchitectDef", () => new ArchitectDef() },
             {"Freezer\\data\\village\\ApothecaryDef", () => new ApothecaryDef() },
+            {"Freezer\\data\\village\\AllianceTowerDef", () => new AllianceTowerDef() },
         };
     }
 }
