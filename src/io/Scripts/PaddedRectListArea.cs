@@ -21,15 +21,16 @@ public class PaddedRectListArea : MonoBehaviour
         {
             ch.transform.position = new Vector3(parent.left.x + parent.leftAmount, parent.top.y - parent.topAmount, ch.transform.position.z) + new Vector3(curx + ch.width * 0.5f, cury - ch.height * 0.5f, 0);
             curx += ch.width;
-            maxHeight = ch.height;
 
             if (curx > parent.innerWidth)
             {
                 curx = 0f;
-                cury -= ch.height;
+                cury -= maxHeight;
+                maxHeight = 0.0f;
                 ch.transform.position = new Vector3(parent.left.x + parent.leftAmount, parent.top.y - parent.topAmount, ch.transform.position.z) + new Vector3(curx + ch.width * 0.5f, cury - ch.height * 0.5f, 0);
                 curx = ch.width;
             }
+            maxHeight = Mathf.Max(maxHeight, ch.height);
         }
 
         if (dynamicHeight)
