@@ -80,8 +80,10 @@ public class TinyMessageMenu : Window2 {
         }
     }
     private void OnRequestComplete(Client.FreezerRequest req,AuthWWW.Result res) {
-        base.StopCoroutine("DoUpdate");
-        base.StopCoroutine("DoTimeout");
+        if(res.error != null || this.curRequestId == this.param.requests.Count - 1) {
+            base.StopCoroutine("DoUpdate");
+            base.StopCoroutine("DoTimeout");
+        }
         if((UnityEngine.Object)this == (UnityEngine.Object)null) {
             return;
         }
