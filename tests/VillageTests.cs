@@ -225,6 +225,24 @@ public class VillageTests {
 		Assert.Contains("titleLabel: DRAGON", shows[2]);
 	}
 
+	// With no pet the previous button stays on the empty page.
+	[Fact]
+	public void AMenagerieWithoutPetsPagesBack() {
+		var user = new User();
+		user.parts["me"] = JObject.Parse(@"{""pets"":[]}");
+		var shows = Shows(LoggedIn(user, 1, "," + Building("VillageBuildingDef", 8, 0), "tap myVillageMapIcon/inputElement", "tap buildingsButton",
+			"tap inputElement#2", "wait 1", "tap prevButton", "show"));
+		Assert.Contains("window MenagerieMenu", shows[0]);
+	}
+
+	// The special button of a building that has no window of its own (the barracks) leaves the editor's buttons on.
+	[Fact]
+	public void TheSpecialButtonOfABuildingWithoutAWindowKeepsTheEditor() {
+		var shows = Shows(LoggedIn(new User(), 1, "," + Building("BarracksDef", 2, 1), "tap myVillageMapIcon/inputElement", "tap editButton", "wait 3",
+			"tap headquarters", "tap headquarters 1,-1,0", "wait 1", "tap barracks", "tap buildingSpecialButton/inputElement", "wait 1", "show"));
+		Assert.Contains("villageEditorUI/addButton", shows[0]);
+	}
+
 	[Fact]
 	public void APlayerFillsTheGoldStoreWithCrystals() {
 		var user = new User { gold = 100, crystal = 60 };
