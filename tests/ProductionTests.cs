@@ -55,12 +55,14 @@ public class ProductionTests {
 			Assert.Contains("\tTroops recruited!", System.IO.File.ReadAllText(System.IO.Path.Combine(run.prefs, "notifications.txt")));
 			string output = run.Finish("tap recruitButton/inputElement#2", "show",
 				"wait 12", "tap campButton", "wait 1", "show",
-				"tap barracksButton", "tap upgradeTab/inputElement", "tap upgradeUnitButton/inputElement#1", "show", "wait 21",
+				"tap barracksButton", "tap upgradeTab/inputElement", "show", "tap upgradeUnitButton/inputElement#1", "show", "wait 21",
 				"tap recruitTab/inputElement", "tap campButton", "wait 1", "show");
-			Assert.Contains("descriptionLabel: RECRUITING TROOPS", Show(output, 4));
-			Assert.Contains("levelLabel: Level 1 Soldier", Show(output, 3));
-			Assert.Contains("levelLabel: Level 1 Archer", Show(output, 3));
-			Assert.Contains("campLabel: CAMP: 2/5 troops", Show(output, 3));
+			Assert.Contains("descriptionLabel: RECRUITING TROOPS", Show(output, 5));
+			Assert.Contains("levelLabel: Level 1 Soldier", Show(output, 4));
+			Assert.Contains("levelLabel: Level 1 Archer", Show(output, 4));
+			Assert.Contains("campLabel: CAMP: 2/5 troops", Show(output, 4));
+			// The upgrade row shows what the upgrade to level 2 costs and takes.
+			Assert.Contains("titleLabel: SOLDIER\n  upgradePanel/itemContainer/itemPrefab(Clone)/costLabel: 30 G\n  upgradePanel/itemContainer/itemPrefab(Clone)/timeLabel: 20 SEC", Show(output, 3));
 			Assert.Contains("descriptionLabel: UPGRADING SOLDIER TO LEVEL 2", Show(output, 2));
 			Assert.Contains("levelLabel: Level 2 Soldier", Show(output));
 			Assert.Contains("levelLabel: Level 1 Archer", Show(output));
