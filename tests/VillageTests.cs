@@ -46,6 +46,8 @@ public class VillageTests {
 		Assert.Contains("You can use Skylithium Crystal to build a Headquarters", shows[0]);
 		// The build's timer ran out on the interval: the list has it at level 1.
 		Assert.Contains("titleLabel: HEADQUARTERS\n  itemContainer/itemPrefab(Clone)/descriptionLabel: Level 1", shows[1]);
+		// A guest's Map offers no alliances.
+		Assert.DoesNotContain("Map/guildButton", shows[1]);
 		Assert.Contains("UPGRADING TO LEVEL 2", shows[2]);
 		Assert.Contains("titleLabel: CANCEL?", shows[3]);
 		Assert.DoesNotContain("UPGRADING", shows[4]);
