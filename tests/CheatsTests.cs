@@ -46,11 +46,13 @@ public class CheatsTests {
 			using (var run = LogIn(server, "maker", "tap button2")) {
 				Redeem(run, "money").Do("show money", "tap goldButton", "tap crystalButton", "tap xpButton", "tap closeButton");
 				Redeem(run, "stuff").Do("tap weaponRightButton", "tap weaponInfoButton", "tap armourLeftButton", "tap armourInfoButton", "show stuff", "tap closeButton");
-				Redeem(run, "quickfindb").Do("type usernameText rival", "tap searchButton", "wait 3", "show found", "tap attackButton", "wait 3", "show loadout",
+				Redeem(run, "quickfindb").Do("type usernameText nobody", "tap searchButton", "wait 3", "tap button1", "show missed", "type usernameText rival", "tap searchButton", "wait 3", "show found", "tap attackButton", "wait 3", "show loadout",
 					"tap levelRightButton", "show level2", "tap okButton", "show picked", "wait 35");
 				string output = run.Finish();
 				Assert.Contains("window CheatMenu", Last(output, "show money"));
 				Assert.Contains("weaponInfoLabel: RUSTY SWORD\n  armourInfoLabel: IRON HELM", Last(output, "show stuff"));
+				// A name the server does not know can be searched again.
+				Assert.Contains("searchButton", Last(output, "show missed"));
 				Assert.Contains("usernameLabel: rival", Last(output, "show found"));
 				Assert.Contains("levelInfoLabel: Level 1\n  weaponInfoLabel: IRON SWORD\n  helmetInfoLabel: LEATHER CAP", Last(output, "show loadout"));
 				Assert.Contains("levelInfoLabel: Level 2\n  weaponInfoLabel: IRON SWORD\n  helmetInfoLabel: IRON HELM", Last(output, "show level2"));
