@@ -159,6 +159,23 @@ public class PvPTests {
 		}
 	}
 
+	// An item sold from the report's collect window is not collected as well.
+	[Fact]
+	public void AnItemSoldFromTheReportIsNotCollectedToo() {
+		using (var server = NewServer()) {
+			var alice = Player(server, "alice");
+			Player(server, "bob");
+			Attacked(server, alice, "bob", true);
+			using (var run = LogIn(server, "alice")) {
+				string output = run.Finish("tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap button1", "tap button1",
+					"tap myDefenceIconPrefab(Clone)/logButton", "wait 1", "tap collectButton", "tap itemPrefab(Clone)/inputElement", "tap sellLowButton", "wait 1", "show",
+					"tap collectButton", "wait 2");
+				Assert.Contains("notice: SOLD 1 DAGGER FOR 5 GOLD", output);
+			}
+			Assert.DoesNotContain(alice.Part("in")["i"], i => (int)i["it"] == 400);
+		}
+	}
+
 	// The client fetches only the reports past the sequence number it has, and keeps the others between runs.
 	[Fact]
 	public void OnlyReportsPastTheKnownSequenceAreFetched() {
