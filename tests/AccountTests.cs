@@ -1,6 +1,6 @@
 using Xunit;
 
-// J2: the account screens, and the server's refusals they show.
+// The account screens, and the server's refusals they show.
 public class AccountTests {
 	static readonly string[] toLogin = { "wait 3", "tap button1", "tap settingsButton", "tap loginButton" };
 

@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using Xunit;
 
-// J29 (alerts, remote actions, video offers) and J30 (tracking, crash logs, notifications). Each test runs
+// Alerts, remote actions and video offers; tracking, crash logs and notifications. Each test runs
 // the game against its own server stand-in, whose settings it may change, and looks at what that server got.
 public class AlertsTests {
 	static GameServer NewServer() {

@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using Xunit;
 
-// J17 battle: the intro mine a new guest wins from the Map, the location fights, and the rules they rest on.
+// Battles: the intro mine a new guest wins from the Map, the location fights, and the rules they rest on.
 public class BattleTests {
 	// A returning level-3 player who owns mine "a", with a barracks and camp holding two troops, and items.
 	static GameServer Warrior(string items, bool camp = true, int notifiedLevel = 3) {

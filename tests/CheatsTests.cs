@@ -6,7 +6,7 @@ using ServerStandIn;
 using UnityEngine;
 using Xunit;
 
-// J31 (cheat menus) and J32 (village editor, section and hex grid editor).
+// The cheat menus, and the village, section and hex grid editors.
 public class CheatsTests {
 	// A server as the start runs it: with the creators its data marks.
 	static GameServer NewServer() {
@@ -94,7 +94,7 @@ public class CheatsTests {
 		}
 	}
 
-	// J32 village editor: the creator's headquarters, on the village's hex grid.
+	// The village editor: the creator's headquarters, on the village's hex grid.
 	[Fact]
 	public void TheVillageEditorTurnsAndZoomsTheViewAndSelectsMovesAndRotatesABuilding() {
 		using (var server = NewServer())
@@ -114,7 +114,7 @@ public class CheatsTests {
 		}
 	}
 
-	// J32 defence editor: the creator's mine, a Forest Tower on it; what the editor leaves reaches the server.
+	// The defence editor: the creator's mine, a Forest Tower on it; what the editor leaves reaches the server.
 	[Fact]
 	public void TheDefenceEditorSelectsRotatesDuplicatesAndDeletesATower() {
 		using (var server = NewServer()) {

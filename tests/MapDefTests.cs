@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using Xunit;
 
-// J14 (defences), J15 (world map, locations, mines) and J16 (expeditions).
+// Defences, the world map with its locations and mines, and expeditions.
 public class MapDefTests {
 	static GameServer NewServer() {
 		int port = GameServer.FreePort();
@@ -40,7 +40,7 @@ public class MapDefTests {
 		return end < 0 ? from : from.Substring(0, end);
 	}
 
-	// J15: a locked region says what unlocks it; region a shows its locations and the mine, whose
+	// A locked region says what unlocks it; region a shows its locations and the mine, whose
 	// gold goes into the village and which levels up through the interval; the server keeps the mine.
 	[Fact]
 	public void TheMapShowsRegionsAndLocationsAndTheMineCollectsAndLevelsUp() {
@@ -64,7 +64,7 @@ public class MapDefTests {
 		}
 	}
 
-	// J14 sync: a mine the server holds newer (another device levelled it up) comes back as i_uD3_d and
+	// Sync: a mine the server holds newer (another device levelled it up) comes back as i_uD3_d and
 	// replaces the client's; the client's next change goes out as o_uD3_de on top of it.
 	[Fact]
 	public void AMineNewerOnTheServerComesBackAndTheNextChangeGoesOnTop() {
@@ -87,7 +87,7 @@ public class MapDefTests {
 		}
 	}
 
-	// J15 looted rule: looted is what the server's mine stats say (mS.a.iL); repairing asks the server
+	// The looted rule: looted is what the server's mine stats say (mS.a.iL); repairing asks the server
 	// (game.repairMine), whose stats answer clears it, and the mine goes back to collecting.
 	[Fact]
 	public void ALootedMineIsRepairedByTheServersStats() {
@@ -109,7 +109,7 @@ public class MapDefTests {
 		}
 	}
 
-	// J16: a Mini Quest needs a troop; sent with a troop and a potion and finished now for crystal, it
+	// A Mini Quest needs a troop; sent with a troop and a potion and finished now for crystal, it
 	// comes back through the interval (game.completeExpeditions) with loot and a bonus item, and the
 	// troop returns to the Camp; sent without the potion the troop is ambushed.
 	[Fact]
@@ -147,7 +147,7 @@ public class MapDefTests {
 		}
 	}
 
-	// J14 upgraded: a Mini Quest of region b brings a gate upgrade (dUC), which upgrades the b mine's
+	// Upgraded: a Mini Quest of region b brings a gate upgrade (dUC), which upgrades the b mine's
 	// Gate Device and shows DefenceUpgradedMenu; the upgraded mine reaches the server.
 	[Fact]
 	public void ARegionBQuestUpgradesTheMinesGateDevice() {
@@ -170,7 +170,7 @@ public class MapDefTests {
 		}
 	}
 
-	// J14/J15 as a new player: the intro mine won and repaired becomes mine "a"; registered, the player
+	// As a new player: the intro mine won and repaired becomes mine "a"; registered, the player
 	// repairs it and goes through the editor's lessons (place a wall from its info, drag, duplicate,
 	// turn, delete), then builds a tower with the credits left; the mine reaches the server.
 	[Fact]
@@ -197,7 +197,7 @@ public class MapDefTests {
 		}
 	}
 
-	// J14: in the mine's editor a tower and a wall are built from their categories, the tower gets a unit
+	// In the mine's editor a tower and a wall are built from their categories, the tower gets a unit
 	// and a boost in its info; the credits bar follows, and the mine goes to the server on leaving.
 	[Fact]
 	public void TheDefenceEditorBuildsATowerWithAUnitAndABoostAndAWall() {
@@ -232,7 +232,7 @@ public class MapDefTests {
 		}
 	}
 
-	// J14 checks: a full category refuses another defence; a placement beyond the mine's credits is refused.
+	// The defence editor's checks: a full category refuses another defence; a placement beyond the mine's credits is refused.
 	[Fact]
 	public void TheEditorRefusesPastTheCategoryLimitAndTheCredits() {
 		using (var server = NewServer()) {
@@ -257,7 +257,7 @@ public class MapDefTests {
 		}
 	}
 
-	// J15 location editor, for a player with creator privilege: a location loads from the codex
+	// The location editor, for a player with creator privilege: a location loads from the codex
 	// (guest.getLocationFull), a section is added, the location goes to the server (guest.sendLocation)
 	// and into a slot, from which it loads again.
 	[Fact]

@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using Xunit;
 
-// J23 (market, store purchases, gift codes) and J24 (daily rewards, promotions), played by an existing
+// The market, store purchases and gift codes, and the daily rewards and promotions, played by an existing
 // player who logs in; the server stand-in runs in the test, so the test can see what it keeps.
 public class MarketTests {
 	static GameServer Server(out User user, int gold, int crystal, int xp = 0, int caps = 0) {

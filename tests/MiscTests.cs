@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using Xunit;
 
-// J25 (missions) and J27 (news, options, settings, help, feedback).
+// Missions, and news, options, settings, help and feedback.
 public class MiscTests {
 	static GameServer NewServer() {
 		int port = GameServer.FreePort();

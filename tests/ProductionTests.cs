@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using Xunit;
 
-// J5–J10: the village's production buildings, as a returning player uses them: log in, enter the village,
+// The village's production buildings, as a returning player uses them: log in, enter the village,
 // tap the building. Each test runs the game against its own server stand-in keeping that player; its pings
 // are off, as its clock runs slower than the game's.
 public class ProductionTests {

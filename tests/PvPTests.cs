@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using Xunit;
 
-// J18 (PvP: scouting, attacks, village raids) and J19 (defensive and camp raid reports).
+// PvP (scouting, attacks, village raids) and the defensive and camp raid reports.
 public class PvPTests {
 	static GameServer NewServer() {
 		int port = GameServer.FreePort();

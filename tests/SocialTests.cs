@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using Xunit;
 
-// J20 (alliance), J28 (chat), J21 (mail), J22 (leaderboards) and J26 (profiles): several players, one server.
+// Alliances, chat, mail, leaderboards and profiles: several players, one server.
 public class SocialTests {
 	static GameServer NewServer() {
 		int port = GameServer.FreePort();

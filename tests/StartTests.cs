@@ -1,6 +1,6 @@
 using Xunit;
 
-// J1 (start), the no-internet and out-of-date screens.
+// The start, the no-internet and out-of-date screens.
 public class StartTests {
 	[Fact]
 	public void TheGameStartsAndReachesTheMap() {

@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 using ServerStandIn;
 using Xunit;
 
-// J3 village, J4 headquarters, J11 storehouse and gold vault, J12 plants, J13 menagerie: a guest's
+// The village, headquarters, storehouse and gold vault, plants and menagerie: a guest's
 // village, all on the client (a guest buys gold for no crystal, and a guest's gold tops out at 100);
 // then a registered player's, who logs in to the server stand-in that keeps the village, inventory
 // and resources the client syncs.
@@ -156,7 +156,7 @@ public class VillageTests {
 		Assert.Equal(1, (int)user.parts["vi"]["b"][0]["l"]);
 	}
 
-	// J32: the headquarters dragged to another hex and turned in the editor goes to the server, so the next login finds it there.
+	// The headquarters dragged to another hex and turned in the editor goes to the server, so the next login finds it there.
 	[Fact]
 	public void AMovedAndTurnedBuildingIsKept() {
 		var user = new User();
@@ -167,7 +167,7 @@ public class VillageTests {
 		Assert.Equal(new[] { 2, -1, -1, 60 }, new[] { (int)hq["p"]["x"], (int)hq["p"]["y"], (int)hq["p"]["z"], (int)hq["r"] });
 	}
 
-	// Issue 25: a building other than the headquarters (the armoury) can be picked, moved and turned in the editor too.
+	// A building other than the headquarters (the armoury) can be picked, moved and turned in the editor too.
 	[Fact]
 	public void AnotherBuildingIsMovedAndTurnedToo() {
 		var user = new User();
