@@ -31,8 +31,8 @@ public class AdColonyVideoProvider : VideoProvider {
 
 	internal override bool Play()
 	{
-		bool resullt = AdColonyHandler.IsV4VCAvailable(zoneId);
-		if (resullt)
+		bool result = AdColonyHandler.IsV4VCAvailable(zoneId);
+		if (result)
 		{
 			if(isShowCheck)
 			{

@@ -66,7 +66,7 @@ public class BoostIcon : MonoBehaviour {
 
 						WindowManager2.GetInstance().OpenWindowOverlay<DefenceSelectBoostMenu>(new DefenceSelectBoostMenuParams {
 							customCloseFunc = OnCloseOverlay,
-							exisitingBoost = boostDef,
+							existingBoost = boostDef,
 							potentialBoostsList = potentialBoostsList
 						});
 					}

@@ -7,7 +7,7 @@ using UnityEngine;
 public class DefenceEditUnitsMenuParams : Window2Params
 {
     public Action<PlaceableDef> customCloseFunc;
-    public PlaceableDef exisitingPlaceable;
+    public PlaceableDef existingPlaceable;
     public List<PlaceableDef> potentialPlaceablesList;
 }
 
@@ -55,7 +55,7 @@ public class DefenceEditUnitsMenu : Window2
 
     private void RefreshDisplay()
     {
-        removeButton.gameObject.SetActive(param.exisitingPlaceable != null);
+        removeButton.gameObject.SetActive(param.existingPlaceable != null);
 
         var count = 0;
         var pos = Vector3.zero;
@@ -78,10 +78,10 @@ public class DefenceEditUnitsMenu : Window2
 
             var creditsRemaining = GameSceneManager.instance.credits.GetRemainingAmount();
 
-            if (param.exisitingPlaceable != null)
-                creditsRemaining += param.exisitingPlaceable.GetInfo().credits;
+            if (param.existingPlaceable != null)
+                creditsRemaining += param.existingPlaceable.GetInfo().credits;
 
-            iconInfo.inputElement.inputAction += HandleinputAction1;
+            iconInfo.inputElement.inputAction += HandleUnitIconInputAction;
 
             foreach (var trans in iconObj.GetComponentsInChildren<Transform>(true))
                 trans.gameObject.layer = gameObject.layer;
@@ -91,7 +91,7 @@ public class DefenceEditUnitsMenu : Window2
     }
 
 
-    private void HandleinputAction1(InputElement element, InputElement.InputAction action, IInput input)
+    private void HandleUnitIconInputAction(InputElement element, InputElement.InputAction action, IInput input)
     {
         if (action == InputElement.InputAction.Release)
         {
@@ -99,8 +99,8 @@ public class DefenceEditUnitsMenu : Window2
             var spendCredits = unitIcon.placeableDef.GetLevel().credits;
             var creditsRemaining = GameSceneManager.instance.credits.GetRemainingAmount();
 
-            if (param.exisitingPlaceable != null)
-                creditsRemaining += param.exisitingPlaceable.GetLevel().credits;
+            if (param.existingPlaceable != null)
+                creditsRemaining += param.existingPlaceable.GetLevel().credits;
 
             if (spendCredits <= creditsRemaining)
             {
@@ -137,7 +137,7 @@ public class DefenceEditUnitsMenu : Window2
 
     protected override IEnumerator ProcessClose()
     {
-        foreach (var iconInfo in unitIcons) iconInfo.inputElement.inputAction -= HandleinputAction1;
+        foreach (var iconInfo in unitIcons) iconInfo.inputElement.inputAction -= HandleUnitIconInputAction;
 
         return base.ProcessClose();
     }

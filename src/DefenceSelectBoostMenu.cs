@@ -7,7 +7,7 @@ using UnityEngine;
 public class DefenceSelectBoostMenuParams : Window2Params
 {
     public Action<BoostDef> customCloseFunc;
-    public BoostDef exisitingBoost;
+    public BoostDef existingBoost;
     public PlaceableDef placeableDef;
     public List<BoostDef> potentialBoostsList = new List<BoostDef>();
 }
@@ -58,7 +58,7 @@ public class DefenceSelectBoostMenu : Window2
 
     private void RefreshDisplay()
     {
-        removeButton.gameObject.SetActive(param.exisitingBoost != null);
+        removeButton.gameObject.SetActive(param.existingBoost != null);
         var pos = Vector3.zero;
         var gapX = 30f;
 
@@ -75,9 +75,9 @@ public class DefenceSelectBoostMenu : Window2
             pos.x += gapX;
 
             var iconInfo = iconObj.GetComponent<BoostIconFull>();
-            iconInfo.Init(boostDef, param.exisitingBoost != null ? param.exisitingBoost.GetLevelInfo().credits : 0);
+            iconInfo.Init(boostDef, param.existingBoost != null ? param.existingBoost.GetLevelInfo().credits : 0);
 
-            iconInfo.inputElement.inputAction += HandleinputAction1;
+            iconInfo.inputElement.inputAction += HandleBoostIconInputAction;
 
             foreach (var trans in iconObj.GetComponentsInChildren<Transform>(true))
                 trans.gameObject.layer = gameObject.layer;
@@ -87,7 +87,7 @@ public class DefenceSelectBoostMenu : Window2
     }
 
 
-    private void HandleinputAction1(InputElement element, InputElement.InputAction action, IInput input)
+    private void HandleBoostIconInputAction(InputElement element, InputElement.InputAction action, IInput input)
     {
         if (action == InputElement.InputAction.Release)
         {
@@ -103,7 +103,7 @@ public class DefenceSelectBoostMenu : Window2
         var spendCredits = boostDef.GetLevelInfo().credits;
         var creditsRemaining = GameSceneManager.instance.credits.GetRemainingAmount();
 
-        if (param.exisitingBoost != null) creditsRemaining += param.exisitingBoost.GetLevelInfo().credits;
+        if (param.existingBoost != null) creditsRemaining += param.existingBoost.GetLevelInfo().credits;
 
         if (spendCredits <= creditsRemaining)
         {

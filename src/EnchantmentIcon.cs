@@ -61,7 +61,7 @@ public class EnchantmentIcon : MonoBehaviour
                 }
                 WindowManager2.GetInstance(WindowManagerType.CORE).OpenWindowOverlay<MageTowerSelectEnchantmentMenu>(new MageTowerSelectEnchantmentMenuParams()
                     {
-                        exisitingEnchantment = enchantmentDef,
+                        existingEnchantment = enchantmentDef,
                         potentialEnchantmentsList = potentialEnchantmentsList,
                         customCloseFunc = (selectedEnchantmentDef) =>
                         {

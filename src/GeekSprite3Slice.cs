@@ -10,20 +10,20 @@ public class GeekSprite3Slice : MonoBehaviour {
 
 	void OnEnable() {
 		if (middle != null)
-			middle.OnSpriteRegenerated += HandleSpriteRengeration;
+			middle.OnSpriteRegenerated += HandleSpriteRegeneration;
 	}
 
 	void OnDisable() {
 		if (middle != null)
-			middle.OnSpriteRegenerated -= HandleSpriteRengeration;
+			middle.OnSpriteRegenerated -= HandleSpriteRegeneration;
 	}
 
 	void Start() {
-		HandleSpriteRengeration();
+		HandleSpriteRegeneration();
 	}
 
 	// Puts the left end against the middle's left edge and the right end against its right edge.
-	public void HandleSpriteRengeration() {
+	public void HandleSpriteRegeneration() {
 		Vector2 middleMin, middleMax;
 		if (middle == null || !GeekSprite9Slice.MeshExtents(middle, out middleMin, out middleMax))
 			return;

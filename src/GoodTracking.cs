@@ -41,11 +41,11 @@ public class GoodTracking {
 		
 		if(Application.internetReachability != NetworkReachability.NotReachable && GameSettings.instance.definition.goodTrackingEnabled)
 		{
-			io.StartCoroutine(AysncTrack(item));
+			io.StartCoroutine(AsyncTrack(item));
 		}
 	}
 	
-	private static IEnumerator AysncTrack(GoodTrackingItem item)
+	private static IEnumerator AsyncTrack(GoodTrackingItem item)
 	{
 			
 		string url = (item.url == string.Empty ? "http://stats.tracking.example/log.txt" : item.url) +

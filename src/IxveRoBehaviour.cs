@@ -32,7 +32,7 @@ public abstract class IxveRoBehaviour : MonoBehaviour {
 		GameSettings.gameSettingsUpdated -= OnSettingsUpdated;
 	}
 
-	protected virtual void OnGotValidDefintion()
+	protected virtual void OnGotValidDefinition()
 	{
 
 	}
@@ -41,7 +41,7 @@ public abstract class IxveRoBehaviour : MonoBehaviour {
 	{
 		if(!useJSON)
 		{
-			OnGotValidDefintion();
+			OnGotValidDefinition();
 			return;	
 		}
 
@@ -49,7 +49,7 @@ public abstract class IxveRoBehaviour : MonoBehaviour {
 		
 		if(GameSettings.instance.definition.GetIxveroItem(ref this.definition, name))
 		{
-			OnGotValidDefintion();
+			OnGotValidDefinition();
 		}
 	}
 }

@@ -75,11 +75,11 @@ public class Ixvero {
 		
 		if(Application.internetReachability != NetworkReachability.NotReachable && GameSettings.instance.definition.ixveroEnabled)
 		{
-			io.StartCoroutine(AysncTrack(item));
+			io.StartCoroutine(AsyncTrack(item));
 		}
 	}
 	
-	private static IEnumerator AysncTrack(IxveroItem item)
+	private static IEnumerator AsyncTrack(IxveroItem item)
 	{
 		if(item.host == string.Empty)
 		{

@@ -1,9 +1,9 @@
 using UnityEngine;
 
 public class IxveroImpression : IxveRoBehaviour {
-	protected override void OnGotValidDefintion ()
+	protected override void OnGotValidDefinition ()
 	{
-		base.OnGotValidDefintion ();
+		base.OnGotValidDefinition ();
 		Ixvero.Track(definition);
 		Destroy(this);
 	}

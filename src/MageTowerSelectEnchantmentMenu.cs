@@ -45,11 +45,11 @@ public class MageTowerSelectEnchantmentMenu : Window2 {
 	}
 	
 	private void RefreshDisplay() {
-		if(param.exisitingEnchantment == null) {
+		if(param.existingEnchantment == null) {
 			existingEnchantment.SetActive(false);
 		}else {
 			existingEnchantment.SetActive(true);
-			existingEnchantmentIcon.Init(param.exisitingEnchantment, EnchantmentIcon.Mode.INSTANCE);
+			existingEnchantmentIcon.Init(param.existingEnchantment, EnchantmentIcon.Mode.INSTANCE);
 		}
 
 		Vector3 pos = Vector3.zero;

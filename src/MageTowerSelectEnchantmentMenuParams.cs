@@ -7,7 +7,7 @@ using Client.Data.Codex;
 public class MageTowerSelectEnchantmentMenuParams : Window2Params
 {
     public System.Action<EnchantmentDef> customCloseFunc;
-    public EnchantmentDef exisitingEnchantment;
+    public EnchantmentDef existingEnchantment;
     public List<EnchantmentDef> potentialEnchantmentsList = new List<EnchantmentDef>();
     public ItemDef itemDef;
 }

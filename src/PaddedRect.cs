@@ -7,7 +7,7 @@ public class PaddedRect : MonoBehaviour
 
     public float width;
     public float height;
-    private float _innnerWidth;
+    private float _innerWidth;
     private float _innerHeight;
     public float leftAmount;
     public float topAmount;
@@ -119,10 +119,10 @@ public class PaddedRect : MonoBehaviour
         {
             UpdatePosition();
             UpdateHelperPositions();
-            if (!FloatExtensions.Approximately(_innnerWidth, innerWidth) || !FloatExtensions.Approximately(_innerHeight, innerHeight)) 
+            if (!FloatExtensions.Approximately(_innerWidth, innerWidth) || !FloatExtensions.Approximately(_innerHeight, innerHeight)) 
             {
                 _innerHeight = innerHeight;
-                _innnerWidth = innerWidth;
+                _innerWidth = innerWidth;
                 if (OnSizeChanged != null)
                 {
                     OnSizeChanged();

@@ -58,7 +58,7 @@ public class PlaceableIcon : UnityEngine.MonoBehaviour
 				{
 					 customCloseFunc = this.OnCloseOverlay,
 					 potentialPlaceablesList = this.potentialPlaceableList,
-					 exisitingPlaceable = this.placeableDef
+					 existingPlaceable = this.placeableDef
 				});
             }
             else if (mode == PlaceableIcon.Mode.VIEW)

@@ -166,7 +166,7 @@ public class ScaleInterface : MonoBehaviour
 		{
 			lastHeight = height;
 			lastWidth = width;
-			UpdatePropotions(width, height);
+			UpdateProportions(width, height);
 		}
 
 	}
@@ -182,10 +182,10 @@ public class ScaleInterface : MonoBehaviour
 	public void EditorUpdate()
 	{
 		originalDimensions = dimensions;
-		UpdatePropotions(dimensions.width, dimensions.height);
+		UpdateProportions(dimensions.width, dimensions.height);
 	}
 
-	private void UpdatePropotions(int w, int h)
+	private void UpdateProportions(int w, int h)
 	{
 		float origAspectRatio = (float)originalDimensions.width / (float)originalDimensions.height;
 

@@ -11,7 +11,7 @@ public class SessionHandler : StaticScript {
 	public static event Action onNewSession;
 
 	private static string duid = null;
-	public static string GetDeviceIdenitfier()
+	public static string GetDeviceIdentifier()
 	{
 		if(!string.IsNullOrEmpty(duid))
 			return duid;

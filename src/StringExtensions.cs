@@ -45,12 +45,12 @@ public static class StringExtensions
         return target;
     }
 
-    public static string ThousandSeperate(this int target)
+    public static string ThousandSeparate(this int target)
     {
         return string.Format("{0:#,0}", target);
 	}
 
-    public static string ThousandSeperate(this float target)
+    public static string ThousandSeparate(this float target)
     {
         return string.Format("{0:#,0}", target);
     }

@@ -102,6 +102,6 @@ public class TabItem : MonoBehaviour
 		rightSprite.SwapSprite(new GeekSpriteReference("_UISpritesManager", isVertical ? (isEnabled ? "tab_vertical_selected_top" : "tab_vertical_idle_top") : (isEnabled ? "tab_selected_right" : "tab_idle_right")));
 
 		middleSprite.RegenerateMesh();
-		threeSlice.HandleSpriteRengeration();
+		threeSlice.HandleSpriteRegeneration();
 	}
 }

@@ -187,12 +187,12 @@ public class VillageEditorInput : MonoBehaviour {
 			
 			return;
 		} else if(action == InputElement.InputAction.MOVE) {
-			float dragAmmountX = currentDownPos.x - input.GetPosition().x;
-			float dragAmmountY = currentDownPos.y - input.GetPosition().y;
+			float dragAmountX = currentDownPos.x - input.GetPosition().x;
+			float dragAmountY = currentDownPos.y - input.GetPosition().y;
 			
 			if(villageEditorUI.mode == SectionEditorMode.PLACEABLE_MOVING) {
-				itemRootScreenPos.x -= dragAmmountX;
-				itemRootScreenPos.y -= dragAmmountY;
+				itemRootScreenPos.x -= dragAmountX;
+				itemRootScreenPos.y -= dragAmountY;
 				
 				RaycastHit hit;
 	            Ray ray = mainCam.ScreenPointToRay(itemRootScreenPos);

@@ -115,8 +115,8 @@ public class VillageHeadquartersEquipPanel : VillageBuildingPanel {
 			itemObj.Init(item);
 			curY -= gapY;
 			
-			Transform[] trnsforms = clone.GetComponentsInChildren<Transform>(true);
-			foreach (Transform trns in trnsforms) {
+			Transform[] transforms = clone.GetComponentsInChildren<Transform>(true);
+			foreach (Transform trns in transforms) {
 				trns.gameObject.layer = itemContainer.layer;
 			}
 

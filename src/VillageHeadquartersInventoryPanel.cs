@@ -76,8 +76,8 @@ public class VillageHeadquartersInventoryPanel : VillageBuildingPanel {
 			InventoryItemIcon itemIcon = clone.GetComponent<InventoryItemIcon>();
 			itemIcon.Init(item);
 			
-			Transform[] trnsforms = clone.GetComponentsInChildren<Transform>(true);
-			foreach (Transform trns in trnsforms) {
+			Transform[] transforms = clone.GetComponentsInChildren<Transform>(true);
+			foreach (Transform trns in transforms) {
 				trns.gameObject.layer = itemContainer.layer;
 			}
 			

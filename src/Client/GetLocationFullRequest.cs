@@ -4,13 +4,13 @@ namespace Client
 	public class GetLocationFullRequest : FreezerRequest
 	{	
 		private int locationId;
-		private bool isDoAdditionals;
+		private bool isEditMode;
 		private int versionBundle;
 		
-		public GetLocationFullRequest(int locationId, bool isDoAdditionals, int versionBundle)
+		public GetLocationFullRequest(int locationId, bool isEditMode, int versionBundle)
 		{
 			this.locationId = locationId;
-			this.isDoAdditionals = isDoAdditionals;
+			this.isEditMode = isEditMode;
 			this.versionBundle = versionBundle;
 		}
 		
@@ -27,7 +27,7 @@ namespace Client
 			base.Populate (form);
 
 			form.Add("id", locationId.ToString());
-			form.Add("isEd", isDoAdditionals);
+			form.Add("isEd", isEditMode);
 			form.Add("vB", versionBundle);
 		}
 	}

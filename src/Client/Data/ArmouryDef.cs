@@ -244,30 +244,30 @@ namespace Client.Data {
 		// We get new items on all levels, these it the ones which our smith can craft on the next level, without any other requirements  
 		public List<ItemDef> GetNewItemFromCurrentLevel() {
 			List <ItemDef> newItems = new List<ItemDef>();
-			List <ItemInfo> esibleItems = new List<ItemInfo>();
+			List <ItemInfo> possibleItems = new List<ItemInfo>();
 			
 			//Items alredy known
 			foreach (KnownItemDef smithKnowItem in items) {
 				//ItemsInfo
 				ItemInfo item = CodexItems.instance.GetItem(smithKnowItem.id);
-				esibleItems.Add(item);
+				possibleItems.Add(item);
 			}
 			//Armors, easible bye dafualt
-			esibleItems.AddRange(CodexItems.instance.GetItemsByType(ItemInfo.Type.Armour).FindAll(
+			possibleItems.AddRange(CodexItems.instance.GetItemsByType(ItemInfo.Type.Armour).FindAll(
 				delegate(ItemInfo item) {
 					bool knowItem = true;
 					return item.known == knowItem;
 				}
 			));
 			//Weapons, easible bye dafualt
-			esibleItems.AddRange(CodexItems.instance.GetItemsByType(ItemInfo.Type.Weapon).FindAll(
+			possibleItems.AddRange(CodexItems.instance.GetItemsByType(ItemInfo.Type.Weapon).FindAll(
 				delegate(ItemInfo item) {
 					bool knowItem = true;
 					return item.known == knowItem;
 				}
 			));
 			
-			foreach (ItemInfo possibleItem in esibleItems) {
+			foreach (ItemInfo possibleItem in possibleItems) {
 				Requirement reqToForge = possibleItem.craftRequirements.Find(
 					delegate(Requirement obj) {
 							return obj.type == Requirement.Type.BuildingLevel && obj.targetId == Client.Data.Codex.VillageBuildingIDs.ARMOURY;

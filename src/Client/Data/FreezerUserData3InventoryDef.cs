@@ -507,17 +507,17 @@ namespace Client.Data
                 int stackAmount = item.GetInfo().stack;
                 if (stackAmount > 1)
                 {
-                    ItemDef ovflow = newItems.Find(delegate(ItemDef obj) { return obj.itemId == item.itemId; });
-                    if (ovflow != null)
+                    ItemDef overflowStack = newItems.Find(delegate(ItemDef obj) { return obj.itemId == item.itemId; });
+                    if (overflowStack != null)
                     {
-                        while (item.amount > 0 && ovflow.amount < stackAmount)
+                        while (item.amount > 0 && overflowStack.amount < stackAmount)
                         {
                             item.amount--;
-                            ovflow.amount++;
+                            overflowStack.amount++;
                         }
-                        if (ovflow.amount == stackAmount)
+                        if (overflowStack.amount == stackAmount)
                         {
-                            newItems.Remove(ovflow);
+                            newItems.Remove(overflowStack);
                         }
                         if (item.amount == 0)
                         {
