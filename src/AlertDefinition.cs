@@ -48,7 +48,7 @@ public class AlertDefinition : IJSONEntity {
 		}
 		
 		if(!json.Get("count", ref count)){
-			count = (int)GameSettings.instance.definition.defaultAlertMaxCount;
+			count = GameSettings.instance.definition.defaultAlertMaxCount;
 		}
 		
 		JSONWrapper criteriaJSON = new JSONWrapper();

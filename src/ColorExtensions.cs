@@ -14,7 +14,6 @@ public static class ColorExtensions
         var r = Byte.Parse(hex.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);
         var g = Byte.Parse(hex.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
         var b = Byte.Parse(hex.Substring(4, 2), System.Globalization.NumberStyles.HexNumber);
-        Color c = (Color32)new Color32(r, g, b, 255);
-        return c;
+        return new Color32(r, g, b, 255);
     }
 }

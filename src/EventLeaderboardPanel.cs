@@ -144,9 +144,9 @@ public class EventLeaderboardPanel : TabPanel
 		if (cacheList == null) return;
 		count = cacheList.Count;
 		
-		float ySpacing = (float)9;
+		float ySpacing = 9f;
 		float xPos = 0;
-		float yPos = (float)-2;
+		float yPos = -2f;
 
 		RemoveAll();
 
@@ -166,7 +166,7 @@ public class EventLeaderboardPanel : TabPanel
 			lie.Init(lbItem);
 
 			newItem.transform.parent = itemContainer.transform;
-			newItem.transform.localPosition = new Vector3((float)xPos, (float)yPos,0);
+			newItem.transform.localPosition = new Vector3(xPos, yPos,0);
 			newItem.transform.localScale = Vector3.one;
 			yPos -= ySpacing;
 

@@ -115,7 +115,7 @@ public class GuildMemberInfoAdminMenu : Window2
 		attachedItemDef = itemDef.Clone();	
 		attachedUnitDef = null;
 		
-		if (attachedItemDef.itemId == 139)
+		if (attachedItemDef.itemId == ItemIDs.UNIT_IND)
 		{
 			attachedUnitDef = ClientManager.client.userData.village.GetTrainingCamp().GetTroopById((int)attachedItemDef.damage);
 			attachedItemDef = null;
@@ -182,7 +182,7 @@ public class GuildMemberInfoAdminMenu : Window2
 
 	private void Promote()
 	{
-		if (member.rank < 2)
+		if (member.rank < AllianceMemberRankType.LEADER_2)
 		{
 			List<FreezerRequest> reqs = new List<FreezerRequest>();
 			reqs.Add(new UpdateMemberAllianceRequest( member.user, 1 ));
@@ -224,7 +224,7 @@ public class GuildMemberInfoAdminMenu : Window2
 	
 	private void Demote()
 	{
-		if (member.rank > 0)
+		if (member.rank > AllianceMemberRankType.MEMBER)
 		{
 			List<FreezerRequest> reqs = new List<FreezerRequest>();
 			reqs.Add(new UpdateMemberAllianceRequest( member.user, -1 ));
@@ -311,7 +311,7 @@ public class GuildMemberInfoAdminMenu : Window2
 		param = parameters as GuildMemberInfoAdminMenuParams;
 		member = ClientManager.client.userData.alliance.GetMemberByName(param.memberName);	
 	
-		if (!param.isAdmin || member.rank == 3)
+		if (!param.isAdmin || member.rank == AllianceMemberRankType.LEADER)
 		{
 			rankUpButton.gameObject.SetActive(false);
 			rankDownButton.gameObject.SetActive(false);
@@ -357,7 +357,7 @@ public class GuildMemberInfoAdminMenu : Window2
 		memberLabel.text = member.GetRankTitle();
 		memberLabel.Commit();
 
-		if (member.rank == 0)
+		if (member.rank == AllianceMemberRankType.MEMBER)
 		{
 			rankDown9Slice.ChangeToLocked();
 		}
@@ -366,7 +366,7 @@ public class GuildMemberInfoAdminMenu : Window2
 			rankDown9Slice.ChangeToWhite();
 		}
 
-		if (member.rank == 2)
+		if (member.rank == AllianceMemberRankType.LEADER_2)
 		{
 			rankUp9Slice.ChangeToLocked();
 		}

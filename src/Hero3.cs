@@ -1030,9 +1030,7 @@ public class Hero3 : Character
 	}
 	public bool CanUseItem(ItemDef itemDef)
 	{
-		bool canUse = health.isAlive;
-		
-		return canUse;
+		return health.isAlive;
 	}
 	
 	public bool ShouldQueueUseItem()

@@ -337,8 +337,7 @@ public class HexGrid : MonoBehaviour {
 	}
 
 	public bool ContainsHex(Hex hex){
-		bool found = hexes.Contains(hex);
-		return found;
+		return hexes.Contains(hex);
 	}
 
 	public List<Hex> GetHexes(){

@@ -327,9 +327,9 @@ public class InventoryItemIcon : MonoBehaviour
 				if (levelLabel != null && itemDef.damage >= 0) {
 					levelLabel.gameObject.SetActive(true);
 					levelBackground.gameObject.SetActive(true);
-					if (itemDef.itemId == 139) {
+					if (itemDef.itemId == Codex.ItemIDs.UNIT_IND) {
 						levelLabel.text = Client.ClientManager.client.userData.village.GetTrainingCamp().GetTroopById((int)itemDef.damage).displayLevel.ToString();
-					} else if (itemDef.itemId == 138) {
+					} else if (itemDef.itemId == Codex.ItemIDs.UNIT_IND_EXPEDITION) {
 						levelLabel.text = Client.ClientManager.client.userData.missions.FindTroopById((int)itemDef.damage).displayLevel.ToString();
 					} else {
 						levelLabel.text = ((int)itemDef.damage + 1).ToString();

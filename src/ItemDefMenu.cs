@@ -331,10 +331,10 @@ public class ItemDefMenu : Window2 {
         //Common
         if (param.itemDef.IsUnitInd()) {
             UnitIndDef unit = null;
-            if (param.itemDef.itemId == 139) {
+            if (param.itemDef.itemId == ItemIDs.UNIT_IND) {
                 unit = ClientManager.client.userData.village.GetTrainingCamp().GetTroopById((int)param.itemDef.damage);
             }
-            else if (param.itemDef.itemId == 138) {
+            else if (param.itemDef.itemId == ItemIDs.UNIT_IND_EXPEDITION) {
                 unit = ClientManager.client.userData.missions.FindTroopById((int)param.itemDef.damage);
             }
 

@@ -106,7 +106,7 @@ public class MarketPurchaseListItem : MonoBehaviour
                 {
                     if (ClientManager.client.userData.IsInAlliance())
                     {
-                        if (ClientManager.client.userData.alliance.GetMe().rank >= 2)
+                        if (ClientManager.client.userData.alliance.GetMe().rank >= AllianceMemberRankType.LEADER_2)
                         {
                             // spent ok, buy for alliance
                             if (ClientManager.client.userData.alliance.shards >= reqArclite)

@@ -101,7 +101,7 @@ public class VillageBuildingListMenu : Window2 {
             
             script.hintType = param.hintType;
 
-            if(building.id == 6)
+            if(building.id == Client.Data.Codex.VillageBuildingIDs.ARMOURY)
             {
                 if(param.hintType == HintArrow.Type.ARMOURY_CRAFT || param.hintType == HintArrow.Type.ARMOURY_CRAFT_COMMON_CHAINMAIL || ClientManager.client.userData.missions.missionsCompleted.Count == 1)
                     GlobalAssetManager.GetInstance().ShowHintArrow(script.inputElement,

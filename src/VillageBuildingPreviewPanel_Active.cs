@@ -94,18 +94,18 @@ public class VillageBuildingPreviewPanel_Active : VillageBuildingPreviewPanel
 
 		reqLabel.gameObject.SetActive(false);
 
-		if (villageBuildingInfo.id == 0)
+		if (villageBuildingInfo.id == VillageBuildingIDs.HEADQUARTERS)
 		{
 			GlobalAssetManager.GetInstance().ShowHintArrow(placeButton, HintArrow.DELAY + 0.5f, placeButton.transform, HintArrow.Rotation.LEFT, new Vector3(24, -3, 0), new Vector3(-2, 0, 0), Vector3.one);
 		}
-		else if (villageBuildingInfo.id == 6)
+		else if (villageBuildingInfo.id == VillageBuildingIDs.ARMOURY)
 		{
 			GlobalAssetManager.GetInstance().ShowHintArrow(placeButton, HintArrow.DELAY + 0.5f, placeButton.transform, HintArrow.Rotation.LEFT, new Vector3(24, -3, 0), new Vector3(-2, 0, 0), Vector3.one);
 		}
 
 		GameSceneSettings.currentHintType = HintArrow.Type.NONE;
 
-		if (GameSceneSettings.currentHintType == HintArrow.Type.BUILD_ARCHITECT && villageBuildingInfo.id == 4)
+		if (GameSceneSettings.currentHintType == HintArrow.Type.BUILD_ARCHITECT && villageBuildingInfo.id == VillageBuildingIDs.ARCHITECT)
 		{
 			GameSceneSettings.currentHintType = HintArrow.Type.NONE;
 			GlobalAssetManager.GetInstance().HideHintArrow();

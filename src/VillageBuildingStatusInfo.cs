@@ -92,7 +92,7 @@ public class VillageBuildingStatusInfo : MonoBehaviour
 		
 		descriptionLabel.Commit();
 
-		if(!hasShownDaggerFinish && buildingDef.id == 6 && (buildingDef as ArmouryDef).queue.Count > 0)
+		if(!hasShownDaggerFinish && buildingDef.id == VillageBuildingIDs.ARMOURY && (buildingDef as ArmouryDef).queue.Count > 0)
 		{
 			ArmouryQueueItemDef queueDef = (buildingDef as ArmouryDef).queue[0];
 			if(queueDef.type == ArmouryQueueItemDef.Type.Item)

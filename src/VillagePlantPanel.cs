@@ -26,11 +26,11 @@ public class VillagePlantPanel : MonoBehaviour
 		
 		icon.SwapSprite(new GeekSpriteReference("_UISpritesManager", "icon_village_" + villageBuildingInfo.GetIcon()));
 		
-		if (villageBuildingInfo.id == 10) 
+		if (villageBuildingInfo.id == VillageBuildingIDs.ALLIANCE_TOWER) 
 		{
 			icon.gameObject.SetActive(false);
 		}
-		else if (villageBuildingInfo.id == 8)
+		else if (villageBuildingInfo.id == VillageBuildingIDs.MENAGERIE)
 		{
 			icon.gameObject.SetActive(false);
 		}

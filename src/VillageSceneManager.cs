@@ -285,52 +285,52 @@ public class VillageSceneManager : MonoBehaviour
         {
             switch (buildingDef.id)
             {
-			case 0: // HQ
+			case VillageBuildingIDs.HEADQUARTERS: // HQ
 				headquarters.gameObject.SetActive(true);
                 headquarters.Init(buildingDef);
                 headquarters.ApplyDef();
 				break;
-			case 6: // Armoury
+			case VillageBuildingIDs.ARMOURY: // Armoury
 				armoury.gameObject.SetActive(true);
                 armoury.Init(buildingDef);
                 armoury.ApplyDef();
 				break;
-			case 4: // Architect
+			case VillageBuildingIDs.ARCHITECT: // Architect
 				architect.gameObject.SetActive(true);
 				architect.Init(buildingDef);
 				architect.ApplyDef();
 				break;
-			case 1: // Gold Vault
+			case VillageBuildingIDs.GOLD_VAULT: // Gold Vault
 				goldVault.gameObject.SetActive(true);
 				goldVault.Init(buildingDef);
 				goldVault.ApplyDef();
 				break;
-			case 2: // Barracks
+			case VillageBuildingIDs.BARRACKS: // Barracks
 				barracks.gameObject.SetActive(true);
 				barracks.Init(buildingDef);
 				barracks.ApplyDef();
 				break;
-			case 3: // Training camp
+			case VillageBuildingIDs.TRAINING_CAMP: // Training camp
 				trainingCamp.gameObject.SetActive(true);
 				trainingCamp.Init(buildingDef);
 				trainingCamp.ApplyDef();
 				break;
-			case 5: // Storehouse
+			case VillageBuildingIDs.STOREHOUSE: // Storehouse
 				storehouse.gameObject.SetActive(true);
 				storehouse.Init(buildingDef);
 				storehouse.ApplyDef();
 				break;
-			case 7: // Mage towert
+			case VillageBuildingIDs.MAGE_TOWER: // Mage towert
 				mageTower.gameObject.SetActive(true);
 				mageTower.Init(buildingDef);
 				mageTower.ApplyDef();
 				break;
-			case 9: // Laboratory
+			case VillageBuildingIDs.APOTHECARY: // Laboratory
 				laboratory.gameObject.SetActive(true);
 				laboratory.Init(buildingDef);
 				laboratory.ApplyDef();
 				break;
-			case 8: // Menagerie
+			case VillageBuildingIDs.MENAGERIE: // Menagerie
 				menagerie.gameObject.SetActive(true);
 				menagerie.Init(buildingDef);
 				menagerie.ApplyDef();

@@ -81,9 +81,7 @@ namespace Client.Data
         /// <returns>The amount of time in seconds</returns>
         public int GetTimeLeft()
         {
-            var diffSecond = expiryTime.sec - ClientManager.client.serverAdjustedUTC.sec;
-
-            return diffSecond;
+            return expiryTime.sec - ClientManager.client.serverAdjustedUTC.sec;
         }
 
         public ExpeditionDef Clone()

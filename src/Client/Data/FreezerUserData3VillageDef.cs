@@ -184,7 +184,7 @@ namespace Client.Data
 		{
 			TrackingManager.Track("VillageBuildBuilding", villageBuildingInfo.id);
 			TrackingManager.TrackGAEvent("Village", "Build Building", villageBuildingInfo.name);
-			if (villageBuildingInfo.id == 0)
+			if (villageBuildingInfo.id == VillageBuildingIDs.HEADQUARTERS)
 			{
 				TrackingManager.Track("CompleteQuest", "Build Headquarters");
 			}
@@ -277,7 +277,7 @@ namespace Client.Data
 
 		private void OnBuildingCompleted(VillageBuildingDef buildingDef)
 		{
-			if (buildingDef.GetInfo().id == 0)
+			if (buildingDef.GetInfo().id == VillageBuildingIDs.HEADQUARTERS)
 			{
 				CheckBuildingLimits();
 			}
@@ -415,21 +415,21 @@ namespace Client.Data
 		{
 			switch (id)
 			{
-			case 1:
+			case VillageBuildingIDs.GOLD_VAULT:
 				return new GoldVaultDef();
-			case 2:
+			case VillageBuildingIDs.BARRACKS:
 				return new BarracksDef();
-			case 3:
+			case VillageBuildingIDs.TRAINING_CAMP:
 				return new TrainingCampDef();
-			case 6:
+			case VillageBuildingIDs.ARMOURY:
 				return new ArmouryDef();
-			case 7:
+			case VillageBuildingIDs.MAGE_TOWER:
 				return new MageTowerDef();
-			case 4:
+			case VillageBuildingIDs.ARCHITECT:
 				return new ArchitectDef();
-			case 9:
+			case VillageBuildingIDs.APOTHECARY:
 				return new ApothecaryDef();
-			case 10:
+			case VillageBuildingIDs.ALLIANCE_TOWER:
 				return new AllianceTowerDef();
 			default:
 				return new VillageBuildingDef();

@@ -83,7 +83,7 @@ namespace Client.Data
         /// </returns>
         public bool IsResource()
         {
-            return itemId == 100 || itemId == 101 || itemId == 102 || itemId == 103 || itemId == 105 || itemId == 104;
+            return itemId == ItemIDs.GOLD || itemId == ItemIDs.CRYSTAL || itemId == ItemIDs.XP || itemId == ItemIDs.MINE_XP || itemId == ItemIDs.CREDITS || itemId == ItemIDs.MINE_RATING;
         }
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace Client.Data
         /// </returns>
         public bool IsExternalResource()
         {
-            return itemId == 107;
+            return itemId == ItemIDs.ARCLITE_SHARD;
         }
 
         /// <summary>
@@ -232,7 +232,7 @@ namespace Client.Data
         /// </returns>
         public bool IsUnitInd()
         {
-            return itemId == 139 || itemId == 138;
+            return itemId == ItemIDs.UNIT_IND || itemId == ItemIDs.UNIT_IND_EXPEDITION;
         }
 
         /// <summary>

@@ -120,7 +120,7 @@ namespace Client.Data
         {
             get
             {
-                int num = Mathf.FloorToInt((float)ClientManager.client.SecondsUntil(this.dateUpgradeEnd));
+                int num = Mathf.FloorToInt(ClientManager.client.SecondsUntil(this.dateUpgradeEnd));
                 if (num < 0)
                 {
                     num = 0;
@@ -170,7 +170,7 @@ namespace Client.Data
                     if (num2 == 0)
                     {
                         flag = false;
-                        this.lastCollected = ClientManager.client.serverAdjustedUTC.AddSeconds((double)(-(double)this.GetLevelInfo().GetSecondsToFill()));
+                        this.lastCollected = ClientManager.client.serverAdjustedUTC.AddSeconds(-this.GetLevelInfo().GetSecondsToFill());
                     }
                     else if (this.dateLooted != null && this.lastCollected > this.dateLooted)
                     {
@@ -358,7 +358,7 @@ namespace Client.Data
                     date = MongoDate.NowUTC
                 });
                 Debug.Log("---addSec:" + this.GetLevelInfo().GetSecondsToGoldAmount(num));
-                this.lastCollected = collectionDate.AddSeconds((double)(-(double)this.GetLevelInfo().GetSecondsToGoldAmount(num)));
+                this.lastCollected = collectionDate.AddSeconds(-this.GetLevelInfo().GetSecondsToGoldAmount(num));
                 this.IncSyncId();
             }
             return currentGold;

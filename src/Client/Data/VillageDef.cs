@@ -69,7 +69,7 @@ namespace Client.Data
             TrackingManager.Track("VillageBuildBuilding", villageBuildingInfo.id);
             TrackingManager.TrackGAEvent("Village", "Build Building", villageBuildingInfo.name);
 
-			if (villageBuildingInfo.id == 0) {
+			if (villageBuildingInfo.id == VillageBuildingIDs.HEADQUARTERS) {
 				TrackingManager.Track ("CompleteQuest", "Build Headquarters");
 			}
 			TrackingManager.TrackUnity("VillageBuildBuilding", new Dictionary<string, object>()
@@ -159,7 +159,7 @@ namespace Client.Data
         }
 
         private void OnBuildingCompleted(VillageBuildingDef buildingDef){
-            if(buildingDef.GetInfo().id == 0){
+            if(buildingDef.GetInfo().id == VillageBuildingIDs.HEADQUARTERS){
                 CheckBuildingLimits();
             }
         }
@@ -304,14 +304,14 @@ namespace Client.Data
 
         public static VillageBuildingDef CreateDefinition(int id){
             switch(id){
-                case 1: return new GoldVaultDef();
-                case 2: return new BarracksDef();
-                case 3: return new TrainingCampDef();
-                case 6: return new ArmouryDef();
-                case 7: return new MageTowerDef();
-                case 4: return new ArchitectDef();
-                case 9: return new ApothecaryDef();
-                case 10: return new AllianceTowerDef();
+                case VillageBuildingIDs.GOLD_VAULT: return new GoldVaultDef();
+                case VillageBuildingIDs.BARRACKS: return new BarracksDef();
+                case VillageBuildingIDs.TRAINING_CAMP: return new TrainingCampDef();
+                case VillageBuildingIDs.ARMOURY: return new ArmouryDef();
+                case VillageBuildingIDs.MAGE_TOWER: return new MageTowerDef();
+                case VillageBuildingIDs.ARCHITECT: return new ArchitectDef();
+                case VillageBuildingIDs.APOTHECARY: return new ApothecaryDef();
+                case VillageBuildingIDs.ALLIANCE_TOWER: return new AllianceTowerDef();
                 default:
                     return new VillageBuildingDef();
             }

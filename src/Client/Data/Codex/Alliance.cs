@@ -149,7 +149,7 @@ namespace Client.Data.Codex
 		
 		public bool IsAdminRank(int rank)
 		{
-			return (rank >= 2);
+			return (rank >= AllianceMemberRankType.LEADER_2);
 		}
 		public bool IsAdmin(string user)
 		{

@@ -29,8 +29,7 @@ namespace Client.Data.Codex
 
 		public string GetLabel()
 		{
-			string ret = name;
-			return ret;
+			return name;
 		}
 
 		public static string GetIconBackground(int id)

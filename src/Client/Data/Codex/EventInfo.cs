@@ -25,8 +25,7 @@ namespace Client.Data.Codex
 
     public bool IsRunning()
     {
-      bool ret = ClientManager.client.serverAdjustedUTC.sec >= this.startDate.sec && ClientManager.client.serverAdjustedUTC.sec < this.expiryDate.sec;
-      return ret;
+      return ClientManager.client.serverAdjustedUTC.sec >= this.startDate.sec && ClientManager.client.serverAdjustedUTC.sec < this.expiryDate.sec;
     }
 	}
 }

@@ -17,8 +17,7 @@ namespace Client.Data.Codex
         }
 
         public bool HasExpired() {
-            bool expired = ClientManager.client.serverAdjustedUTC.sec > this.expiry.sec;
-            return expired;
+            return ClientManager.client.serverAdjustedUTC.sec > this.expiry.sec;
         }
 
         public int itemId;
