@@ -200,30 +200,30 @@ public class LeaderboardsMenu : Window2
 	private void LoadEntries()
 	{
 		List<LeaderboardEntry> list = null;
-		bool flag = false;
+		bool isCached = false;
 		if (currentType == LeaderboardsTabItem.Type.PLAYERS)
 		{
 			if (currentSubType == SubType.Trophy)
 			{
-				flag = CacheManager.GetTrophyLeaderboardPage(curPage) != null;
+				isCached = CacheManager.GetTrophyLeaderboardPage(curPage) != null;
 			}
 			else if (currentSubType == SubType.ArmyRating)
 			{
-				flag = CacheManager.GetArmyRatingLeaderboardPage(curPage) != null;
+				isCached = CacheManager.GetArmyRatingLeaderboardPage(curPage) != null;
 			}
 		}
 		else if (currentType == LeaderboardsTabItem.Type.GUILD)
 		{
 			if (currentSubType == SubType.Trophy)
 			{
-				flag = CacheManager.GetAllianceLeaderboardPage(curPage) != null;
+				isCached = CacheManager.GetAllianceLeaderboardPage(curPage) != null;
 			}
 			else if (currentSubType == SubType.ArmyRating)
 			{
-				flag = CacheManager.GetAllianceArmyRatingLeaderboardPage(curPage) != null;
+				isCached = CacheManager.GetAllianceArmyRatingLeaderboardPage(curPage) != null;
 			}
 		}
-		if (flag)
+		if (isCached)
 		{
 			DrawEntries();
 			return;
@@ -348,48 +348,48 @@ public class LeaderboardsMenu : Window2
 
 	private void DrawEntries()
 	{
-		List<LeaderboardEntry> list = new List<LeaderboardEntry>();
-		List<LeaderboardEntry> list2 = new List<LeaderboardEntry>();
-		List<AllianceLeaderboardEntry> list3 = new List<AllianceLeaderboardEntry>();
-		List<AllianceLeaderboardEntry> list4 = new List<AllianceLeaderboardEntry>();
-		int num = 0;
+		List<LeaderboardEntry> trophyEntries = new List<LeaderboardEntry>();
+		List<LeaderboardEntry> armyRatingEntries = new List<LeaderboardEntry>();
+		List<AllianceLeaderboardEntry> allianceEntries = new List<AllianceLeaderboardEntry>();
+		List<AllianceLeaderboardEntry> allianceArmyRatingEntries = new List<AllianceLeaderboardEntry>();
+		int entryCount = 0;
 		if (currentType == LeaderboardsTabItem.Type.PLAYERS)
 		{
 			if (currentSubType == SubType.Trophy)
 			{
-				list = CacheManager.GetTrophyLeaderboardPage(curPage);
-				num = list.Count;
+				trophyEntries = CacheManager.GetTrophyLeaderboardPage(curPage);
+				entryCount = trophyEntries.Count;
 			}
 			else if (currentSubType == SubType.ArmyRating)
 			{
-				list2 = CacheManager.GetArmyRatingLeaderboardPage(curPage);
-				num = list2.Count;
+				armyRatingEntries = CacheManager.GetArmyRatingLeaderboardPage(curPage);
+				entryCount = armyRatingEntries.Count;
 			}
 		}
 		else if (currentType == LeaderboardsTabItem.Type.GUILD)
 		{
 			if (currentSubType == SubType.Trophy)
 			{
-				list3 = CacheManager.GetAllianceLeaderboardPage(curPage);
-				num = list3.Count;
+				allianceEntries = CacheManager.GetAllianceLeaderboardPage(curPage);
+				entryCount = allianceEntries.Count;
 			}
 			else if (currentSubType == SubType.ArmyRating)
 			{
-				list4 = CacheManager.GetAllianceArmyRatingLeaderboardPage(curPage);
-				num = list4.Count;
+				allianceArmyRatingEntries = CacheManager.GetAllianceArmyRatingLeaderboardPage(curPage);
+				entryCount = allianceArmyRatingEntries.Count;
 			}
 		}
 		else
 		{
-			num = pvpOrMineEntries.Count;
+			entryCount = pvpOrMineEntries.Count;
 		}
-		float num2 = 9f;
-		float num3 = 0f;
-		float num4 = -2f;
+		float rowSpacing = 9f;
+		float posX = 0f;
+		float posY = -2f;
 		RemoveAll();
 		loadingLabel.gameObject.SetActive(false);
 		itemContainer.layer = GetScrollingLayer();
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < entryCount; i++)
 		{
 			GameObject gameObject = null;
 			if (currentType == LeaderboardsTabItem.Type.PLAYERS)
@@ -397,7 +397,7 @@ public class LeaderboardsMenu : Window2
 				if (currentSubType == SubType.Trophy)
 				{
 					gameObject = UnityEngine.Object.Instantiate(trophyItemPrefab) as GameObject;
-					LeaderboardEntry data = list[i];
+					LeaderboardEntry data = trophyEntries[i];
 					data.rank = curPage * 50 + i;
 					TrophyLeaderboardMenuItem component = gameObject.GetComponent<TrophyLeaderboardMenuItem>();
 					component.Init(data);
@@ -405,7 +405,7 @@ public class LeaderboardsMenu : Window2
 				else if (currentSubType == SubType.ArmyRating)
 				{
 					gameObject = UnityEngine.Object.Instantiate(armyRatingItemPrefab) as GameObject;
-					LeaderboardEntry data2 = list2[i];
+					LeaderboardEntry data2 = armyRatingEntries[i];
 					data2.rank = curPage * 50 + i;
 					ArmyRatingLeaderboardMenuItem component2 = gameObject.GetComponent<ArmyRatingLeaderboardMenuItem>();
 					component2.Init(data2);
@@ -416,7 +416,7 @@ public class LeaderboardsMenu : Window2
 				if (currentSubType == SubType.Trophy)
 				{
 					gameObject = UnityEngine.Object.Instantiate(allianceItemPrefab) as GameObject;
-					AllianceLeaderboardEntry data3 = list3[i];
+					AllianceLeaderboardEntry data3 = allianceEntries[i];
 					data3.rank = curPage * 50 + i;
 					AllianceLeaderboardMenuItem component3 = gameObject.GetComponent<AllianceLeaderboardMenuItem>();
 					component3.Init(data3);
@@ -424,7 +424,7 @@ public class LeaderboardsMenu : Window2
 				else if (currentSubType == SubType.ArmyRating)
 				{
 					gameObject = UnityEngine.Object.Instantiate(allianceArmyRatingItemPrefab) as GameObject;
-					AllianceLeaderboardEntry data4 = list4[i];
+					AllianceLeaderboardEntry data4 = allianceArmyRatingEntries[i];
 					data4.rank = curPage * 50 + i;
 					AllianceArmyRatingLeaderboardMenuItem component4 = gameObject.GetComponent<AllianceArmyRatingLeaderboardMenuItem>();
 					component4.Init(data4);
@@ -446,9 +446,9 @@ public class LeaderboardsMenu : Window2
 				}
 			}
 			gameObject.transform.parent = itemContainer.transform;
-			gameObject.transform.localPosition = new Vector3(num3, num4, 0f);
+			gameObject.transform.localPosition = new Vector3(posX, posY, 0f);
 			gameObject.transform.localScale = Vector3.one;
-			num4 -= num2;
+			posY -= rowSpacing;
 			Transform[] componentsInChildren = gameObject.GetComponentsInChildren<Transform>(true);
 			foreach (Transform transform in componentsInChildren)
 			{
@@ -456,11 +456,11 @@ public class LeaderboardsMenu : Window2
 			}
 			leaderboardItemList.Add(gameObject);
 		}
-		scrollArea.PostPopulateY(num4);
+		scrollArea.PostPopulateY(posY);
 		pageLabel.text = "Page " + (curPage + 1);
 		pageLabel.Commit();
 		prevButton.gameObject.SetActive(curPage > 0);
-		nextButton.gameObject.SetActive(num == 50);
+		nextButton.gameObject.SetActive(entryCount == 50);
 	}
 
 	protected override IEnumerator ProcessOpen(Window2Params parameters)
