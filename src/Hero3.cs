@@ -1088,7 +1088,7 @@ public class Hero3 : Character
 		GameObject go;
 		float d, d2;
 		HexVector hex;
-		List<HexVector> explosionHexes, neighbourhoodHexes, nnieghbourhoodHexes, nnneghbourhoodHexes;
+		List<HexVector> explosionHexes, neighbourhoodHexes, secondRingHexes, thirdRingHexes;
 		List<Attackable> affectedAttackables;
 		Hex hex2;
 		List<Attacker> attackers;
@@ -1134,18 +1134,18 @@ public class Hero3 : Character
 				
 				if(specialAttackBonus.amount2 > 5)
 				{
-					foreach(HexVector nieghbour in neighbourhoodHexes)
+					foreach(HexVector firstRingHex in neighbourhoodHexes)
 					{
-						nnieghbourhoodHexes = nieghbour.GetNeighbouringHexes();
+						secondRingHexes = firstRingHex.GetNeighbouringHexes();
 						
-						foreach(HexVector nnieghbour in nnieghbourhoodHexes)
+						foreach(HexVector secondRingHex in secondRingHexes)
 						{
-							nnneghbourhoodHexes = nnieghbour.GetNeighbouringHexes();
-							foreach(HexVector nnnieghbour in nnneghbourhoodHexes)
+							thirdRingHexes = secondRingHex.GetNeighbouringHexes();
+							foreach(HexVector thirdRingHex in thirdRingHexes)
 							{
-								if(explosionHexes.FindAll(obj => obj == nnnieghbour).Count == 0)
+								if(explosionHexes.FindAll(obj => obj == thirdRingHex).Count == 0)
 								{
-									explosionHexes.Add(nnnieghbour);
+									explosionHexes.Add(thirdRingHex);
 								}
 							}
 						}

@@ -244,7 +244,7 @@ public class VillageSceneManager : MonoBehaviour
 		VillageBuildingDef hq = ClientManager.client.userData.village.GetHeadquarters();
 		ArmouryDef armouryDef = ClientManager.client.userData.village.GetArmoury();
 		bool isHQVisible = headquarters.gameObject.activeSelf;
-		bool isArmoVisible = armoury.gameObject.activeSelf;
+		bool isArmouryVisible = armoury.gameObject.activeSelf;
 		
 		RefreshBuildings();
 		
@@ -252,7 +252,7 @@ public class VillageSceneManager : MonoBehaviour
 		{
 			StartCoroutine(ShowV2Dialogue());
 		}
-		else if(armouryDef != null && !isArmoVisible)
+		else if(armouryDef != null && !isArmouryVisible)
 		{
 			HintBack();
 		}

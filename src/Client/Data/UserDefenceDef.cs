@@ -159,28 +159,28 @@ namespace Client.Data
 
         public void ProcessGold()
         {
-            int num = 0;
-            bool flag = true;
-            while (flag)
+            int totalCollected = 0;
+            bool keepCollecting = true;
+            while (keepCollecting)
             {
                 if (this.IsFull())
                 {
-                    int num2 = this.CollectGold(this.GetCompletionDate());
-                    num += num2;
-                    if (num2 == 0)
+                    int collected = this.CollectGold(this.GetCompletionDate());
+                    totalCollected += collected;
+                    if (collected == 0)
                     {
-                        flag = false;
+                        keepCollecting = false;
                         this.lastCollected = ClientManager.client.serverAdjustedUTC.AddSeconds(-this.GetLevelInfo().GetSecondsToFill());
                     }
                     else if (this.dateLooted != null && this.lastCollected > this.dateLooted)
                     {
-                        flag = false;
+                        keepCollecting = false;
                         this.lastCollected = ClientManager.client.serverAdjustedUTC;
                     }
                 }
                 else
                 {
-                    flag = false;
+                    keepCollecting = false;
                 }
             }
         }
