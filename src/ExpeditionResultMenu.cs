@@ -281,7 +281,7 @@ public class ExpeditionResultMenu : Window2
 		foreach(ItemDef item in bonusItemList)
 		{
 			ItemDef bonusItem = item;
-			WindowManager2.GetInstance().OpenWindowOverlay<ExpeditionBonusItemMenu>(new ExpeditionBonusItemMenuParams() { itemDef = item, onSell = () => { if (bonusItem.amount <= 1) bonusItemList.Remove(bonusItem); RefreshItems(); } });
+			WindowManager2.GetInstance().OpenWindowOverlay<ExpeditionBonusItemMenu>(new ExpeditionBonusItemMenuParams() { itemDef = item, onSell = () => OnSellBonusItem(bonusItem) });
 		}
 
 		if(bonusItemList.Count == 0)
@@ -300,9 +300,9 @@ public class ExpeditionResultMenu : Window2
         yield break;
     }
 
-	private void OnSellBonusItem()
+	private void OnSellBonusItem(ItemDef item)
 	{
-		bonusItemList.Clear();
+		if (item.amount <= 1) bonusItemList.Remove(item);
 
 		RefreshItems();
 	}
