@@ -55,7 +55,7 @@ public class AttackReportAttackerMenu : Window2
 
 		percentLabel.text = param.attackLog.percentageDestroyed + "%";
 		percentLabel.Commit();
-		xpLabel.text = "+" + param.attackLog + " XP";
+		xpLabel.text = "+" + param.attackLog.attackerResult.xp + " XP";
 		xpLabel.Commit();
 		
 		OnOpenComplete();

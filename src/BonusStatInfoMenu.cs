@@ -16,7 +16,7 @@ public class BonusStatInfoMenu : Window2
 	public tk2dTextMesh bodyLabel;
 	public InputElement closeButton;
 
-	private GenericStatInfoMenuParams param;
+	private BonusStatInfoMenuParams param;
 
 	protected override void Enable() 
 	{
@@ -45,9 +45,9 @@ public class BonusStatInfoMenu : Window2
 
 	protected override IEnumerator ProcessOpen(Window2Params parameters)
 	{
-		param = parameters as GenericStatInfoMenuParams;
+		param = parameters as BonusStatInfoMenuParams;
 
-		Codex.LexiconGenericStat lex = Codex.CodexLexicon.instance.GetGenericStat(param.stat.type);
+		Codex.LexiconBonus lex = Codex.CodexLexicon.instance.GetBonus(param.bonus.type);
 		if (lex != null)
 		{
 			titleLabel.text = lex.name.ToUpper();

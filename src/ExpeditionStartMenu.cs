@@ -54,17 +54,6 @@ public class ExpeditionStartMenu : Window2 {
 			}
 		}
 
-		foreach (ItemDef itemDef in loadoutItemList) {
-			if (itemDef != null) {
-				expedition.sentItems.Add(itemDef);
-				if (itemDef.GetInfo().stack > 1) {
-					ClientManager.client.userData.inventory.RemoveAmountOfItem(itemDef.itemId, 1);
-				} else {
-					ClientManager.client.userData.inventory.RemoveItemByInventoryId(itemDef.inventoryId);
-				}
-			}
-		}
-
 		if (expedition.indTroops.Count > 0 && ClientManager.client.userData.missions.GetActiveExpeditionById(param.expeditionInfo.id) == null) {
 			expedition.id = param.expeditionInfo.id;
 			expedition.startTime = ClientManager.client.serverAdjustedUTC;
@@ -72,6 +61,17 @@ public class ExpeditionStartMenu : Window2 {
 
 			foreach (UnitIndDef unitDef in expedition.indTroops) {
 				ClientManager.client.userData.village.GetTrainingCamp().RemoveTroop(unitDef);
+			}
+
+			foreach (ItemDef itemDef in loadoutItemList) {
+				if (itemDef != null) {
+					expedition.sentItems.Add(itemDef);
+					if (itemDef.GetInfo().stack > 1) {
+						ClientManager.client.userData.inventory.RemoveAmountOfItem(itemDef.itemId, 1);
+					} else {
+						ClientManager.client.userData.inventory.RemoveItemByInventoryId(itemDef.inventoryId);
+					}
+				}
 			}
 
 			ClientManager.client.userData.missions.StartExpedition(expedition);

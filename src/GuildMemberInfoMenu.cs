@@ -65,7 +65,7 @@ public class GuildMemberInfoMenu : Window2 {
 
 	private void DoKickFromGuild() {
 		var reqList = new System.Collections.Generic.List<Client.FreezerRequest>();
-		reqList.Add(new Client.LeaveAllianceRequest());
+		reqList.Add(new Client.KickUserAllianceRequest(param.allianceMember.user));
 
 		WindowManager2.GetInstance().OpenWindowOverlay<TinyMessageMenu>(new TinyMessageMenuParams() {
 			message = "Creating Guild",

@@ -705,6 +705,9 @@ public class Hero3 : Character
 	{
 		startHealth = level.health;
 		armour = 0;
+		critChance = 0;
+		stunBonusChance = 0;
+		stunBonusLength = 0;
 
 		baseAttackSpeed = 1f;
 	    

@@ -325,9 +325,10 @@ public class LoadoutMenu : Window2
 		else if (action == ItemDefMenu.Action.CARRY)
 		{
 			// See if we're exceeding max capacity for this item
-			int amountInLoadout = loadoutTroopIdList.FindAll(delegate(int obj) {  return obj == itemDef.itemId;}).Count;
+			UnitInfo.Type unitType = ClientManager.client.userData.village.GetTrainingCamp().GetTroopById((int)itemDef.damage).type;
+			int amountInLoadout = loadoutTroopIdList.FindAll(delegate(int obj) {  return obj >= 0 && ClientManager.client.userData.village.GetTrainingCamp().GetTroopById(obj).type == unitType;}).Count;
 
-			UnitInfo info = CodexUnits.instance.Get(UnitInfo.GetUnitByItemId(itemDef.itemId));
+			UnitInfo info = CodexUnits.instance.Get(unitType);
 			if (info.limitPerAttack > 0 && amountInLoadout >= info.limitPerAttack)
 			{
 				string pluralS = info.limitPerAttack > 1 ? "s" : string.Empty;

@@ -154,12 +154,12 @@ public class MapUserDefenceInfoMenu : Window2 {
 				placeables.Add(new PlaceableDef { type = pDef.type, amount = 1, level = pDef.level, isShowLevel = true });
 			} else {
 				placeableDef.amount++;
-				if (pDef.level > placeableDef.level) {
-					placeableDef.level = pDef.level;
-				}
-				
 				if (pDef.level != placeableDef.level && pDef.type != PlaceableInfo.Type.GateDevice) {
 					placeableDef.isShowLevel = false;
+				}
+				
+				if (pDef.level > placeableDef.level) {
+					placeableDef.level = pDef.level;
 				}
 			}
 		}

@@ -282,12 +282,12 @@ public class MyDefenceInfoMenu : Window2 {
             } else {
                 placeableInfo.amount++;
 
-                if (placeable.level > placeableInfo.level) {
-                    placeableInfo.level = placeable.level;
-                }
-
                 if (placeable.level != placeableInfo.level && placeable.type != PlaceableInfo.Type.GateDevice) {
                     placeableInfo.isShowLevel = false;
+                }
+
+                if (placeable.level > placeableInfo.level) {
+                    placeableInfo.level = placeable.level;
                 }
             }
         }

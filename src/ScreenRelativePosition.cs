@@ -5,7 +5,7 @@ public class ScreenRelativePosition : MonoBehaviour {
     public Vector3 screenPosition = new Vector3();
 
     public void Start() {
-        ScreenRelativeCamera.RepositionNow(this);
+        if (Application.isPlaying) ScreenRelativeCamera.RepositionNow(this);
     }
 
     public enum Anchor {

@@ -164,7 +164,6 @@ public class TrackingManager : StaticScript {
 		}
 		
 		foreach(TrackingQueuePvPReport trackingEvent in list){
-			Track("PvPReport3", trackingEvent.attackerLevel, trackingEvent.defenderLevel, trackingEvent.isVictory ? "win" : "lose", trackingEvent.isAbandoned ? "abandon" : string.Empty);
 			IxveroItem item = new IxveroItem();
 			if (GameSettings.instance.definition.GetIxveroItem(ref item, "PvPReport3"))
 			{

@@ -31,6 +31,7 @@ public class UnitAddMenu : MonoBehaviour
 			iconGO.transform.parent = transform;
 			iconGO.transform.localPosition = pos;
 			iconGO.transform.localScale = Vector3.one;
+			icon.Init(new UnitDef() { type = obj.type, level = obj.level }, 1);
 			
 			icon.inputElement.inputAction += HandleinputAction;
 			

@@ -59,40 +59,26 @@ public class VillageBarracksUpgradeUnitListItem : MonoBehaviour
 			return;
 		}
 		
-		if (ClientManager.client.userData.village.GetTrainingCamp().GetTotalTroops() + ClientManager.client.userData.village.GetBarracks().GetTotalRecruitingUnits() < (ClientManager.client.userData.village.GetTrainingCamp().GetLevelInfo() as TrainingCampLevel).capacity)
+		if (Requirement.HasRequirements(ClientManager.client.userData, unitStateDef.GetLevelInfo().requirements))
 		{
-			if (Requirement.HasRequirements(ClientManager.client.userData, unitStateDef.GetLevelInfo().requirements))
+			
+			int goldCost = unitStateDef.GetNextLevelInfo().costs.Find(delegate(Cost obj){ return obj.type == Cost.Type.Gold; }).amount;
+			
+			if (ClientManager.client.userData.resources.gold.CanSpend(goldCost))
 			{
-				
-				int goldCost = unitStateDef.GetNextLevelInfo().costs.Find(delegate(Cost obj){ return obj.type == Cost.Type.Gold; }).amount;
-				
-				if (ClientManager.client.userData.resources.gold.CanSpend(goldCost))
-				{
-					ClientManager.client.userData.village.GetBarracks().UpgradeUnit(unitStateDef);
-				}
-				else
-				{
-					int diffGold = goldCost - ClientManager.client.userData.resources.gold.GetAmount();
-
-					WindowManager2.GetInstance(WindowManagerType.CORE).OpenWindowOverlay<NotEnoughGoldMenu>(new NotEnoughGoldMenuParams()
-						{
-							goldNeeded = diffGold,
-							goldMessage = "recruit a " + info.name,
-							confirmFunc = delegate() {
-								UpgradeUnit ();
-							}
-						}
-					);
-				}
+				ClientManager.client.userData.village.GetBarracks().UpgradeUnit(unitStateDef);
 			}
 			else
 			{
-				WindowManager2.GetInstance(WindowManagerType.CORE).OpenWindowOverlay<AlertMenu>(new AlertMenuParams()
+				int diffGold = goldCost - ClientManager.client.userData.resources.gold.GetAmount();
+
+				WindowManager2.GetInstance(WindowManagerType.CORE).OpenWindowOverlay<NotEnoughGoldMenu>(new NotEnoughGoldMenuParams()
 					{
-						title = "NOT YET!",
-						message = "You need a " + unitStateDef.GetLevelInfo().requirements[0].GetText() + " to recruit a " + info.name,
-						but1Text = "OK",
-						but1Colour = Color.white,
+						goldNeeded = diffGold,
+						goldMessage = "recruit a " + info.name,
+						confirmFunc = delegate() {
+							UpgradeUnit ();
+						}
 					}
 				);
 			}
@@ -101,10 +87,10 @@ public class VillageBarracksUpgradeUnitListItem : MonoBehaviour
 		{
 			WindowManager2.GetInstance(WindowManagerType.CORE).OpenWindowOverlay<AlertMenu>(new AlertMenuParams()
 				{
-					title = "FULL!",
-						message = "You can't recruit any more troops because your Camp is full!",
-						but1Text = "OK",
-						but1Colour = Color.white,
+					title = "NOT YET!",
+					message = "You need a " + unitStateDef.GetLevelInfo().requirements[0].GetText() + " to recruit a " + info.name,
+					but1Text = "OK",
+					but1Colour = Color.white,
 				}
 			);
 		}

@@ -112,7 +112,7 @@ public class VillageBuildingListMenu : Window2 {
                                                                    Vector3.one,
                                                                    Vector3.one);
             }
-            else if(param.hintType == HintArrow.Type.UPGRADE_HEADQUARTERS)
+            else if(param.hintType == HintArrow.Type.UPGRADE_HEADQUARTERS && building.id == Client.Data.Codex.VillageBuildingIDs.HEADQUARTERS)
             {
                 GlobalAssetManager.GetInstance().ShowHintArrow(script.inputElement,
                                                                    0.2f,

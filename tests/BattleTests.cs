@@ -7,7 +7,7 @@ using Xunit;
 // Battles: the intro mine a new guest wins from the Map, the location fights, and the rules they rest on.
 public class BattleTests {
 	// A returning level-3 player who owns mine "a", with a barracks and camp holding two troops, and items.
-	static GameServer Warrior(string items, bool camp = true, int notifiedLevel = 3) {
+	static GameServer Warrior(string items, bool camp = true, int notifiedLevel = 3, string troops = "{uT:'Soldier',id:1,n:'Bob',l:0},{uT:'Archer',id:2,n:'Ann',l:0}") {
 		int port = GameServer.FreePort();
 		var server = new GameServer(port).Start();
 		var user = new User { username = "warrior", password = "secret", gold = 100, crystal = 5, xp = 300 };
@@ -15,7 +15,7 @@ public class BattleTests {
 		foreach (var b in camp ? new[] { "VillageBuildingDef:0", "BarracksDef:2", "TrainingCampDef:3" } : new[] { "VillageBuildingDef:0" }) {
 			int id = int.Parse(b.Split(':')[1]), level = id == 0 ? 1 : 0;
 			village.Add(JObject.Parse("{__type:'Freezer\\\\data\\\\village\\\\" + b.Split(':')[0] + "',id:" + id + ",l:" + level + ",lNL:" + level + ",status:{type:'Idle'}" +
-				(id == 3 ? ",heldIndTroops:[{uT:'Soldier',id:1,n:'Bob',l:0},{uT:'Archer',id:2,n:'Ann',l:0}]}" : "}")));
+				(id == 3 ? ",heldIndTroops:[" + troops + "]}" : "}")));
 		}
 		user.parts["vi"] = new JObject { ["b"] = village };
 		user.parts["pr"] = JObject.Parse("{h:{helmetId:-1,torsoId:-1,armsId:-1,handsId:-1,legsId:-1,weaponId:0},lXP:" + notifiedLevel + ",lHQ:1,tES:1,lRN:99}");
@@ -86,6 +86,19 @@ public class BattleTests {
 			var inventory = (JArray)user.parts["in"]["i"];
 			Assert.DoesNotContain(inventory, i => (int)i["it"] == 650);
 			Assert.Contains(inventory, i => (int)i["it"] == 600);
+			Assert.DoesNotContain("! Exception", output);
+		}
+	}
+
+	// A Champion goes once per attack: the second is refused.
+	[Fact]
+	public void TheLoadoutTakesNoMoreOfAKindThanItsLimitPerAttack() {
+		using (var server = Warrior("", troops: "{uT:'Champion',id:1,n:'Bob',l:0},{uT:'Champion',id:2,n:'Ann',l:0}"))
+		using (var run = ToLoadout(server)) {
+			run.WaitFor("window LoadoutMenu");
+			string output = run.Finish("tap unitSlots/Container/itemPrefab(Clone)/inputElement#1", "wait 1", "tap itemContainer/itemPrefab(Clone)/assignButton#1", "wait 1",
+				"tap unitSlots/Container/itemPrefab(Clone)/inputElement#2", "wait 1", "tap itemContainer/itemPrefab(Clone)/assignButton#1", "wait 1", "show");
+			Assert.Contains("bodyLabel: You can only bring 1 Champion per attack.", Show(output));
 			Assert.DoesNotContain("! Exception", output);
 		}
 	}

@@ -65,11 +65,13 @@ public class MapDefTests {
 	}
 
 	// Sync: a mine the server holds newer (another device levelled it up) comes back as i_uD3_d and
-	// replaces the client's; the client's next change goes out as o_uD3_de on top of it.
+	// replaces the client's; the client's next change goes out as o_uD3_de on top of it. Its two walls
+	// differ in level, so its info shows no level for them.
 	[Fact]
 	public void AMineNewerOnTheServerComesBackAndTheNextChangeGoesOnTop() {
 		using (var server = NewServer()) {
 			var user = Player(server, "twin");
+			((JArray)user.defences["a"]["d"]["p"]).Add(JObject.Parse(@"{""__type"":""Freezer\\data\\defence\\PlaceableDef"",""t"":""LogWall"",""l"":1}"));
 			using (var run = LogIn(server, "twin")) {
 				run.Do("show logged-in").WaitFor("> show logged-in");
 				var mine = user.defences["a"];
@@ -78,6 +80,8 @@ public class MapDefTests {
 				string output = run.Finish("wait 31", "tap regionA/inputElement", "wait 2", "tap button1",
 					"tap myDefenceIconPrefab(Clone)/inputElement", "tap collectButton", "tap myDefenceIconPrefab(Clone)/inputElement", "tap levelButton", "show info", "wait 31");
 				Assert.Contains("titleLabel: MERILAS MINE\n  levelLabel: 3", Last(output, "show info"));
+				Assert.Contains("placeableSlots/Container/itemPrefab(Clone)/amountLabel: 2", Last(output, "show info"));
+				Assert.DoesNotContain("placeableSlots/Container/itemPrefab(Clone)/levelLabel", Last(output, "show info"));
 				Assert.DoesNotContain("! Exception", output);
 			}
 			// The collect changed the level 3 mine (sync id 3) and brought its 400 Gold.
@@ -109,7 +113,7 @@ public class MapDefTests {
 		}
 	}
 
-	// A Mini Quest needs a troop; sent with a troop and a potion and finished now for crystal, it
+	// A Mini Quest needs a troop (the potion attached stays until it goes); sent with a troop and a potion and finished now for crystal, it
 	// comes back through the interval (game.completeExpeditions) with loot and a bonus item, and the
 	// troop returns to the Camp; sent without the potion the troop is ambushed.
 	[Fact]
@@ -118,9 +122,9 @@ public class MapDefTests {
 			var user = Player(server, "explorer");
 			using (var run = LogIn(server, "explorer")) {
 				string output = run.Finish("tap regionA/inputElement", "wait 2", "tap button1",
-					"tap expeditionIconPrefab(Clone)/inputElement", "tap startButton", "show no-troop", "tap button1",
-					"tap unitSlots/Container/itemPrefab(Clone)/inputElement", "tap assignButton",
+					"tap expeditionIconPrefab(Clone)/inputElement",
 					"tap itemSlots/Container/itemPrefab(Clone)/inputElement", "show items", "tap itemListPanel/itemContainer/itemPrefab(Clone)/inputElement",
+					"tap startButton", "show no-troop", "tap button1", "tap unitSlots/Container/itemPrefab(Clone)/inputElement", "tap assignButton",
 					"tap startButton", "show started", "tap startButton", "tap button2", "wait 2", "tap expeditionIconPrefab(Clone)/inputElement", "show result",
 					"tap okButton", "tap okButton", "wait 31", "show collected",
 					"tap expeditionIconPrefab(Clone)/inputElement", "tap unitSlots/Container/itemPrefab(Clone)/inputElement", "tap assignButton",

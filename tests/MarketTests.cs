@@ -8,9 +8,10 @@ using Xunit;
 // The market, store purchases and gift codes, and the daily rewards and promotions, played by an existing
 // player who logs in; the server stand-in runs in the test, so the test can see what it keeps.
 public class MarketTests {
-	static GameServer Server(out User user, int gold, int crystal, int xp = 0, int caps = 0) {
+	static GameServer Server(out User user, int gold, int crystal, int xp = 0, int caps = 0, bool unitCost = false) {
 		int port = GameServer.FreePort();
 		var server = new GameServer(port).Start();
+		if (unitCost) ((JArray)server.codex["cMa"]["items"][0]["c"]).Add(JObject.Parse("{t:'Unit',tt:'Soldier',a:1}"));
 		user = new User { username = "merchant", password = "pw", email = "m@example.com" };
 		GameServer.TakeFullData(user, JObject.Parse(@"{'profile':{'sId':1},'inventory':{'sId':1,'i':[" + string.Join(",", System.Linq.Enumerable.Range(0, caps).Select(i => "{'in':" + i + ",'it':300,'a':1}")) + @"]},'missions':{'sId':1,'mC':[2,3],'aM':[]},
 			'village':{'sId':1,'b':[{'__type':'Freezer\\data\\village\\VillageBuildingDef','id':0,'l':0,'lNL':0,'status':{'type':'Idle'}},
@@ -34,7 +35,7 @@ public class MarketTests {
 	[Fact]
 	public void APlayerBuysWithGoldRedeemsGiftCodesAndOpensTheMarketFromTopInfo() {
 		User user;
-		using (var server = Server(out user, 100, 12))
+		using (var server = Server(out user, 100, 12, unitCost: true))
 		using (var run = LogIn(server)) {
 			string output = run.Finish("tap merchantsButton", "tap itemPrefab(Clone)/purchaseButton/inputElement#1", "show", "wait 2",
 				"tap gearTab/inputElement", "tap itemPrefab(Clone)/purchaseButton/inputElement#1", "show", "wait 2",
@@ -51,6 +52,8 @@ public class MarketTests {
 			Assert.Equal(95, user.gold);
 			Assert.Contains("\"it\":650", user.parts["in"].ToString(Newtonsoft.Json.Formatting.None));
 			Assert.Contains("\"it\":301", user.parts["in"].ToString(Newtonsoft.Json.Formatting.None));
+			// the potion's price held a Soldier too, who left the camp
+			Assert.Empty(user.parts["vi"]["b"].Single(b => (int)b["id"] == 3)["heldIndTroops"]);
 		}
 	}
 

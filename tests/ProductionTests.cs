@@ -167,17 +167,20 @@ public class ProductionTests {
 	}
 
 	[Fact]
-	public void RecruitsQueueOneAfterAnotherUpToTheCampsCapacity() {
+	public void RecruitsQueueOneAfterAnotherUpToTheCampsCapacityAndAFullCampTakesAnUpgrade() {
 		using (var server = Keeper())
 		using (var run = Open(server, "barracks")) {
 			string output = run.Finish("tap recruitTab/inputElement", "tap recruitButton/inputElement#1", "tap recruitButton/inputElement#1", "tap recruitButton/inputElement#1",
-				"tap recruitButton/inputElement#2", "tap recruitButton/inputElement#2", "tap recruitButton/inputElement#1", "show", "tap button1", "wait 8", "show", "wait 25", "show");
-			Assert.Contains("titleLabel: CAMP FULL!", Show(output, 3));
-			Assert.Contains("descriptionLabel: RECRUITING TROOPS", Show(output, 3));
-			Assert.DoesNotContain("campLabel: 0/5 troops", Show(output, 2));
-			Assert.DoesNotContain("campLabel: 5/5 troops", Show(output, 2));
-			Assert.Contains("campLabel: 5/5 troops", Show(output));
-			Assert.DoesNotContain("RECRUITING", Show(output));
+				"tap recruitButton/inputElement#2", "tap recruitButton/inputElement#2", "tap recruitButton/inputElement#1", "show", "tap button1", "wait 8", "show", "wait 25", "show",
+				"tap upgradeTab/inputElement", "tap upgradeUnitButton/inputElement#1", "show");
+			Assert.Contains("titleLabel: CAMP FULL!", Show(output, 4));
+			Assert.Contains("descriptionLabel: RECRUITING TROOPS", Show(output, 4));
+			Assert.DoesNotContain("campLabel: 0/5 troops", Show(output, 3));
+			Assert.DoesNotContain("campLabel: 5/5 troops", Show(output, 3));
+			Assert.Contains("campLabel: 5/5 troops", Show(output, 2));
+			Assert.DoesNotContain("RECRUITING", Show(output, 2));
+			// A full camp takes an upgrade, which adds no troop.
+			Assert.Contains("descriptionLabel: UPGRADING SOLDIER TO LEVEL 2", Show(output));
 			Clean(output);
 		}
 	}

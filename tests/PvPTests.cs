@@ -79,20 +79,28 @@ public class PvPTests {
 		}
 	}
 
-	// The defender's wall and tower stand at the mine's entry, where the defence editor drops them: the hero meets them in its entry walk.
+	// The defender's walls and tower stand at the mine's entry, where the defence editor drops them: the hero meets them in its entry walk.
+	// The scouted walls differ in level, so the info shows no level for them; the finished attack is tracked once.
 	[Fact]
 	public void AnAttackOnADefenceAtTheEntryIsFoughtAndWon() {
 		using (var server = NewServer()) {
 			Player(server, "alice");
 			var bob = Player(server, "bob");
 			bob.defences["a"]["d"]["p"] = JArray.Parse(@"[{""__type"":""Freezer\\data\\defence\\PlaceableDef"",""t"":""LogWall"",""l"":0,""p"":{""x"":-2,""y"":-1,""z"":3}},
+				{""__type"":""Freezer\\data\\defence\\PlaceableDef"",""t"":""LogWall"",""l"":1,""p"":{""x"":-3,""y"":0,""z"":3}},
 				{""__type"":""Freezer\\data\\defence\\ForestTowerPlaceableDef"",""t"":""ForestTower"",""l"":0,""p"":{""x"":-1,""y"":-2,""z"":3}}]");
+			((JArray)server.settings["tracking"]).Add(JObject.Parse("{name:'PvPReport3',campaignID:7,interactionID:40}"));
+			server.codex["cDe"]["placeables"].First(p => (string)p["t"] == "LogWall")["sIP"] = true;
 			using (var run = LogIn(server, "alice")) {
 				string output = run.Finish("tap okButton", "tap okButton", "tap regionA/inputElement", "wait 3", "tap button1",
-					"tap playerDefenceIconPrefab(Clone)/inputElement", "wait 1", "tap attackButton", "wait 15", "tap GoldMine", "wait 120", "show");
+					"tap playerDefenceIconPrefab(Clone)/inputElement", "wait 1", "show info", "tap attackButton", "wait 15", "tap GoldMine", "wait 120", "show");
+				string info = Last(output, "show info");
+				Assert.Contains("placeableSlots/Container/itemPrefab(Clone)/amountLabel: 2", info);
+				Assert.DoesNotContain("placeableSlots/Container/itemPrefab(Clone)/levelLabel", info);
 				Assert.Contains("window GameCompleteAttackMenu\n  titleLabel: BOB'S\n MINE LOOTED!", Last(output, "show"));
 			}
 			Assert.Equal(1, (int)server.defensiveReports["bob"].Single()["wL"]);
+			Assert.Single(server.hits, h => h.host == "tracking.example" && h.form["in"] == "40");
 		}
 	}
 

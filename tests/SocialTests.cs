@@ -270,6 +270,7 @@ public class SocialTests {
 			Player(server, "Birch", 20);
 			Player(server, "Cedar", 10);
 			Alliance(server, "Stone Wall", "Birch");
+			server.codex["cIt"]["swords"].First(i => (int)i["id"] == 402)["b"] = JArray.Parse("[{t:'AttackCrit',a:5}]");
 			// A opens B's profile from the board, reports B and views B's mine; then C's, whose account is gone.
 			string output = Play(server, "Ash", "tap leaderboardButton", "wait 2", "tap trophyItemPrefab(Clone)/inputElement#2", "wait 3", "show profile",
 				"tap reportButton", "wait 0.5", "show reported", "wait 3", "tap viewMineButton", "wait 5", "show mine");
@@ -286,15 +287,17 @@ public class SocialTests {
 				Assert.Contains("nameLabel: Cedar", Seen(output, "board"));
 				Assert.Contains("window AlertMenu\n  titleLabel: OOPS\n  bodyLabel: THERE IS NO PLAYER CALLED CEDAR", Seen(output, "gone"));
 			}
-			// A's own profile: level, equipment and items; A equips the Iron Sword and the hero is synced.
+			// A's own profile: level, equipment and items; A equips the Iron Sword (5 crit chance) and the hero is synced.
 			output = Play(server, "Ash", "tap heroButton", "wait 2", "show info", "tap equipTab/inputElement", "wait 1", "show equip",
 				"tap equipButton/inputElement", "wait 1", "show equipped", "tap tabManager/itemsTab/inputElement", "wait 1", "show items",
-				"tap closeButton", "wait 1", "tap leaderboardButton", "wait 2");
+				"tap closeButton", "wait 1", "tap heroButton", "wait 2", "tap equipTab/inputElement", "wait 1", "show again", "tap closeButton", "wait 1", "tap leaderboardButton", "wait 2");
 			Assert.Contains("infoPanel/descriptionLabel: Level 1 - ", Seen(output, "info"));
 			Assert.Contains("infoPanel/xpAmountLabel: 50/100", Seen(output, "info"));
 			Assert.Contains("equipPanel/itemContainer/itemPrefab(Clone)/titleLabel: IRON SWORD", Seen(output, "equip"));
 			Assert.Contains("equipPanel/heroSlots/itemPrefab(Clone)/numberLabel: 10", Seen(output, "equipped"));
 			Assert.Contains("inventoryPanel/storageLabel: INVENTORY: 5/", Seen(output, "items"));
+			// The sword's crit chance, counted once however often the profile opens.
+			Assert.Contains("equipPanel/heroSlots/itemPrefab(Clone)/numberLabel: 10\n  equipPanel/heroSlots/itemPrefab(Clone)/numberLabel: 5\n", Seen(output, "again"));
 			Assert.Equal(2, (int)a.Part("pr")["h"]["weaponId"]);
 		}
 	}

@@ -80,12 +80,6 @@ namespace Client.Data
 			
 			json.Get("lL", ref logLevel);
 			
-			if(syncId > oldSyncId) {
-				if(onUpdated != null) {
-					onUpdated();
-				}
-			}
-			
 			mineStats.Clear();
 			Dictionary<string, MineStats2> mineStatsDict = json.GetDictionary<MineStats2>("mS");
 			if(mineStatsDict != null) {
@@ -117,6 +111,12 @@ namespace Client.Data
             json.Get("aRR", ref armyRatingRank);
 
 			dataStore = json.ToString();
+			
+			if(syncId > oldSyncId) {
+				if(onUpdated != null) {
+					onUpdated();
+				}
+			}
 		}
 
 		public virtual string ConvertToJSON() {

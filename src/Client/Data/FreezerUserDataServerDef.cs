@@ -61,10 +61,6 @@ namespace Client.Data
             int num = syncId;
             json.Get("syncId", ref syncId);
             json.Get("lL", ref logLevel);
-            if (syncId > num && this.onUpdated != null)
-            {
-                this.onUpdated();
-            }
             mineStats.Clear();
             Dictionary<string, MineStats2> dictionary = json.GetDictionary<MineStats2>("mS");
             if (dictionary != null)
@@ -80,6 +76,10 @@ namespace Client.Data
             json.Get("aId", ref allianceId);
             json.Get("aS", ref allianceSyncId);
             dataStore = json.ToString();
+            if (syncId > num && this.onUpdated != null)
+            {
+                this.onUpdated();
+            }
         }
 
         public virtual string ConvertToJSON()

@@ -106,12 +106,14 @@ namespace Client.Data.Codex
 				}
         break;
 			case Cost.Type.Unit:
-				List<UnitDef> units = new List<UnitDef>();
+				List<UnitIndDef> units = new List<UnitIndDef>();
+				List<UnitIndDef> troops = userData.village.GetTrainingCamp().GetTroops().FindAll(obj => obj.type == EnumUtils.ParseEnum<UnitInfo.Type>(cost.targetType));
 
 				for (int i = 0; i < cost.amount; i++)
 				{
-					units.Add(new UnitDef() { type = EnumUtils.ParseEnum<UnitInfo.Type>(cost.targetType) });
+					units.Add(troops[i]);
 				}
+				userData.village.GetTrainingCamp().RemoveTroops(units);
         break;
 			}
 		}
